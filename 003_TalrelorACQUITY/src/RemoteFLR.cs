@@ -10,6 +10,5 @@ namespace Talrelor.ACQUITY
             this.serverLib = serverLib;
             Initialize(null, instrumentId);
         }
-
     }
 }

@@ -138,7 +138,7 @@ namespace Talrelor.ACQUITY.Simulation
                 add("AlignResolution", F(1.5));
                 add("AlignReference", F(LampOn ? 5000 - LampHours : 0));
                 add("AlignPeak", F(Signal(0)));
-                add("FilterPosition", Ics("tFilterPosition", new[] { "FilterPositionNone_0", "FilterPositionOrder_1", "FilterPositionErbium_2", "FilterPositionShutter_3" }[FilterPosition & 3]));
+                add("FilterPosition", FilterPosition >= 0 && FilterPosition < 4 ? Ics("tFilterPosition", new[] { "FilterPositionNone_0", "FilterPositionOrder_1", "FilterPositionErbium_2", "FilterPositionShutter_3" }[FilterPosition]) : FilterPosition.ToString(inv));
                 add("TemperatureCompensationFactor", F(ThermalFactor));
                 add("TemperatureCompensationEnabled", ThermalCompensation ? "true" : "false");
                 add("OverrideSaturationDrop", OverrideSaturation ? "true" : "false");
