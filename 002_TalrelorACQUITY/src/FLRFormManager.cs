@@ -116,9 +116,9 @@ namespace Talrelor.ACQUITY
                 // A new panel is built and connected on every read, so each caller owns a separate
                 // panel connected with the current console arguments.
                 FLRControlPanel f = new FLRControlPanel(instrumentId);
-                f.UseLongName = useLongName;
                 f.RoundedCorners = true;
                 f.ConnectToServer(ConsoleArguments);
+                f.UseLongName = useLongName;
                 return f;
             }
         }

@@ -18,6 +18,7 @@ namespace Talrelor.ACQUITY
         bool IsIdle { get; }
         Talrelor.Console.Common.Forms.SystemRole Role { get; }
         void ApplyRole(int roleNumber);
+        bool DoCommand(string commandXml);
     }
 
     public interface IEditorManager
