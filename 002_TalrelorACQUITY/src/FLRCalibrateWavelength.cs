@@ -597,7 +597,7 @@ namespace Talrelor.ACQUITY
         private void CalibrateWavelength_Activated(object sender, System.EventArgs e)
         {
             // Set F1Help topic for console 
-            F1HelpFilter.GetHelpID(out filename, out keyword);
+            F1HelpFilter.GetHelpID(ref filename, ref keyword);
             // The current help topic is saved to filename and keyword first, so Deactivate can put
             // it back with SetPreviousHelpID.
             F1HelpFilter.SetDriverHelp(Identity.Info(), this, "HelpID_CalWavelength");

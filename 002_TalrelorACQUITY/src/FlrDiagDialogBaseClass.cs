@@ -384,7 +384,7 @@ namespace Talrelor.ACQUITY
                                     // override can suppress logging by returning an empty string.
                                     if (logXml != string.Empty)
                                     {
-                                        LogWriter lw = new LogWriter(Globals.s_IRemote.RemoteSystem.GetContext());
+                                        LogWriter.LogWriter lw = new LogWriter.LogWriter(Globals.s_IRemote.RemoteSystem.GetContext());
                                         lw.Diagnostic(FunctionNameToLog, this.instrName, logXml);
                                     }
                                     OnDiagResultsAvailable();

@@ -58,6 +58,26 @@ namespace Talrelor.ACQUITY
     public static class TraceLog
     {
         public static string LastMessage { get; private set; }
+        /// <summary>The file the trace also goes to once Initialize has named one.</summary>
+        public static string LogFile { get; private set; }
+
+        /// <summary>Sends the trace also to this file in the temporary folder (kept if append, else begun anew); later calls keep the first file.</summary>
+        public static void Initialize(string fileName, bool append)
+        {
+            lock (typeof(TraceLog))
+            {
+                if (LogFile != null)
+                    return;
+                string file = Path.Combine(Path.GetTempPath(), fileName);
+                try
+                {
+                    FileStream stream = new FileStream(file, append ? FileMode.Append : FileMode.Create, FileAccess.Write, FileShare.ReadWrite);
+                    Trace.Listeners.Add(new TextWriterTraceListener(new StreamWriter(stream) { AutoFlush = true }));
+                    LogFile = file;
+                }
+                catch (IOException) { } // another console has the file: trace without it
+            }
+        }
         public static void Write(TraceLevel level, string message, string source)
         {
             LastMessage = source + ": " + message;
