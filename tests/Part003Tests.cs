@@ -211,7 +211,7 @@ namespace Tests
             sim.RunSeconds = 0;
             sim.LampOn = true;
             string xml;
-            Assert.True(flr.PerformCalibration()); flr.GetCalibrationResults(out xml); Assert.Contains("<CalPassed>Yes</CalPassed>", xml);
+            Assert.True(flr.PerformCalibration()); flr.GetCalibrationResults(out xml); Assert.Contains("<CalPassed>True</CalPassed>", xml);
             Assert.True(flr.NormalizeUnits()); flr.GetNormalizeUnitsResults(out xml); Assert.Contains("<RamanGain>1.00</RamanGain>", xml);
             Assert.True(flr.RamanNoiseTest()); flr.GetRamanNoiseTestResults(out xml); Assert.Contains("RamanNoiseTest", xml);
             Assert.True(flr.AutoOptimizeGain()); flr.GetAutoOptimizeGainResults(out xml); Assert.Contains("<Gain>", xml);

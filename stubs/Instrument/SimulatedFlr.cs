@@ -164,7 +164,7 @@ namespace Talrelor.ACQUITY.Simulation
                     break;
                 case "Calibration":
                     double error = Math.Abs(Excitation[0] - Math.Round(Excitation[0] / 10) * 10) / 10;
-                    values = new[] { "CalErrorNm", F(error), "CalPassed", Ics("gBoolean", LampOn && error < 1 ? "BooleanYes_1A" : "BooleanNo_0A") };
+                    values = new[] { "CalErrorNm", F(error), "CalPassed", Ics("gBoolean", LampOn && error < 1 ? "BooleanTrue_1C" : "BooleanFalse_0C") };
                     break;
                 case "NormalizeUnits":
                     values = new[] { "RamanWavelength", F(1e7 / (1e7 / Excitation[0] - 3400)), "RamanCounts", F(s), "RamanGain", F(g) };
