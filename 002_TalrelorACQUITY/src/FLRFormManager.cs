@@ -256,15 +256,14 @@ namespace Talrelor.ACQUITY
 
                 if (iInstrumentBase != null)
                     iRemoteFLR = iInstrumentBase as IRemoteFLR;
-                // The product name pushed to the remote depends on useLongName and serialNumber;
-                // serialNumber is only set below, so a long name built here carries whatever
-                // serial was held before.
-                iRemoteFLR.ProductName = TopFormNodeName;
 
                 // If InstrumentId has a '#', then the remote will be a PoolInstrumentBase and have our serialNumber
                 int indexOfBracket = instrumentId.IndexOf("#");
                 if (indexOfBracket > 0)
                     serialNumber = instrumentId.Remove(0, indexOfBracket + 1);
+
+                // The product name pushed to the remote depends on useLongName and serialNumber.
+                iRemoteFLR.ProductName = TopFormNodeName;
             }
             catch (Exception ex)
             {
