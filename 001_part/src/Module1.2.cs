@@ -234,8 +234,8 @@ internal partial class Module1
             {
                 SendMessageA(*(int*)((nint)self + 668 + 32), 1025u, 1u, 0);
                 SendMessageA(*(int*)((nint)self + 668 + 32), 1031u, 0u, pMsg);
-                azt = false;
             }
+            azt = false;
         }
         result = 1;
         return result;
