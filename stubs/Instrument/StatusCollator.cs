@@ -54,13 +54,19 @@ namespace Talrelor.ACQUITY
                 Poll(buffer);
         }
 
+        private static readonly object pollLock = new object();
+
+        /// <summary>One poll at a time, read and raised under one lock, so no older status lands after a newer one.</summary>
         private static void Poll(ChannelBuffer buffer)
         {
-            SimulatedFlr instrument = SimulatedFlr.Find(buffer.InstrumentId);
-            if (instrument == null)
-                buffer.Raise("InstrStatus_NOTFOUND", "");
-            else
-                buffer.Raise("InstrStatus_OK", instrument.StatusXml());
+            lock (pollLock)
+            {
+                SimulatedFlr instrument = SimulatedFlr.Find(buffer.InstrumentId);
+                if (instrument == null)
+                    buffer.Raise("InstrStatus_NOTFOUND", "");
+                else
+                    buffer.Raise("InstrStatus_OK", instrument.StatusXml());
+            }
         }
 
         private void Run()
