@@ -50,8 +50,7 @@ namespace Talrelor.ACQUITY
             manager.UseLongName = useLongName;
             manager.Initialize(instrumentId, this, (s, e) => SetFormCaption(Globals.systemStyle.Name), (s, e) => { });
             // No role is named in this system, so the instrument carries its default role name.
-            IInstrumentBase flr = Globals.s_IRemote.GetRemoteInterface(instrumentId);
-            flr.RoleName = flr.DefaultRoleName;
+            manager.Instrument.RoleName = manager.Instrument.DefaultRoleName;
 
             TreeNode system = new TreeNode("System") { Name = "System" };
             TreeNode node = manager.GetSubSystemNavigatorNode(Globals.s_IRemote.RemoteSystem.SystemConfigXml);
