@@ -90,6 +90,10 @@ namespace Tests
             Assert.True(flr.LampInputOn);
             Assert.True(flr.IsTemperatureCompensationEnabled);
             Assert.Equal(0.5f, flr.TemperatureCompensationFactor);
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try { Assert.Equal(0.5f, flr.TemperatureCompensationFactor); }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
             Assert.Equal(FLRFilterPosition.Erbium, flr.FilterPosition);
             Assert.Equal("EU", flr.SignalUnits);
             Assert.Equal("120.50", flr.LampHours);

@@ -61,7 +61,7 @@ namespace Talrelor.ACQUITY
 
         /// <summary>
         /// Runs once per object: isInitialized is set only after every step succeeds, so any
-        /// exception is swallowed and the next call starts over, including a second status
+        /// exception is logged and the next call starts over, including a second status
         /// subscription.
         /// </summary>
         protected void Initialize(object temp, string id)
@@ -112,8 +112,9 @@ namespace Talrelor.ACQUITY
                     isInitialized = true;
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception e)
             {
+                TraceLog.WriteException(e, "Error in RemoteFLR.Initialize");
             }
         }
 
@@ -688,9 +689,8 @@ namespace Talrelor.ACQUITY
                 string result = "0.0";
                 if (statusRoot != null)
                     result = statusRoot["TemperatureCompensationFactor"].InnerText;
-                // Parsed with the current culture, so a decimal comma locale can misread "0.5";
-                // before any status arrives this returns 0.
-                return (float)double.Parse(result);
+                // The status writes the factor with a decimal point; before any status arrives this returns 0.
+                return (float)double.Parse(result, System.Globalization.NumberFormatInfo.InvariantInfo);
             }
         }
         public bool IsTemperatureCompensationEnabled
