@@ -76,10 +76,11 @@ public unsafe class Part001Tests
     [Fact]
     public void M1_RowCommandsActOnTheClickedRowAndUndo()
     {
-        var core = (CGXGridCore*)((nint)LowMemory.New<CMethodEditorGrid>() + 84);
+        CMethodEditorGrid* editor = LowMemory.New<CMethodEditorGrid>();
+        var core = (CGXGridCore*)((nint)editor + 84);
         EditorGrid grid = EditorGrid.Of((nint)core);
         grid.Rows.AddRange(new[] { "a", "b", "c" });
-        Assert.Equal(1, Module1.EditorGridOnClickedRowCol((CMethodEditorGrid*)core, 2, 1, 0, default));
+        Assert.Equal(1, Module1.EditorGridOnClickedRowCol(editor, 2, 1, 0, default));
 
         var delete = LowMemory.New<CDeleteRowCmd>();
         Assert.Equal(1, Module1.DeleteRowCmdExecute(delete, core, GXCmdType.gxDo));
@@ -88,7 +89,7 @@ public unsafe class Part001Tests
         Assert.Equal(new[] { "a", "b", "c" }, grid.Rows);
 
         Module1.CutRowCmdExecute(LowMemory.New<CCutRowCmd>(), core, GXCmdType.gxDo);
-        Module1.EditorGridOnClickedRowCol((CMethodEditorGrid*)core, 1, 1, 0, default);
+        Module1.EditorGridOnClickedRowCol(editor, 1, 1, 0, default);
         Module1.PasteRowCmdExecute(LowMemory.New<CPasteRowCmd>(), core, GXCmdType.gxDo);
         Module1.InsertRowCmdExecute(LowMemory.New<CInsertRowCmd>(), core, GXCmdType.gxDo);
         var append = LowMemory.New<CAppendRowCmd>();
@@ -105,7 +106,7 @@ public unsafe class Part001Tests
         Module1.AppendRowCmdDestruct(append);
         Assert.Equal(0, Module1.AppendRowCmdExecute(append, core, GXCmdType.gxUndo));
         Assert.True(Module1.ClearTableCmdGetRuntimeClass() == Module1.PasteRowCmdGetRuntimeClass());
-        Assert.True(Module1.EditorGridAcceptsRow((CMethodEditorGrid*)core, 1, 7));
+        Assert.True(Module1.EditorGridAcceptsRow(editor, 1, 7));
     }
 
     [Theory]
@@ -114,9 +115,10 @@ public unsafe class Part001Tests
     [InlineData(5u, 0, 1)]
     public void M1_ClickWithShiftBitIsNotForwarded(uint flags, int result, int currentRow)
     {
-        var core = (CGXGridCore*)((nint)LowMemory.New<CMethodEditorGrid>() + 84);
+        CMethodEditorGrid* editor = LowMemory.New<CMethodEditorGrid>();
+        var core = (CGXGridCore*)((nint)editor + 84);
         EditorGrid.Of((nint)core).Row = 1;
-        Assert.Equal(result, Module1.EditorGridOnClickedRowCol((CMethodEditorGrid*)core, 3, 2, flags, default));
+        Assert.Equal(result, Module1.EditorGridOnClickedRowCol(editor, 3, 2, flags, default));
         Assert.Equal(currentRow, EditorGrid.Of((nint)core).Row);
     }
 
@@ -190,7 +192,7 @@ public unsafe class Part001Tests
     {
         CMethodEditDlg* dialog = EditDialog(out _);
         var msg = LowMemory.New<tagMSG>();
-        Assert.Equal(1, Module1.MethodEditDlgPreTranslateMessage(dialog, msg));
+        Assert.Equal(0, Module1.MethodEditDlgPreTranslateMessage(dialog, msg));
 
         // Fault mended: the guard stayed set after a call without a tooltip window.
         NativeWindow tip = NewWindow((CWnd*)((nint)dialog + 668), Win(dialog).Handle);

@@ -21,9 +21,9 @@ internal static unsafe class Program
         var core = (CGXGridCore*)((nint)grid + 84);
         EditorGrid rows = EditorGrid.Of((nint)core);
         rows.Rows.AddRange(new[] { "step A", "step B", "step C" });
-        Module1.EditorGridOnClickedRowCol((CMethodEditorGrid*)core, 2, 1, 0, default);
+        Module1.EditorGridOnClickedRowCol(grid, 2, 1, 0, default);
         Module1.CutRowCmdExecute(LowMemory.New<CCutRowCmd>(), core, GXCmdType.gxDo);
-        Module1.EditorGridOnClickedRowCol((CMethodEditorGrid*)core, 1, 1, 0, default);
+        Module1.EditorGridOnClickedRowCol(grid, 1, 1, 0, default);
         var paste = LowMemory.New<CPasteRowCmd>();
         Module1.PasteRowCmdExecute(paste, core, GXCmdType.gxDo);
         Console.WriteLine("M1 after cut row 2, paste at row 1: " + string.Join(", ", rows.Rows));

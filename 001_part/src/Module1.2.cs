@@ -222,7 +222,8 @@ internal partial class Module1
 
     /// <summary>
     /// azt is set before the tooltip calls, so a nested call made while they run skips the relay.
-    /// The tooltip at offset 668 is used only if it has a window. The result is always 1.
+    /// The tooltip at offset 668 is used only if it has a window. Default dialog processing's
+    /// result is returned.
     /// </summary>
     internal unsafe static int MethodEditDlgPreTranslateMessage(CMethodEditDlg* self, tagMSG* pMsg)
     {
@@ -237,7 +238,7 @@ internal partial class Module1
             }
             azt = false;
         }
-        result = 1;
+        result = dfx((CDialog*)self, pMsg);
         return result;
     }
 

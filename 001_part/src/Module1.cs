@@ -418,9 +418,8 @@ internal partial class Module1
         }
         else
         {
-            // The minus 84 and plus 84 cancel out, so the grid pointer itself is passed as the
-            // grid core.
-            cxi((CGXGridCore*)((nint)grid - 84 + 84), nRow, nCol, flags, point);
+            // The grid core sits 84 bytes inside CMethodEditorGrid.
+            cxi((CGXGridCore*)((nint)grid + 84), nRow, nCol, flags, point);
             result = 1;
         }
         return result;
