@@ -450,6 +450,63 @@ namespace Tests
             Assert.Contains(LogWriter.Entries, x => x.Instrument == flr.Name && x.Function == function && x.Text.Contains(expected[0][1]));
         }
 
+        /// <summary>The state a diagnostic dialog hands on for an error status carrying this alarm (none: no TypeValue), the collator held off.</summary>
+        private string DialogState(FlrDiagDialogBaseClass dialog, string typeValue)
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml(sim.StatusXml());
+            doc.DocumentElement["State"].InnerText = "Error";
+            XmlNode alarm = doc.DocumentElement["LedAlarm"];
+            if (typeValue == null) alarm.RemoveChild(alarm["TypeValue"]); else alarm["TypeValue"].InnerText = typeValue;
+            lock (typeof(StatusCollator).GetField("pollLock", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))
+            {
+                typeof(RemoteCoreFLR).GetMethod("OnStatusDetail", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(flr, new object[] { "InstrStatus_OK", doc.OuterXml });
+                var queue = (System.Collections.Queue)dialog.GetType().GetMethod("GetStatusAndData", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, null);
+                doc.LoadXml((string)queue.Peek());
+            }
+            return doc.DocumentElement["State"].InnerText;
+        }
+
+        [Theory]
+        [InlineData(typeof(FLRCalibratePmt), "25", "Idle")]
+        [InlineData(typeof(FLRCalibrateWavelength), "9", "Idle")]
+        [InlineData(typeof(FLRCalibrateWavelength), null, "Error")]
+        public void C8_IgnorableAlarm_ReadsIdleAfterTheDialogLostTheFocus(Type type, string typeValue, string state)
+        {
+            Start("F");
+            using (var dialog = (FlrDiagDialogBaseClass)Activator.CreateInstance(type, (IRemoteFLR)flr))
+            {
+                foreach (string e in new[] { "OnActivated", "OnDeactivate" })
+                    typeof(Form).GetMethod(e, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { EventArgs.Empty });
+                Assert.Equal(state, DialogState(dialog, typeValue));
+            }
+        }
+
+        [Fact]
+        public void C8_AbortedRun_StartWaitsForTheCountdownAndCompletesOnce()
+        {
+            Start("B");
+            sim.LampOn = true;
+            sim.RunSeconds = 60;
+            using (var dialog = new FLRCalibratePmt(flr))
+            {
+                Action<string, object[]> call = (m, a) => typeof(FlrDiagDialogBaseClass).GetMethod(m, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, a ?? new object[] { null, EventArgs.Empty });
+                Action update = () => { Poll(); call("realtimeThread_DisplayStatusDataEvent", new object[] { new System.Collections.Queue(new[] { flr.StatusXml }) }); };
+                Action countDown = () => { for (int i = 0; i < 6; i++) call("timer1_Tick", null); };
+                update();
+                call("startStopButton_Click", null);
+                update();
+                countDown();
+                call("startStopButton_Click", null);   // Stop: the instrument is reset to idle
+                update();
+                Assert.False(dialog.StartStopButton.Enabled);
+                countDown();
+                update();
+                Assert.True(dialog.StartStopButton.Enabled);
+                Assert.Equal("Start", dialog.StartStopButton.Text);
+            }
+        }
+
         // ---------------------------------------------------------------- C9
 
         [Theory]

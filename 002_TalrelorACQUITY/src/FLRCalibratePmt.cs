@@ -159,19 +159,18 @@ namespace Talrelor.ACQUITY
             string status = iRemoteFLR.StatusXml;
             string curState = iRemoteFLR.StatusState;
 
-            // systemStateError_5 is filled only while the dialog is active and is null after
-            // Deactivate. A non-null state never compares equal to null, so the rewrite below is
-            // skipped then.
+            // systemStateError_5 is filled when the dialog is first activated and kept after
+            // Deactivate, so the rewrite below also runs while another window has the focus.
             if (String.Compare(curState, systemStateError_5) == 0)
             {
                 XmlDocument xmlDocument = new XmlDocument();
                 xmlDocument.LoadXml(status);
                 XmlNode itemRoot = xmlDocument.DocumentElement;
 
-                // A missing LedAlarm or TypeValue element, or non-numeric text, throws here rather
-                // than passing the status on.
+                // A missing LedAlarm or TypeValue element passes the status on as it is;
+                // non-numeric text throws here.
                 XmlNode ledAlarm = itemRoot["LedAlarm"];
-                int AlarmTypeValue = Convert.ToInt32(ledAlarm["TypeValue"].InnerText);
+                int AlarmTypeValue = (ledAlarm == null || ledAlarm["TypeValue"] == null) ? 0 : Convert.ToInt32(ledAlarm["TypeValue"].InnerText);
 
                 if (AlarmTypeValue == 25) // Test is fine, changing the state to SY_Idle
                 {
@@ -818,18 +817,15 @@ namespace Talrelor.ACQUITY
             // The current help ID is saved here so Deactivate can restore it.
             F1HelpFilter.GetHelpID(ref filename, ref keyword);
             F1HelpFilter.SetDriverHelp(Identity.Info(), this, "HelpID_Troubleshooting");
-            // The state names are cached only while the dialog is active, and GetStatusAndData
-            // compares against them.
+            // The state names are cached here, and GetStatusAndData compares against them.
             systemStateError_5 = Resources.GetICSEnumeration("tSystemState", "SystemStateError_5");
             systemStateIdle_1 = Resources.GetICSEnumeration("tSystemState", "SystemStateIdle_1");
         }
 
         private void FLRCalibratePmt_Deactivate(object sender, System.EventArgs e)
         {
-            // This restores the help ID saved in Activated and clears the cached states.
+            // This restores the help ID saved in Activated; the cached states stay.
             F1HelpFilter.SetPreviousHelpID(filename, keyword);
-            systemStateError_5 = null;
-            systemStateIdle_1 = null;
         }
     }
 }

@@ -461,10 +461,9 @@ namespace Talrelor.ACQUITY
                 xmlDoc.LoadXml(xml);
                 XmlNode root = xmlDoc.DocumentElement;
 
-				// This lookup has no null check. An error state with no LedAlarm or TypeValue
-				// element throws here, and no handler in this method catches it.
+				// An error state with no LedAlarm or TypeValue element is passed on as it is.
 				XmlNode node = root["LedAlarm"];
-				int iValue = Convert.ToInt32(node["TypeValue"].InnerText);
+				int iValue = (node == null || node["TypeValue"] == null) ? 0 : Convert.ToInt32(node["TypeValue"].InnerText);
                 // Only the lamp-supply alarm is masked, by rewriting State to idle so the base
                 // class keeps polling. Any other alarm code leaves the error state in the XML as
                 // it is.
@@ -602,9 +601,9 @@ namespace Talrelor.ACQUITY
             // it back with SetPreviousHelpID.
             F1HelpFilter.SetDriverHelp(Identity.Info(), this, "HelpID_CalWavelength");
 
-            // These strings are read again each time the dialog is activated. Deactivate clears
-            // them, so GetStatusAndData only recognises the error state while this dialog is
-            // active.
+            // These strings are read again each time the dialog is activated and kept after
+            // Deactivate, so GetStatusAndData recognises the error state while another window has
+            // the focus too.
             systemStateError_5 = Resources.GetICSEnumeration("tSystemState", "SystemStateError_5");
             systemStateIdle_1 = Resources.GetICSEnumeration("tSystemState", "SystemStateIdle_1");
 
@@ -614,9 +613,6 @@ namespace Talrelor.ACQUITY
         {
             // Reset F1Help topic to last control in look and feel 
             F1HelpFilter.SetPreviousHelpID(filename, keyword);
-
-            systemStateError_5 = null;
-            systemStateIdle_1 = null;
         }
         #endregion
     }

@@ -22,6 +22,8 @@ namespace Talrelor.ACQUITY
 
 		public FLRLampCounterControl()
 		{
+			InitializeComponent();
+
 			// Captions come from the resource table so the text follows the UI language.
 			caption.Text = Resources.GetString("LampCounter_Caption");
 			counter.Units = Resources.GetString("LampCounter_Units");
@@ -68,6 +70,7 @@ namespace Talrelor.ACQUITY
 				//---------------------------------------------------------------------------
                 if (setMaintenanceLevelForm.ShowDialog() == DialogResult.OK)
                     iRemoteFLR.SetLampHoursThreshold((int) setMaintenanceLevelForm.Setting);
+                setMaintenanceLevelForm.Dispose();
 			}
 			catch (Exception exception)
 			{

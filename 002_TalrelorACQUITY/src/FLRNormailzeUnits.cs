@@ -90,8 +90,7 @@ namespace Talrelor.ACQUITY
         /// <param name="iRemote">IRemote - interface to FLR instrument.</param>
         public FLRNormailzeUnits( IRemoteFLR iRemote ) : base( false )
         {
-            // Any failure here is swallowed without logging, leaving the dialog partly set up; the
-            // parameterless constructor at least traces its exception.
+            // Any failure here is logged, leaving the dialog partly set up.
             try
             {
                 //
@@ -127,8 +126,9 @@ namespace Talrelor.ACQUITY
                 this.helpKeyword = id.HelpKeyword( "console_optimizing" );
                
             }
-            catch( Exception )
+            catch( Exception e )
             {
+                TraceLog.WriteException( e );
             }
         }
 
@@ -525,18 +525,17 @@ namespace Talrelor.ACQUITY
 			string status = iRemoteFLR.StatusXml;
 			//ME,  RUN - DIAGNOSTIC and there is RemoteFault - rule is to change it to  SYSTEM - IDLE
 			string state = iRemoteFLR.StatusState;
-			// The state strings used here are loaded only while the window is active and reset to
-			// null on deactivate; while they are null this compare matches only a null state, so
-			// the rewrite is skipped.
+			// The state strings used here are loaded when the window is activated and kept on
+			// deactivate.
 			if (String.Compare(state, systemStateError_5) == 0)
 			{
 				XmlDocument statusXmlDocument = new XmlDocument();
 				statusXmlDocument.LoadXml(status);
 				XmlNode statusRoot = statusXmlDocument.DocumentElement;
 				XmlNode statusLedAlarm = statusRoot["LedAlarm"];
-				// Throws if the status has no LedAlarm or TypeValue element, or if TypeValue is
-				// not an integer.
-				Int32 type = System.Convert.ToInt32(statusLedAlarm["TypeValue"].InnerText);
+				// A status with no LedAlarm or TypeValue element passes unchanged; throws if
+				// TypeValue is not an integer.
+				Int32 type = (statusLedAlarm == null || statusLedAlarm["TypeValue"] == null) ? 0 : System.Convert.ToInt32(statusLedAlarm["TypeValue"].InnerText);
 				// A LedAlarm of type 26 during the error state is reported as idle instead, by
 				// rewriting the State element before the status is queued; any other alarm type
 				// passes through unchanged.
@@ -623,8 +622,8 @@ namespace Talrelor.ACQUITY
 			F1HelpFilter.SetDriverHelp(Identity.Info(), this,
 				"HelpID_NormalizeUnits");
 
-			// These lookups are repeated on every activation because deactivation clears them; the
-			// status rewrite depends on them being set.
+			// These lookups are repeated on every activation; the status rewrite depends on them
+			// being set.
 			systemStateError_5 = Resources.GetICSEnumeration("tSystemState", "SystemStateError_5");
 			systemStateIdle_1 = Resources.GetICSEnumeration("tSystemState", "SystemStateIdle_1");
 
@@ -639,8 +638,6 @@ namespace Talrelor.ACQUITY
 		private void NormailzeUnits_Deactivate(object sender, EventArgs e)
 		{
 			F1HelpFilter.SetPreviousHelpID(filename, keyword);
-			systemStateError_5 = null;
-			systemStateIdle_1 = null;
 		}
 		/// <summary>
 		/// Convert xmlResult to a formated string for the communications buffer and printer.

@@ -139,7 +139,7 @@ namespace Talrelor.ACQUITY
         
         /// <summary>
         /// firstStatusRec marks that the first-status handling has run. aborted records a user
-        /// abort until the next start.
+        /// abort until the completion that follows it.
         /// </summary>
         private bool firstStatusRec = false;
         private bool firstAbortAtt = false;
@@ -332,8 +332,8 @@ namespace Talrelor.ACQUITY
                     {
                         // Completion is handled only if this dialog saw its own test running, or
                         // the user aborted. Idle or error updates otherwise leave the buttons
-                        // alone. Abort sets the flag so completion still runs when the running
-                        // state was never observed.
+                        // alone. Abort sets the flag so completion still runs once when the running
+                        // state was never observed; after an abort Start waits for the countdown.
                         if ((this.currentlyRunningThisTest)||(this.aborted))
                         {
                             // Diagnostic run is complete or instrument returned to idle, update controls
@@ -343,7 +343,7 @@ namespace Talrelor.ACQUITY
                             if (this.startStopButton != null)
                             {
                                 this.startStopButton.Text = this.START;
-                                this.startStopButton.Enabled = true;
+                                this.startStopButton.Enabled = !this.aborted;
                             }
                             if (this.closeButton != null)
                                 this.closeButton.Enabled = true;
@@ -391,6 +391,7 @@ namespace Talrelor.ACQUITY
                                 }
 
                             }
+                            this.aborted = false;
                         }
                     }
 
@@ -500,7 +501,8 @@ namespace Talrelor.ACQUITY
                             // simple call to say nonsense arrived
                             this.functionState.ConsoleFontStyle = FontStyleType.Inverse;
                             this.functionState.Text = "";
-                            this.runtimeCounter.Value = 0;
+                            if (runtimeCounter != null)
+                                this.runtimeCounter.Value = 0;
                         }
                     }
                 }
