@@ -111,9 +111,13 @@ namespace Tests
             return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
         }
 
-        private static void Call(object o, string method, params object[] args)
+        /// <summary>Calls a non-public instance method declared on the object's type or a base type and returns its result.</summary>
+        private static object Call(object o, string method, params object[] args)
         {
-            o.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
+            MethodInfo found = null;
+            for (Type type = o.GetType(); found == null; type = type.BaseType)
+                found = type.GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+            return found.Invoke(o, args);
         }
 
         /// <summary>Shows a console control in a form of its own, so its realtime thread runs.</summary>
@@ -372,7 +376,7 @@ namespace Tests
 
             double shownFirst = -1;
             SetMaintenanceLevelForm.Answer = f => { shownFirst = f.Setting; f.Setting = entered; return answer; };
-            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(counter, new object[] { EventArgs.Empty });
+            Call(counter, "OnClick", EventArgs.Empty);
             Assert.Equal(2000, shownFirst);
             Assert.Equal(threshold, sim.LampHoursThreshold);
             Poll();
@@ -460,8 +464,8 @@ namespace Tests
             if (typeValue == null) alarm.RemoveChild(alarm["TypeValue"]); else alarm["TypeValue"].InnerText = typeValue;
             lock (typeof(StatusCollator).GetField("pollLock", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))
             {
-                typeof(RemoteCoreFLR).GetMethod("OnStatusDetail", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(flr, new object[] { "InstrStatus_OK", doc.OuterXml });
-                var queue = (System.Collections.Queue)dialog.GetType().GetMethod("GetStatusAndData", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, null);
+                Call(flr, "OnStatusDetail", "InstrStatus_OK", doc.OuterXml);
+                var queue = (System.Collections.Queue)Call(dialog, "GetStatusAndData");
                 doc.LoadXml((string)queue.Peek());
             }
             return doc.DocumentElement["State"].InnerText;
@@ -477,7 +481,7 @@ namespace Tests
             using (var dialog = (FlrDiagDialogBaseClass)Activator.CreateInstance(type, (IRemoteFLR)flr))
             {
                 foreach (string e in new[] { "OnActivated", "OnDeactivate" })
-                    typeof(Form).GetMethod(e, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { EventArgs.Empty });
+                    Call(dialog, e, EventArgs.Empty);
                 Assert.Equal(state, DialogState(dialog, typeValue));
             }
         }
@@ -490,14 +494,13 @@ namespace Tests
             sim.RunSeconds = 60;
             using (var dialog = new FLRCalibratePmt(flr))
             {
-                Action<string, object[]> call = (m, a) => typeof(FlrDiagDialogBaseClass).GetMethod(m, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, a ?? new object[] { null, EventArgs.Empty });
-                Action update = () => { Poll(); call("realtimeThread_DisplayStatusDataEvent", new object[] { new System.Collections.Queue(new[] { flr.StatusXml }) }); };
-                Action countDown = () => { for (int i = 0; i < 6; i++) call("timer1_Tick", null); };
+                Action update = () => { Poll(); Call(dialog, "realtimeThread_DisplayStatusDataEvent", new System.Collections.Queue(new[] { flr.StatusXml })); };
+                Action countDown = () => { for (int i = 0; i < 6; i++) Call(dialog, "timer1_Tick", null, EventArgs.Empty); };
                 update();
-                call("startStopButton_Click", null);
+                Call(dialog, "startStopButton_Click", null, EventArgs.Empty);
                 update();
                 countDown();
-                call("startStopButton_Click", null);   // Stop: the instrument is reset to idle
+                Call(dialog, "startStopButton_Click", null, EventArgs.Empty);   // Stop: the instrument is reset to idle
                 update();
                 Assert.False(dialog.StartStopButton.Enabled);
                 countDown();
