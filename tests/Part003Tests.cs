@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Part 003: RemoteFLR on the simulated FLR instrument (jobs R1-R7).</summary>
+    /// <summary>Part 003: RemoteFLR on the simulated FLR instrument.</summary>
     public class Part003Tests
     {
         private class RetryingFLR : RemoteFLR
@@ -32,7 +32,7 @@ namespace Tests
         private static void Refresh() { StatusCollator.TheCollator.PollAll(); }
 
         [Fact]
-        public void R1_Connect_ReadsThePackedConfiguration()
+        public void Connect_ReadsThePackedConfiguration()
         {
             SimulatedFlr sim;
             RemoteFLR flr = Connect(out sim);
@@ -47,7 +47,7 @@ namespace Tests
         }
 
         [Fact]
-        public void R1_UnreadableConfiguration_LeavesItUninitializedUntilARetry()
+        public void UnreadableConfiguration_LeavesItUninitializedUntilARetry()
         {
             SimulatedFlr sim = Sim();
             sim.ConfigurationOverride = "not packed";
@@ -60,7 +60,7 @@ namespace Tests
         }
 
         [Fact]
-        public void R2_LiveStatus_FollowsTheInstrument()
+        public void LiveStatus_FollowsTheInstrument()
         {
             SimulatedFlr sim;
             RemoteFLR flr = Connect(out sim);
@@ -100,7 +100,7 @@ namespace Tests
         }
 
         [Fact]
-        public void R2_ErrorState_ReportsTheAlarmAndUnknownFilterTextReadsNone()
+        public void ErrorState_ReportsTheAlarmAndUnknownFilterTextReadsNone()
         {
             SimulatedFlr sim;
             RemoteFLR flr = Connect(out sim);
@@ -116,7 +116,7 @@ namespace Tests
         }
 
         [Fact]
-        public void R3_Control_ChangesTheInstrument()
+        public void Control_ChangesTheInstrument()
         {
             SimulatedFlr sim;
             RemoteFLR flr = Connect(out sim);
@@ -168,7 +168,7 @@ namespace Tests
         }
 
         [Fact]
-        public void R3_DoCommand_SwitchesTheLampOrRefuses()
+        public void DoCommand_SwitchesTheLampOrRefuses()
         {
             SimulatedFlr sim;
             RemoteFLR flr = Connect(out sim);
@@ -183,7 +183,7 @@ namespace Tests
         }
 
         [Fact]
-        public void R4_PmtCalibration_RunsToIdleWithResults()
+        public void PmtCalibration_RunsToIdleWithResults()
         {
             SimulatedFlr sim;
             RemoteFLR flr = Connect(out sim);
@@ -208,7 +208,7 @@ namespace Tests
         }
 
         [Fact]
-        public void R4_Diagnostics_ReturnResultsAsTheInstrumentGivesThem()
+        public void Diagnostics_ReturnResultsAsTheInstrumentGivesThem()
         {
             SimulatedFlr sim;
             RemoteFLR flr = Connect(out sim);
@@ -240,7 +240,7 @@ namespace Tests
         }
 
         [Fact]
-        public void R5_LampRecords_AndSerialNumber()
+        public void LampRecords_AndSerialNumber()
         {
             SimulatedFlr sim;
             RemoteFLR flr = Connect(out sim);
@@ -258,7 +258,7 @@ namespace Tests
         }
 
         [Fact]
-        public void R6_RolesAndIdentity()
+        public void RolesAndIdentity()
         {
             SimulatedFlr sim;
             RemoteFLR flr = Connect(out sim);
@@ -288,7 +288,7 @@ namespace Tests
         }
 
         [Fact]
-        public void R6_WithoutSerialNumber_DefaultRoleNameIsTheProductName()
+        public void WithoutSerialNumber_DefaultRoleNameIsTheProductName()
         {
             SimulatedFlr sim = Sim();
             sim.ConfigurationOverride = "x";
@@ -298,7 +298,7 @@ namespace Tests
         }
 
         [Fact]
-        public void R7_LeakDetector()
+        public void LeakDetector()
         {
             SimulatedFlr sim;
             RemoteFLR flr = Connect(out sim);
