@@ -76,10 +76,9 @@ namespace Talrelor.ACQUITY
                     iFlrInstr.Identify(detectorId, -1);
 
                     // Subscribe in the collator for status change events. 
-                    ChannelBuffer buffer;
                     // The status subscription is made before the configuration is read, so status
                     // callbacks may update statusRoot while configRoot is still null.
-                    buffer = StatusCollator.TheCollator.AddInstrument(detectorId);
+                    ChannelBuffer buffer = StatusCollator.TheCollator.AddInstrument(detectorId);
                     buffer.DetailedStatusArrived += new ChannelBuffer.DetailedStatusEventHandler(OnStatusDetail);
 
                     iFlrInstr.GetConfiguration(out configXml);
