@@ -85,7 +85,6 @@ namespace Talrelor.ACQUITY
                 InitializeComponent();
 
                 this.SetStyle(ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint | ControlStyles.DoubleBuffer, true);
-                Color c = ConsoleStyles.GetColor(BackgroundStyleType.BackControlPanel);
                 ConsoleStyles.ChangeBackground(this, BackgroundStyleType.BackControlPanel);
                 foreach (Control ctrl in Controls)
                 {
@@ -202,10 +201,8 @@ namespace Talrelor.ACQUITY
         {
             configID = id;
 
-            bool success = false;
-
             iRemoteFLR = (IRemoteFLR)Globals.Remote.GetControlPanelRemoteInterface(configID);
-            success = (iRemoteFLR != null);
+            bool success = (iRemoteFLR != null);
 
             TraceLog.Write(TraceLevel.Info, "ConnectToServer : " + success.ToString(), "FLR Control Panel");
         }
