@@ -173,7 +173,6 @@ namespace Talrelor.ACQUITY
                     // referenced by the status XML.
                     xmldoc.XmlResolver = null;
                     xmldoc.LoadXml(instrumentStatus);
-                    XmlNode rootNode = xmldoc.DocumentElement;
 
                     // The controls are built once; later reads return the same array without
                     // touching the remote.
