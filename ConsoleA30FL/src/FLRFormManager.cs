@@ -257,9 +257,9 @@ namespace Talrelor.ACQUITY
                     iRemoteFLR = iInstrumentBase as IRemoteFLR;
 
                 // If InstrumentId has a '#', then the remote will be a PoolInstrumentBase and have our serialNumber
-                int indexOfBracket = instrumentId.IndexOf("#");
-                if (indexOfBracket > 0)
-                    serialNumber = instrumentId.Remove(0, indexOfBracket + 1);
+                int indexOfHash = instrumentId.IndexOf("#");
+                if (indexOfHash > 0)
+                    serialNumber = instrumentId.Remove(0, indexOfHash + 1);
 
                 // The product name pushed to the remote depends on useLongName and serialNumber.
                 iRemoteFLR.ProductName = TopFormNodeName;
