@@ -19,8 +19,8 @@ namespace Tests
 {
     /// <summary>
     /// Part 002: the console plug-in, joined as the console joins it (FLRFormManager first), on the
-    /// stand-in remote system with RemoteFLR on the simulated instrument (jobs C1-C11 and the rules
-    /// of issue 4). All part-002 tests share Globals.s_IRemote, so they live in this one class.
+    /// stand-in remote system with RemoteFLR on the simulated instrument. All part-002 tests share
+    /// Globals.s_IRemote, so they live in this one class.
     /// </summary>
     public class Part002Tests : IDisposable
     {
@@ -137,10 +137,10 @@ namespace Tests
             return null;
         }
 
-        // ---------------------------------------------------------------- C1
+        // ---------------------------------------------------------------- start and navigation
 
         [Fact]
-        public void C1_Start_NavigatorNodesShowTheTopAndSchematicFormsInTheParent()
+        public void Start_NavigatorNodesShowTheTopAndSchematicFormsInTheParent()
         {
             Start("N", longName: true);
             parent.Show();
@@ -171,14 +171,14 @@ namespace Tests
             Assert.Equal(2, parent.MdiChildren.Length);   // forms are built once and reused
         }
 
-        // ---------------------------------------------------------------- C2
+        // ---------------------------------------------------------------- system tool bar
 
         [Theory]
         [InlineData("error", false, 2)]
         [InlineData("exclusive", false, 1)]
         [InlineData("on", true, 1)]
         [InlineData("off", true, 0)]
-        public void C2_UpdateSystemGui_SetsTheLampButtonFromTheLampState(string state, bool enabled, int image)
+        public void UpdateSystemGui_SetsTheLampButtonFromTheLampState(string state, bool enabled, int image)
         {
             Start("T");
             sim.LampFault = state == "error";
@@ -193,7 +193,7 @@ namespace Tests
         }
 
         [Fact]
-        public void C2_ToolBar_LampToggleAsksThenSwitches_AutoZeroZeroes()
+        public void ToolBar_LampToggleAsksThenSwitches_AutoZeroZeroes()
         {
             Start("L");
             Assert.Contains(flr.Name, bar.GetButton("FLR_SetLamp").ToolTipText);
@@ -214,10 +214,10 @@ namespace Tests
             Assert.Equal("Autozero", sim.LastCommand);
         }
 
-        // ---------------------------------------------------------------- C3
+        // ---------------------------------------------------------------- instrument image
 
         [Fact]
-        public void C3_InstrumentImage_ShowsOnlineAndStatusLeds()
+        public void InstrumentImage_ShowsOnlineAndStatusLeds()
         {
             Start("I");
             InstrumentImage image = fm.Image;
@@ -235,13 +235,13 @@ namespace Tests
             Assert.Equal(new[] { "Green", "Red" }, image.LedStates);
         }
 
-        // ---------------------------------------------------------------- C4
+        // ---------------------------------------------------------------- control panel
 
         [Fact]
-        public void C4_ControlPanel_LongNameLiveDisplayLampButtonAndContextMenu()
+        public void ControlPanel_LongNameLiveDisplayLampButtonAndContextMenu()
         {
             Start("P", longName: true);
-            var panel = (FLRControlPanel)fm.ControlPanel;           // crashed with a long name before the mend
+            var panel = (FLRControlPanel)fm.ControlPanel;           // with a long name too: it connects before it reads the remote's name
             Assert.Equal(flr.Name, Find<ConsoleLabel>(panel, "consoleLabel1").Text);
             Show(panel);
 
@@ -283,7 +283,7 @@ namespace Tests
             Assert.IsType<FLRControlPanel>(viewPort.Controls.Cast<Control>().Single());
         }
 
-        // ------------------------------------------------- rules of issue 4 (control panel display)
+        // ------------------------------------------------- rules of the control panel display
 
         /// <summary>Runs the control panel's display of the instrument's present status, as its realtime thread does.</summary>
         private FLRControlPanel DisplayedPanel(Action<XmlDocument> edit = null)
@@ -336,10 +336,10 @@ namespace Tests
             Assert.Equal(withText, Find<PictureBox>(panel, "alarmHelpPictureBox").Visible);
         }
 
-        // ---------------------------------------------------------------- C5
+        // ---------------------------------------------------------------- status control
 
         [Fact]
-        public void C5_StatusControl_ShowsLiveStatus()
+        public void StatusControl_ShowsLiveStatus()
         {
             Start("S", longName: true);
             UserControl status = fm.StatusControl;
@@ -359,13 +359,13 @@ namespace Tests
             Assert.Equal("Error, 120.50 h", values[1].Text);
         }
 
-        // ---------------------------------------------------------------- C6
+        // ---------------------------------------------------------------- lamp counter
 
         [Theory]
         [InlineData(1500, DialogResult.OK, 1500)]
         [InlineData(60000, DialogResult.OK, 50000)]
         [InlineData(1500, DialogResult.Cancel, 2000)]
-        public void C6_LampCounter_ShowsHoursAndSetsTheThresholdOnTheInstrument(double entered, DialogResult answer, float threshold)
+        public void LampCounter_ShowsHoursAndSetsTheThresholdOnTheInstrument(double entered, DialogResult answer, float threshold)
         {
             Start("C");
             var lamp = (FLRLampCounterControl)fm.CounterControls.Single();
@@ -384,10 +384,10 @@ namespace Tests
             Assert.Equal(threshold, counter.Threshold);
         }
 
-        // ---------------------------------------------------------------- C7
+        // ---------------------------------------------------------------- leak detector
 
         [Fact]
-        public void C7_LeakDetector_ShowsStateAndSetsConfiguration()
+        public void LeakDetector_ShowsStateAndSetsConfiguration()
         {
             Start("K");
             LeakDetectorUserControl leak = fm.LeakDetControls.Single();
@@ -402,13 +402,13 @@ namespace Tests
             Assert.False(sim.LeakDetectorEnabled);
         }
 
-        // ---------------------------------------------------------------- C8
+        // ---------------------------------------------------------------- diagnostics dialogs
 
         [Theory]
         [InlineData("calibratePmtButton", "PMT Calibration", "a0=0.01|a1=1.10|a2=0.01|a3=0.00|a4=0.03|ro=12.05")]
         [InlineData("calibrateWavelengthButton", "Wavelength Calibration", "calErrorNm=0.00|calPassed=Yes")]
         [InlineData("normalizeUnitsButton", "Normalize Units", "ramanWavelength=309.46|ramanCounts=800.00|ramanGain=1.00")]
-        public void C8_DiagnosticDialog_FromTheTopForm_RunsAndShowsPrintsAndLogsItsResults(string button, string function, string results)
+        public void DiagnosticDialog_FromTheTopForm_RunsAndShowsPrintsAndLogsItsResults(string button, string function, string results)
         {
             Start("D");
             parent.Show();
@@ -475,7 +475,7 @@ namespace Tests
         [InlineData(typeof(FLRCalibratePmt), "25", "Idle")]
         [InlineData(typeof(FLRCalibrateWavelength), "9", "Idle")]
         [InlineData(typeof(FLRCalibrateWavelength), null, "Error")]
-        public void C8_IgnorableAlarm_ReadsIdleAfterTheDialogLostTheFocus(Type type, string typeValue, string state)
+        public void IgnorableAlarm_ReadsIdleAfterTheDialogLostTheFocus(Type type, string typeValue, string state)
         {
             Start("F");
             using (var dialog = (FlrDiagDialogBaseClass)Activator.CreateInstance(type, (IRemoteFLR)flr))
@@ -487,7 +487,7 @@ namespace Tests
         }
 
         [Fact]
-        public void C8_AbortedRun_StartWaitsForTheCountdownAndCompletesOnce()
+        public void AbortedRun_StartWaitsForTheCountdownAndCompletesOnce()
         {
             Start("B");
             sim.LampOn = true;
@@ -510,7 +510,7 @@ namespace Tests
             }
         }
 
-        // ---------------------------------------------------------------- C9
+        // ---------------------------------------------------------------- diagnostic results as text
 
         [Theory]
         [InlineData("AutoOptimizeGain", "Auto Optimize Gain Results\r\nGain: 6.25\r\nEmission: 800.00\r\n")]
@@ -521,7 +521,7 @@ namespace Tests
         [InlineData("NormalizeUnits", "Normalize Units Results\r\nRaman wavelength: 309.46 nm\r\nRaman counts: 800.00\r\nRaman gain: 1.00\r\n")]
         [InlineData("SampleScanResult", "Wavelength Scan Results\r\nStart wavelength: 300.00 nm\r\nEnd wavelength: 500.00 nm\r\nPeak wavelength: 370.00 nm\r\nPeak intensity: 1000.00\r\n")]
         [InlineData("Unknown", null)]
-        public void C9_XmlToText_FormatsEachResultKindAndRefusesOthers(string kind, string text)
+        public void XmlToText_FormatsEachResultKindAndRefusesOthers(string kind, string text)
         {
             Start("X");
             sim.RunSeconds = 0;
@@ -545,10 +545,10 @@ namespace Tests
                 Assert.False(fm.XmlToText("not xml", out textOut));
         }
 
-        // ---------------------------------------------------------------- C10
+        // ---------------------------------------------------------------- startup settings
 
         [Fact]
-        public void C10_StartupSettings_RoundTripStoreRestoreAndRunStartup()
+        public void StartupSettings_RoundTripStoreRestoreAndRunStartup()
         {
             Start("U");
             fm.Log = new MessageLog();
@@ -589,10 +589,10 @@ namespace Tests
             Assert.Equal(StState.None, again.StartupState);
         }
 
-        // ---------------------------------------------------------------- C11
+        // ---------------------------------------------------------------- FLRGlobals
 
         [Fact]
-        public void C11_FLRGlobals_CachesAvailabilityAndRolePerConfiguration()
+        public void FLRGlobals_CachesAvailabilityAndRolePerConfiguration()
         {
             Start("R");
             flr.RoleName = "FLR left";
