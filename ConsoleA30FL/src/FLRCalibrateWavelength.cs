@@ -427,11 +427,9 @@ namespace Talrelor.ACQUITY
             // DisplayResults enables it again.
             printButton.Enabled = false;
 
-            Boolean bState = false;
             // The return value reports whether the instrument accepted the request, and the base
             // class acts on it.
-            bState = iRemoteFLR.PerformCalibration();
-            return (bState);
+            return iRemoteFLR.PerformCalibration();
        }
 
         protected override void ClearResults()
@@ -448,7 +446,7 @@ namespace Talrelor.ACQUITY
             string state;
 
             // fetch new status from remote instrument
-            xml = ((IInstrumentBase)iRemoteFLR).StatusXml;
+            xml = iRemoteFLR.StatusXml;
             state = iRemoteFLR.StatusState;
 
             //if status is in alarm state, check to see if this is a LedSupplyError, which we can ignore
