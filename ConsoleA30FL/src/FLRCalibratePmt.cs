@@ -807,9 +807,9 @@ namespace Talrelor.ACQUITY
         private void printButton_Click(object sender, System.EventArgs e)
         {
             string TestName = Resources.GetString("CalibratePmt_TestName");
-            string WindowsText = XmlToText(xmlResult);
+            string resultsText = XmlToText(xmlResult);
 
-            Print(TestName, WindowsText);
+            Print(TestName, resultsText);
         }
 
         private void FLRCalibratePmt_Activated(object sender, System.EventArgs e)
