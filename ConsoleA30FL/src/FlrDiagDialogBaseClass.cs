@@ -370,12 +370,12 @@ namespace Talrelor.ACQUITY
                                     //  manner.
                                     if (xmlResults)
                                     {
-                                        XmlDocument rtXml = new XmlDocument();
-                                        rtXml.LoadXml(resultsXml);
-                                        XmlNode rtRoot = rtXml.DocumentElement;
+                                        XmlDocument resultsDoc = new XmlDocument();
+                                        resultsDoc.LoadXml(resultsXml);
+                                        XmlNode resultsRoot = resultsDoc.DocumentElement;
                                         // Only XML results are displayed. Non-XML results are
                                         // still offered to the log below.
-                                        DisplayResults(rtRoot);
+                                        DisplayResults(resultsRoot);
                                     }
 
                                     string logXml = string.Empty;
