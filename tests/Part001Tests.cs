@@ -1,4 +1,4 @@
-// Part 001: Module1's method-editor jobs M1-M10 on the native stand-ins.
+// Part 001: Module1's method-editor helpers on the native stand-ins.
 using System;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -72,9 +72,8 @@ public unsafe class Part001Tests
         return dialog;
     }
 
-    // M1
     [Fact]
-    public void M1_RowCommandsActOnTheClickedRowAndUndo()
+    public void RowCommandsActOnTheClickedRowAndUndo()
     {
         CMethodEditorGrid* editor = LowMemory.New<CMethodEditorGrid>();
         var core = (CGXGridCore*)((nint)editor + 84);
@@ -113,7 +112,7 @@ public unsafe class Part001Tests
     [InlineData(0u, 1, 3)]
     [InlineData(4u, 0, 1)]
     [InlineData(5u, 0, 1)]
-    public void M1_ClickWithShiftBitIsNotForwarded(uint flags, int result, int currentRow)
+    public void ClickWithShiftBitIsNotForwarded(uint flags, int result, int currentRow)
     {
         CMethodEditorGrid* editor = LowMemory.New<CMethodEditorGrid>();
         var core = (CGXGridCore*)((nint)editor + 84);
@@ -123,14 +122,13 @@ public unsafe class Part001Tests
     }
 
     [Fact]
-    public void M1_CommandWithoutGridOrRowFails()
+    public void CommandWithoutGridOrRowFails()
     {
         Assert.Equal(0, Module1.DeleteRowCmdExecute(LowMemory.New<CDeleteRowCmd>(), null, GXCmdType.gxDo));
         var core = (CGXGridCore*)((nint)LowMemory.New<CMethodEditorGrid>() + 84);
         Assert.Equal(0, Module1.CutRowCmdExecute(LowMemory.New<CCutRowCmd>(), core, GXCmdType.gxDo));
     }
 
-    // M2
     [Theory]
     [InlineData("-12.5", true)]
     [InlineData(".5", true)]
@@ -141,14 +139,13 @@ public unsafe class Part001Tests
     [InlineData(" 5", false)]
     [InlineData("", false)]
     [InlineData("--1", false)]
-    public void M2_ValidateNumericValue(string text, bool valid)
+    public void ValidateNumericValue(string text, bool valid)
     {
         Assert.Equal(valid, Module1.ValidateNumericValue(null, Str(text)));
     }
 
-    // M3
     [Fact]
-    public void M3_EditedValueIsAppliedAndSaved()
+    public void EditedValueIsAppliedAndSaved()
     {
         CMethodEditDlg* dialog = EditDialog(out CoreFLRXmlMethod* method);
         NativeWindow value = NativeWindow.Child(Win(dialog).Handle, 268);
@@ -172,7 +169,7 @@ public unsafe class Part001Tests
     }
 
     [Fact]
-    public void M3_PostedUpdateReachesOnlyItsOwnDialog()
+    public void PostedUpdateReachesOnlyItsOwnDialog()
     {
         CMethodEditDlg* dialog = EditDialog(out _);
         int hwnd = Win(dialog).Handle;
@@ -188,13 +185,13 @@ public unsafe class Part001Tests
     }
 
     [Fact]
-    public void M3_ToolTipGetsMessagesOnceItHasAWindow()
+    public void ToolTipGetsMessagesOnceItHasAWindow()
     {
         CMethodEditDlg* dialog = EditDialog(out _);
         var msg = LowMemory.New<tagMSG>();
         Assert.Equal(0, Module1.MethodEditDlgPreTranslateMessage(dialog, msg));
 
-        // Fault mended: the guard stayed set after a call without a tooltip window.
+        // The guard does not stay set after a call without a tooltip window.
         NativeWindow tip = NewWindow((CWnd*)((nint)dialog + 668), Win(dialog).Handle);
         Module1.MethodEditDlgPreTranslateMessage(dialog, msg);
         Module1.MethodEditDlgPreTranslateMessage(dialog, msg);
@@ -206,7 +203,7 @@ public unsafe class Part001Tests
     [Theory]
     [InlineData(0, false)]
     [InlineData(1, true)]
-    public void M3_EventPageChangeEnablesGridAndMarksDialog(int flag, bool enabled)
+    public void EventPageChangeEnablesGridAndMarksDialog(int flag, bool enabled)
     {
         CMethodEditDlg* dialog = EditDialog(out _);
         var page = LowMemory.New<CEventPage>();
@@ -226,7 +223,6 @@ public unsafe class Part001Tests
         Assert.Equal(1, EditorGrid.Of((nint)grid + 84).Transfers);
     }
 
-    // M4
     static void SelectMode(CModeControlDlg* dialog, int mode)
     {
         if (mode == 1) Module1.ModeControlDlgSelectMode1(dialog);
@@ -243,7 +239,7 @@ public unsafe class Part001Tests
     [InlineData(3, 1, false, 3, "001")]
     [InlineData(1, 3, true, 3, "001")]
     [InlineData(3, 2, true, 2, "010")]
-    public void M4_SelectModeAcceptedOrRefused(int stored, int chosen, bool accept, int modeAfter, string buttons)
+    public void SelectModeAcceptedOrRefused(int stored, int chosen, bool accept, int modeAfter, string buttons)
     {
         CMethodEditDlg* editor = EditDialog(out _);
         CModeControlDlg* dialog = Dialog<CModeControlDlg>(&Module1.ModeControlDlgDoDataExchange, editor);
@@ -262,7 +258,7 @@ public unsafe class Part001Tests
     }
 
     [Fact]
-    public void M4_CurrentModeAgainDoesNothing()
+    public void CurrentModeAgainDoesNothing()
     {
         CMethodEditDlg* editor = EditDialog(out _);
         CModeControlDlg* dialog = Dialog<CModeControlDlg>(&Module1.ModeControlDlgDoDataExchange, editor);
@@ -271,7 +267,6 @@ public unsafe class Part001Tests
         Assert.Equal(1, Module1.MethodEditDlgIsFlagClear(editor));
     }
 
-    // M5
     static CChannelPage* ChannelPage()
     {
         CChannelPage* page = Dialog<CChannelPage>(&Module1.ChannelPageDoDataExchange);
@@ -298,7 +293,7 @@ public unsafe class Part001Tests
     [InlineData(0, 7, 0f, 5f)]
     [InlineData(0, -1, 0f, 5f)]
     [InlineData(3, 4, 0f, 5f)]
-    public void M5_TimeConstantRangePerSelection(int mode, int filter, float min, float max)
+    public void TimeConstantRangePerSelection(int mode, int filter, float min, float max)
     {
         CChannelPage* page = ChannelPage();
         Fill((CComboBox*)((nint)page + 2924), 8);
@@ -316,7 +311,7 @@ public unsafe class Part001Tests
     [InlineData(1)]
     [InlineData(2)]
     [InlineData(3)]
-    public void M5_ChannelControlsShownAndEnabledPerChannel(int channel)
+    public void ChannelControlsShownAndEnabledPerChannel(int channel)
     {
         CChannelPage* page = ChannelPage();
         Module1.ChannelPageUpdateChannelControls(page, channel, true, false);
@@ -334,7 +329,7 @@ public unsafe class Part001Tests
     }
 
     [Fact]
-    public void M5_SelectAndCheckChannelHandlers()
+    public void SelectAndCheckChannelHandlers()
     {
         CChannelPage* page = ChannelPage();
         NativeWindow.Child(Win(page).Handle, 291).Check = 1;
@@ -349,13 +344,12 @@ public unsafe class Part001Tests
         Assert.Equal(0, *(int*)((nint)page + 3456));
     }
 
-    // M6
     [Theory]
     [InlineData(0, 0, 1f, 5f)]
     [InlineData(2, 1, 1f, 5f)]
     [InlineData(0, 2, 0f, 0f)]
     [InlineData(3, 0, 0f, 0f)]
-    public void M6_ScanPageCombosAndTimeConstantRange(int mode, int selection, float min, float max)
+    public void ScanPageCombosAndTimeConstantRange(int mode, int selection, float min, float max)
     {
         CMethodEditDlg* editor = EditDialog(out CoreFLRXmlMethod* method);
         var page = Module1.New<CScanPage>(&Module1.ScanPageDoDataExchange);
@@ -388,9 +382,8 @@ public unsafe class Part001Tests
         Assert.Equal(9, *(int*)((nint)page + 200));
     }
 
-    // M7
     [Fact]
-    public void M7_AnalogOutAndAboutBoxExchangeData()
+    public void AnalogOutAndAboutBoxExchangeData()
     {
         CAnalogOutPage* page = Dialog<CAnalogOutPage>(&Module1.AnalogOutPageDoDataExchange);
         int hwnd = Win(page).Handle;
@@ -415,9 +408,8 @@ public unsafe class Part001Tests
         Assert.Equal(hwnd, Module1.GetParent(Win(about).Handle));
     }
 
-    // M8
     [Fact]
-    public void M8_ControlWrappersRoundTrip()
+    public void ControlWrappersRoundTrip()
     {
         var combo = LowMemory.New<CComboBox>();
         NewWindow((CWnd*)combo);
@@ -449,7 +441,7 @@ public unsafe class Part001Tests
     [Theory]
     [InlineData(0, 1)]
     [InlineData(1, 0)]
-    public void M8_EditSetSelScrollsUnlessAsked(int noScroll, int scrolls)
+    public void EditSetSelScrollsUnlessAsked(int noScroll, int scrolls)
     {
         var edit = LowMemory.New<CEdit>();
         NativeWindow e = NewWindow((CWnd*)edit);
@@ -459,7 +451,7 @@ public unsafe class Part001Tests
     }
 
     [Fact]
-    public void M8_WindowGeometryMenuAndLists()
+    public void WindowGeometryMenuAndLists()
     {
         var parent = LowMemory.New<CWnd>();
         var child = LowMemory.New<CWnd>();
@@ -492,7 +484,7 @@ public unsafe class Part001Tests
     [InlineData(0, true)]
     [InlineData(2, true)]
     [InlineData(3, false)]
-    public void M8_DWordArrayIndexChecked(int index, bool inRange)
+    public void DWordArrayIndexChecked(int index, bool inRange)
     {
         var array = LowMemory.New<CDWordArray>();
         var data = (uint*)LowMemory.Alloc(12);
@@ -509,9 +501,8 @@ public unsafe class Part001Tests
         }
     }
 
-    // M9
     [Fact]
-    public void M9_ComBstrAssignSelfKeepsNullGivesNull()
+    public void ComBstrAssignSelfKeepsNullGivesNull()
     {
         var target = LowMemory.New<ATL.CComBSTR>();
         var source = LowMemory.New<ATL.CComBSTR>();
@@ -532,7 +523,7 @@ public unsafe class Part001Tests
     }
 
     [Fact]
-    public void M9_BstrAndVariantCopies()
+    public void BstrAndVariantCopies()
     {
         var data = LowMemory.New<_bstr_t.Data_t>();
         fixed (char* s = "lamp")
@@ -557,7 +548,7 @@ public unsafe class Part001Tests
     }
 
     [Fact]
-    public void M9_FailedVariantCopyRecordsErrorAndThrows()
+    public void FailedVariantCopyRecordsErrorAndThrows()
     {
         var src = LowMemory.New<ATL.CComVariant>();
         *(short*)src = 99;
@@ -573,7 +564,7 @@ public unsafe class Part001Tests
     [Theory]
     [InlineData(-2147024882, typeof(OutOfMemoryException))]
     [InlineData(-2147467259, typeof(COMException))]
-    public void M9_ThrowHResultKinds(int hr, Type kind)
+    public void ThrowHResultKinds(int hr, Type kind)
     {
         Assert.IsType(kind, Record.Exception(() => Module1.ThrowHResult(hr)));
         Module1.CheckComError(1);
@@ -581,7 +572,7 @@ public unsafe class Part001Tests
     }
 
     [Fact]
-    public void M9_OwnershipHelpers()
+    public void OwnershipHelpers()
     {
         var ptr = LowMemory.New<dh>();
         Assert.True(Module1.ComPtrEqualsNull(Module1.ComPtrConstructNull(ptr, 0), 0));
@@ -605,7 +596,6 @@ public unsafe class Part001Tests
         Assert.Equal(1, Module1.AtlModuleUnlock(module));
     }
 
-    // M10
     [Theory]
     [InlineData(uint.MaxValue, uint.MaxValue, true)]
     [InlineData(0u, uint.MaxValue, false)]
@@ -613,7 +603,7 @@ public unsafe class Part001Tests
     [InlineData(2u, uint.MaxValue, true)]
     [InlineData(3u, uint.MaxValue, true)]
     [InlineData(1u, 1u, true)]
-    public void M10_IsSafeForManagedCodePerReason(uint reason, uint vcclrit, bool safe)
+    public void IsSafeForManagedCodePerReason(uint reason, uint vcclrit, bool safe)
     {
         Module1.__native_dllmain_reason = reason;
         Module1.__native_vcclrit_reason = vcclrit;
@@ -621,7 +611,7 @@ public unsafe class Part001Tests
     }
 
     [Fact]
-    public void M10_ExitCallbackRunsCleanupsOnceInReverse()
+    public void ExitCallbackRunsCleanupsOnceInReverse()
     {
         Module1.RegisterFirstCleanup();
         Module1.RegisterStaticCleanup1();
@@ -641,7 +631,7 @@ public unsafe class Part001Tests
     }
 
     [Fact]
-    public void M10_DomainUnloadHandledOnceAfterRegistration()
+    public void DomainUnloadHandledOnceAfterRegistration()
     {
         Module1.DomainUnload(null, EventArgs.Empty);
         Assert.Equal(0, Module1.AppExitCalls);

@@ -1,4 +1,4 @@
-// Drives a few of Module1's method-editor jobs on the native stand-ins and prints what came back.
+// Drives a few of Module1's method-editor helpers on the native stand-ins and prints what came back.
 using System;
 using System.Globalization;
 
@@ -8,16 +8,16 @@ internal static unsafe class Program
     {
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 
-        // M2: numeric entry validation.
+        // Numeric entry validation.
         var grid = Module1.New<CMethodEditorGrid>();
         var text = LowMemory.New<ATL.bd>();
         foreach (string entry in new[] { "-12.5", ".5", "42 ", "1.2.3", "1e5", " 5", "" })
         {
             Module1.SetText(text, entry);
-            Console.WriteLine($"M2 ValidateNumericValue(\"{entry}\") = {Module1.ValidateNumericValue(grid, text)}");
+            Console.WriteLine($"ValidateNumericValue(\"{entry}\") = {Module1.ValidateNumericValue(grid, text)}");
         }
 
-        // M1: cut row 2 and paste it before row 1, then undo the paste.
+        // Cut row 2 and paste it before row 1, then undo the paste.
         var core = (CGXGridCore*)((nint)grid + 84);
         EditorGrid rows = EditorGrid.Of((nint)core);
         rows.Rows.AddRange(new[] { "step A", "step B", "step C" });
@@ -26,11 +26,11 @@ internal static unsafe class Program
         Module1.EditorGridOnClickedRowCol(grid, 1, 1, 0, default);
         var paste = LowMemory.New<CPasteRowCmd>();
         Module1.PasteRowCmdExecute(paste, core, GXCmdType.gxDo);
-        Console.WriteLine("M1 after cut row 2, paste at row 1: " + string.Join(", ", rows.Rows));
+        Console.WriteLine("after cut row 2, paste at row 1: " + string.Join(", ", rows.Rows));
         Module1.PasteRowCmdExecute(paste, core, GXCmdType.gxUndo);
-        Console.WriteLine("M1 after undoing the paste:        " + string.Join(", ", rows.Rows));
+        Console.WriteLine("after undoing the paste:        " + string.Join(", ", rows.Rows));
 
-        // M4: mode control dialog under its method edit dialog; mode 2 accepted, mode 3 refused.
+        // Mode control dialog under its method edit dialog; mode 2 accepted, mode 3 refused.
         var editDlg = Module1.New<CMethodEditDlg>(&Module1.MethodEditDlgDoDataExchange);
         Module1.bqw((CDialog*)editDlg, 200, null);
         var modeDlg = Module1.New<CModeControlDlg>(&Module1.ModeControlDlgDoDataExchange);
@@ -40,13 +40,13 @@ internal static unsafe class Program
         Module1.ButtonSetCheck((CButton*)((nint)modeDlg + 116), 1);
         Module1.ButtonSetCheck((CButton*)((nint)modeDlg + 200), 1);
         Module1.ModeControlDlgSelectMode2(modeDlg);
-        Console.WriteLine($"M4 select mode 2: stored mode {*(int*)((nint)modeDlg + 1812)}, editor mode {Module1.MethodEditDlgGetState(editDlg)}, buttons {Checks(modeDlg)}");
+        Console.WriteLine($"select mode 2: stored mode {*(int*)((nint)modeDlg + 1812)}, editor mode {Module1.MethodEditDlgGetState(editDlg)}, buttons {Checks(modeDlg)}");
         Module1.RefuseModeChange = true;
         Module1.ButtonSetCheck((CButton*)((nint)modeDlg + 284), 1);
         Module1.ModeControlDlgSelectMode3(modeDlg);
-        Console.WriteLine($"M4 select mode 3 refused: stored mode {*(int*)((nint)modeDlg + 1812)}, buttons {Checks(modeDlg)}");
+        Console.WriteLine($"select mode 3 refused: stored mode {*(int*)((nint)modeDlg + 1812)}, buttons {Checks(modeDlg)}");
 
-        // M5: channel page time-constant range for each filter selection.
+        // Channel page time-constant range for each filter selection.
         var page = Module1.New<CChannelPage>(&Module1.ChannelPageDoDataExchange);
         Module1.bqw((CDialog*)page, 202, (CWnd*)editDlg);
         Module1.czr((CWnd*)page, 0);
@@ -60,10 +60,10 @@ internal static unsafe class Program
             float min, max;
             Module1.ComboSetCurSel(filter, sel);
             Module1.ChannelPageGetTimeConstantRange(page, &min, &max);
-            Console.WriteLine($"M5 time-constant range, selection {sel}: {min} to {max}");
+            Console.WriteLine($"time-constant range, selection {sel}: {min} to {max}");
         }
 
-        // M9: CComBSTR assignment.
+        // CComBSTR assignment.
         var a = LowMemory.New<ATL.CComBSTR>();
         var b = LowMemory.New<ATL.CComBSTR>();
         fixed (char* s = "emission 450 nm")
@@ -71,13 +71,13 @@ internal static unsafe class Program
             *(int*)a = Module1.SysAllocString(s);
         }
         Module1.ComBstrAssign(b, a);
-        Console.WriteLine($"M9 ComBstrAssign copy: \"{Module1.BstrText(*(int*)b)}\", a new string: {*(int*)b != *(int*)a}");
+        Console.WriteLine($"ComBstrAssign copy: \"{Module1.BstrText(*(int*)b)}\", a new string: {*(int*)b != *(int*)a}");
 
-        // M10: IsSafeForManagedCode for each DllMain reason.
+        // IsSafeForManagedCode for each DllMain reason.
         foreach (uint reason in new[] { uint.MaxValue, 0u, 1u, 2u, 3u })
         {
             Module1.__native_dllmain_reason = reason;
-            Console.WriteLine($"M10 IsSafeForManagedCode, DllMain reason {(int)reason}: {Module1.IsSafeForManagedCode()}");
+            Console.WriteLine($"IsSafeForManagedCode, DllMain reason {(int)reason}: {Module1.IsSafeForManagedCode()}");
         }
     }
 
