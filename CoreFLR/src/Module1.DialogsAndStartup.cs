@@ -62,7 +62,7 @@ internal partial class Module1
         bof(*(int*)((nint)self + 904), enabled);
         // Offset 136 holds the owning method edit dialog, the same slot ScanPageGetMethodEditDlg
         // reads.
-        cor((CMethodEditDlg*)*(int*)((nint)self + 136), 1);
+        MethodEditDlgSetModified((CMethodEditDlg*)*(int*)((nint)self + 136), 1);
     }
 
     internal unsafe static void EventPageUpdateData(CEventPage* self)
@@ -126,7 +126,7 @@ internal partial class Module1
         // 608.
         if (*(int*)((nint)self + 664) != 0)
         {
-            cnv(self, (uint)(*(int*)((nint)self + 664)));
+            MethodEditDlgUpdateControl(self, (uint)(*(int*)((nint)self + 664)));
         }
         else
         {
@@ -140,35 +140,35 @@ internal partial class Module1
 
     internal unsafe static void MethodEditDlgSaveMethod(CMethodEditDlg* self, _bstr_t* dest)
     {
-        // The method at offset 792 is written to dest, then cor is called with 0, while edit paths
-        // call it with 1.
-        cbp(dest, dgm(*(int*)((nint)self + 792)));
-        cor(self, 0);
+        // The method at offset 792 is written to dest, then MethodEditDlgSetModified is called
+        // with 0, while edit paths call it with 1.
+        cbp(dest, CoreFLRXmlMethodGetXml(*(int*)((nint)self + 792)));
+        MethodEditDlgSetModified(self, 0);
     }
 
     /// <summary>
     /// Both the float and the enum are compared first. Both are written back together only if
-    /// either differs, so an unchanged method is left untouched and cor(self, 1) is not called. For
-    /// example, if only the mode at offset 796 changed, the float is rewritten with its current
-    /// value as well.
+    /// either differs, so an unchanged method is left untouched and
+    /// MethodEditDlgSetModified(self, 1) is not called. For example, if only the mode at offset
+    /// 796 changed, the float is rewritten with its current value as well.
     /// </summary>
     internal unsafe static void MethodEditDlgApplyChanges(CMethodEditDlg* self)
     {
         bool changed = false;
         CoreFLRXmlMethod* method = (CoreFLRXmlMethod*)*(int*)((nint)self + 792);
-        if (dbd((TalrelorXmlFloat*)((nint)method + 80), *(float*)((nint)self + 608)))
+        if (XmlFloatNotEquals((TalrelorXmlFloat*)((nint)method + 80), *(float*)((nint)self + 608)))
         {
             changed = true;
         }
-        if (das((TalrelorXmlEnum*)((nint)method + 208)) != *(int*)((nint)self + 796))
+        if (XmlEnumGetValue((TalrelorXmlEnum*)((nint)method + 208)) != *(int*)((nint)self + 796))
         {
             changed = true;
         }
         if (changed)
         {
-            dbu((TalrelorXmlFloat*)((nint)method + 80), *(float*)((nint)self + 608));
-            dac((TalrelorXmlEnum*)((nint)method + 208), *(int*)((nint)self + 796));
-            cor(self, 1);
+            XmlFloatAssign((TalrelorXmlFloat*)((nint)method + 80), *(float*)((nint)self + 608));
+            XmlEnumAssign((TalrelorXmlEnum*)((nint)method + 208), *(int*)((nint)self + 796));
+            MethodEditDlgSetModified(self, 1);
         }
     }
 
@@ -291,7 +291,8 @@ internal partial class Module1
 
     /// <summary>
     /// Offset 1812 holds the current mode, 1 to 3, and choosing the mode already in place does
-    /// nothing. cor(methodEditDlg, 1) runs before cnq, even when the change is then refused.
+    /// nothing. MethodEditDlgSetModified(methodEditDlg, 1) runs before MethodEditDlgChangeMode,
+    /// even when the change is then refused.
     /// </summary>
     internal unsafe static void ModeControlDlgSelectMode1(CModeControlDlg* self)
     {
@@ -300,15 +301,15 @@ internal partial class Module1
             int mode;
             // The parent window's object is used as the method edit dialog.
             var methodEditDlg = (CMethodEditDlg*)dgq(GetParent(*(int*)((nint)self + 32)));
-            cor(methodEditDlg, 1);
+            MethodEditDlgSetModified(methodEditDlg, 1);
             // On acceptance only the other two buttons are unchecked, and the stored mode is
-            // updated before cos runs.
-            if (cnq(methodEditDlg, 1))
+            // updated before MethodEditDlgRefreshPages runs.
+            if (MethodEditDlgChangeMode(methodEditDlg, 1))
             {
                 *(int*)((nint)self + 1812) = 1;
                 SendMessageA(*(int*)((nint)self + 200 + 32), 241u, 0u, 0);
                 SendMessageA(*(int*)((nint)self + 284 + 32), 241u, 0u, 0);
-                cos(methodEditDlg);
+                MethodEditDlgRefreshPages(methodEditDlg);
             }
             else
             {
@@ -346,13 +347,13 @@ internal partial class Module1
         {
             int mode;
             var methodEditDlg = (CMethodEditDlg*)dgq(GetParent(*(int*)((nint)self + 32)));
-            cor(methodEditDlg, 1);
-            if (cnq(methodEditDlg, 2))
+            MethodEditDlgSetModified(methodEditDlg, 1);
+            if (MethodEditDlgChangeMode(methodEditDlg, 2))
             {
                 *(int*)((nint)self + 1812) = 2;
                 SendMessageA(*(int*)((nint)self + 116 + 32), 241u, 0u, 0);
                 SendMessageA(*(int*)((nint)self + 284 + 32), 241u, 0u, 0);
-                cos(methodEditDlg);
+                MethodEditDlgRefreshPages(methodEditDlg);
             }
             else
             {
@@ -388,13 +389,13 @@ internal partial class Module1
         {
             int mode;
             var methodEditDlg = (CMethodEditDlg*)dgq(GetParent(*(int*)((nint)self + 32)));
-            cor(methodEditDlg, 1);
-            if (cnq(methodEditDlg, 3))
+            MethodEditDlgSetModified(methodEditDlg, 1);
+            if (MethodEditDlgChangeMode(methodEditDlg, 3))
             {
                 *(int*)((nint)self + 1812) = 3;
                 SendMessageA(*(int*)((nint)self + 116 + 32), 241u, 0u, 0);
                 SendMessageA(*(int*)((nint)self + 200 + 32), 241u, 0u, 0);
-                cos(methodEditDlg);
+                MethodEditDlgRefreshPages(methodEditDlg);
             }
             else
             {
@@ -748,11 +749,11 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void ScanPageFillCombos(CScanPage* self)
     {
-        CoreFLRXmlMethod* method = cqr(self);
-        dal((TalrelorXmlEnum*)((nint)method + 6660), (CComboBox*)((nint)self + 4264), 0, false);
-        dal((TalrelorXmlEnum*)((nint)method + 6532), (CComboBox*)((nint)self + 4348), 0, false);
-        dal((TalrelorXmlEnum*)((nint)method + 4400), (CComboBox*)((nint)self + 3464), 0, false);
-        dal((TalrelorXmlEnum*)((nint)method + 4024), (CComboBox*)((nint)self + 3212), 0, false);
+        CoreFLRXmlMethod* method = ScanPageGetMethod(self);
+        XmlEnumFillCombo((TalrelorXmlEnum*)((nint)method + 6660), (CComboBox*)((nint)self + 4264), 0, false);
+        XmlEnumFillCombo((TalrelorXmlEnum*)((nint)method + 6532), (CComboBox*)((nint)self + 4348), 0, false);
+        XmlEnumFillCombo((TalrelorXmlEnum*)((nint)method + 4400), (CComboBox*)((nint)self + 3464), 0, false);
+        XmlEnumFillCombo((TalrelorXmlEnum*)((nint)method + 4024), (CComboBox*)((nint)self + 3212), 0, false);
     }
 
     /// <summary>

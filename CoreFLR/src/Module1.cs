@@ -1085,42 +1085,42 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void ChannelPageOnCheckChannel1(CChannelPage* page)
     {
-        btk(page, 0, true);
+        ChannelPageOnChannelCheck(page, 0, true);
     }
 
     internal unsafe static void ChannelPageOnCheckChannel2(CChannelPage* page)
     {
-        btk(page, 1, true);
+        ChannelPageOnChannelCheck(page, 1, true);
     }
 
     internal unsafe static void ChannelPageOnCheckChannel3(CChannelPage* page)
     {
-        btk(page, 2, true);
+        ChannelPageOnChannelCheck(page, 2, true);
     }
 
     internal unsafe static void ChannelPageOnCheckChannel4(CChannelPage* page)
     {
-        btk(page, 3, true);
+        ChannelPageOnChannelCheck(page, 3, true);
     }
 
     internal unsafe static void ChannelPageOnSelectChannel1(CChannelPage* page)
     {
-        bts(page, 0);
+        ChannelPageSelectChannel(page, 0);
     }
 
     internal unsafe static void ChannelPageOnSelectChannel2(CChannelPage* page)
     {
-        bts(page, 1);
+        ChannelPageSelectChannel(page, 1);
     }
 
     internal unsafe static void ChannelPageOnSelectChannel3(CChannelPage* page)
     {
-        bts(page, 2);
+        ChannelPageSelectChannel(page, 2);
     }
 
     internal unsafe static void ChannelPageOnSelectChannel4(CChannelPage* page)
     {
-        bts(page, 3);
+        ChannelPageSelectChannel(page, 3);
     }
 
     /// <summary>

@@ -1,4 +1,4 @@
-// Stands in for the native half of the mixed-mode method editor (functions with stripped names):
+// Stands in for the native half of the mixed-mode method editor:
 // CMethodEditDlg (mode change, modified flag at 660, update of one control, page refresh),
 // CChannelPage's channel check and select, CScanPage's method, CoreFLRXmlMethod's XML text, and
 // the TalrelorXmlFloat (value at 0) and TalrelorXmlEnum (value at 0, text count at 4, text
@@ -11,7 +11,7 @@ internal partial class Module1
     internal static bool RefuseModeChange;
 
     // CMethodEditDlg::ChangeMode: an accepted mode becomes the dialog's mode (offset 796).
-    internal unsafe static bool cnq(CMethodEditDlg* dialog, int mode)
+    internal unsafe static bool MethodEditDlgChangeMode(CMethodEditDlg* dialog, int mode)
     {
         if (RefuseModeChange)
         {
@@ -22,16 +22,16 @@ internal partial class Module1
     }
 
     // CMethodEditDlg::RefreshPages: the controls show the dialog's values again.
-    internal unsafe static void cos(CMethodEditDlg* dialog) => czr((CWnd*)dialog, 0);
+    internal unsafe static void MethodEditDlgRefreshPages(CMethodEditDlg* dialog) => czr((CWnd*)dialog, 0);
 
     // CMethodEditDlg::SetModified
-    internal unsafe static void cor(CMethodEditDlg* dialog, int modified) => *(int*)((nint)dialog + 660) = modified;
+    internal unsafe static void MethodEditDlgSetModified(CMethodEditDlg* dialog, int modified) => *(int*)((nint)dialog + 660) = modified;
 
     // CMethodEditDlg::UpdateControl(id)
-    internal unsafe static void cnv(CMethodEditDlg* dialog, uint id) => NativeWindow.Child(*(int*)((nint)dialog + 32), (int)id).Note("UpdateControl");
+    internal unsafe static void MethodEditDlgUpdateControl(CMethodEditDlg* dialog, uint id) => NativeWindow.Child(*(int*)((nint)dialog + 32), (int)id).Note("UpdateControl");
 
     // CoreFLRXmlMethod::GetXml: the method's value (float at 80) and mode (enum at 208) as XML.
-    internal unsafe static char* dgm(int method)
+    internal unsafe static char* CoreFLRXmlMethodGetXml(int method)
     {
         string xml = string.Format(CultureInfo.InvariantCulture, "<Method value=\"{0}\" mode=\"{1}\"/>", *(float*)(method + 80), *(int*)(method + 208));
         fixed (char* text = xml)
@@ -41,12 +41,12 @@ internal partial class Module1
     }
 
     // CScanPage::GetMethod: the method of the page's method edit dialog.
-    internal unsafe static CoreFLRXmlMethod* cqr(CScanPage* page) => MethodEditDlgGetMethod(ScanPageGetMethodEditDlg(page));
+    internal unsafe static CoreFLRXmlMethod* ScanPageGetMethod(CScanPage* page) => MethodEditDlgGetMethod(ScanPageGetMethodEditDlg(page));
 
     unsafe static bool ChannelChecked(CChannelPage* page, int channel) => *(int*)((nint)page + 3452 + channel * 4) != 0;
 
     // CChannelPage::OnChannelCheck: the channel's controls follow its check box.
-    internal unsafe static void btk(CChannelPage* page, int channel, bool update)
+    internal unsafe static void ChannelPageOnChannelCheck(CChannelPage* page, int channel, bool update)
     {
         if (update)
         {
@@ -57,7 +57,7 @@ internal partial class Module1
     }
 
     // CChannelPage::SelectChannel: only the selected channel's controls are shown.
-    internal unsafe static void bts(CChannelPage* page, int channel)
+    internal unsafe static void ChannelPageSelectChannel(CChannelPage* page, int channel)
     {
         czr((CWnd*)page, 1);
         for (int i = 0; i < 4; i++)
@@ -67,16 +67,16 @@ internal partial class Module1
     }
 
     // TalrelorXmlFloat::operator!=
-    internal unsafe static bool dbd(TalrelorXmlFloat* field, float value) => *(float*)field != value;
+    internal unsafe static bool XmlFloatNotEquals(TalrelorXmlFloat* field, float value) => *(float*)field != value;
 
     // TalrelorXmlFloat::operator=
-    internal unsafe static void dbu(TalrelorXmlFloat* field, float value) => *(float*)field = value;
+    internal unsafe static void XmlFloatAssign(TalrelorXmlFloat* field, float value) => *(float*)field = value;
 
     // TalrelorXmlEnum::operator int
-    internal unsafe static int das(TalrelorXmlEnum* field) => *(int*)field;
+    internal unsafe static int XmlEnumGetValue(TalrelorXmlEnum* field) => *(int*)field;
 
     // TalrelorXmlEnum::operator=
-    internal unsafe static void dac(TalrelorXmlEnum* field, int value) => *(int*)field = value;
+    internal unsafe static void XmlEnumAssign(TalrelorXmlEnum* field, int value) => *(int*)field = value;
 
     /// <summary>TalrelorXmlEnum's set-up: its value and its texts, one a value from 0.</summary>
     internal unsafe static void XmlEnumInit(TalrelorXmlEnum* field, int value, params string[] texts)
@@ -92,7 +92,7 @@ internal partial class Module1
     }
 
     // TalrelorXmlEnum::FillCombo: the texts from value `first` on; select puts the current value.
-    internal unsafe static void dal(TalrelorXmlEnum* field, CComboBox* combo, int first, bool select)
+    internal unsafe static void XmlEnumFillCombo(TalrelorXmlEnum* field, CComboBox* combo, int first, bool select)
     {
         ComboResetContent(combo);
         var table = (int*)*(int*)((nint)field + 8);
