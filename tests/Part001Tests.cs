@@ -25,7 +25,7 @@ public unsafe class Part001Tests
     {
         T* dialog = Module1.New<T>(ddx);
         Module1.CreateDialogFromId((CDialog*)dialog, 100, (CWnd*)parent);
-        Module1.czr((CWnd*)dialog, 0);
+        Module1.WndUpdateData((CWnd*)dialog, 0);
         return dialog;
     }
 
@@ -68,7 +68,7 @@ public unsafe class Part001Tests
         CMethodEditDlg* dialog = Module1.New<CMethodEditDlg>(&Module1.MethodEditDlgDoDataExchange);
         *(int*)((nint)dialog + 792) = (int)method;
         Module1.CreateDialogFromId((CDialog*)dialog, 100, null);
-        Module1.czr((CWnd*)dialog, 0);
+        Module1.WndUpdateData((CWnd*)dialog, 0);
         return dialog;
     }
 
@@ -150,7 +150,7 @@ public unsafe class Part001Tests
         CMethodEditDlg* dialog = EditDialog(out CoreFLRXmlMethod* method);
         NativeWindow value = NativeWindow.Child(Win(dialog).Handle, 268);
         value.Text = "2.5";
-        Module1.czr((CWnd*)dialog, 1);
+        Module1.WndUpdateData((CWnd*)dialog, 1);
         *(int*)((nint)dialog + 796) = 2;
 
         Module1.MethodEditDlgApplyChanges(dialog);
@@ -355,7 +355,7 @@ public unsafe class Part001Tests
         var page = Module1.New<CScanPage>(&Module1.ScanPageDoDataExchange);
         *(int*)((nint)page + 136) = (int)editor;
         Module1.CreateDialogFromId((CDialog*)page, 100, (CWnd*)editor);
-        Module1.czr((CWnd*)page, 0);
+        Module1.WndUpdateData((CWnd*)page, 0);
         Module1.XmlEnumInit((TalrelorXmlEnum*)((nint)method + 6660), 0, "1 s", "2 s", "slow");
         Module1.XmlEnumInit((TalrelorXmlEnum*)((nint)method + 6532), 0, "a", "b");
         Module1.XmlEnumInit((TalrelorXmlEnum*)((nint)method + 4400), 0, "x");
@@ -374,7 +374,7 @@ public unsafe class Part001Tests
 
         // Data exchange both ways: field to control, control edit back to field.
         *(int*)((nint)page + 200) = 7;
-        Module1.czr((CWnd*)page, 0);
+        Module1.WndUpdateData((CWnd*)page, 0);
         NativeWindow scans = NativeWindow.Child(Win(page).Handle, 353);
         Assert.Equal("7", scans.Text);
         scans.Text = "9";
@@ -389,7 +389,7 @@ public unsafe class Part001Tests
         int hwnd = Win(page).Handle;
         *(int*)((nint)page + 692) = 1;
         Module1.SetText((ATL.bd*)((nint)page + 720), "1000");
-        Module1.czr((CWnd*)page, 0);
+        Module1.WndUpdateData((CWnd*)page, 0);
         Assert.Equal(1, NativeWindow.Child(hwnd, 339).Check);
         Assert.Equal("1000", NativeWindow.Child(hwnd, 342).Text);
         Assert.Equal(NativeWindow.Child(hwnd, 342).Handle, Win(page, 1648).Handle);
@@ -403,7 +403,7 @@ public unsafe class Part001Tests
         var about = Module1.New<CAboutBoxDlg>(&Module1.AboutBoxDoDataExchange);
         Assert.Equal(1, Module1.CreateDialogFromId((CDialog*)about, 102, (CWnd*)page));
         Module1.SetText((ATL.bd*)((nint)about + 116), "CoreFLR 1.0");
-        Module1.czr((CWnd*)about, 0);
+        Module1.WndUpdateData((CWnd*)about, 0);
         Assert.Equal("CoreFLR 1.0", NativeWindow.Child(Win(about).Handle, 380).Text);
         Assert.Equal(hwnd, Module1.GetParent(Win(about).Handle));
     }

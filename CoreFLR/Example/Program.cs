@@ -32,10 +32,10 @@ internal static unsafe class Program
 
         // Mode control dialog under its method edit dialog; mode 2 accepted, mode 3 refused.
         var editDlg = Module1.New<CMethodEditDlg>(&Module1.MethodEditDlgDoDataExchange);
-        Module1.bqw((CDialog*)editDlg, 200, null);
+        Module1.DialogCreate((CDialog*)editDlg, 200, null);
         var modeDlg = Module1.New<CModeControlDlg>(&Module1.ModeControlDlgDoDataExchange);
         Module1.CreateDialogFromId((CDialog*)modeDlg, 201, (CWnd*)editDlg);
-        Module1.czr((CWnd*)modeDlg, 0);
+        Module1.WndUpdateData((CWnd*)modeDlg, 0);
         *(int*)((nint)modeDlg + 1812) = 1;
         Module1.ButtonSetCheck((CButton*)((nint)modeDlg + 116), 1);
         Module1.ButtonSetCheck((CButton*)((nint)modeDlg + 200), 1);
@@ -48,8 +48,8 @@ internal static unsafe class Program
 
         // Channel page time-constant range for each filter selection.
         var page = Module1.New<CChannelPage>(&Module1.ChannelPageDoDataExchange);
-        Module1.bqw((CDialog*)page, 202, (CWnd*)editDlg);
-        Module1.czr((CWnd*)page, 0);
+        Module1.DialogCreate((CDialog*)page, 202, (CWnd*)editDlg);
+        Module1.WndUpdateData((CWnd*)page, 0);
         var filter = (CComboBox*)((nint)page + 3092);
         for (int i = 0; i < 8; i++)
         {

@@ -32,24 +32,24 @@ internal partial class Module1
         }
         else
         {
-            result = dfu((CWnd*)self);
+            result = WndDefault((CWnd*)self);
         }
         return result;
     }
 
     internal unsafe static int EventPageDefWindowProc(CEventPage* self, uint wParam, int lParam)
     {
-        int result = dfv((CWnd*)self, wParam, lParam);
+        int result = WndDefWindowProc((CWnd*)self, wParam, lParam);
         return result;
     }
 
     /// <summary>
-    /// The flag at offset 816 is read only after czr runs, so bof receives the value as it stands
+    /// The flag at offset 816 is read only after WndUpdateData runs, so bof receives the value as it stands
     /// after that call.
     /// </summary>
     internal unsafe static void EventPageOnChange(CEventPage* self)
     {
-        czr((CWnd*)self, 1);
+        WndUpdateData((CWnd*)self, 1);
         bool enabled;
         if (*(int*)((nint)self + 816) != 0)
         {
@@ -67,7 +67,7 @@ internal partial class Module1
 
     internal unsafe static void EventPageUpdateData(CEventPage* self)
     {
-        czr((CWnd*)self, 1);
+        WndUpdateData((CWnd*)self, 1);
     }
 
     internal unsafe static void WndGetWindowRect(CWnd* self, tagRECT* lpRect)
@@ -77,13 +77,13 @@ internal partial class Module1
 
     internal unsafe static int WndOnNcActivate(CWnd* self, int bActive)
     {
-        int result = dfu(self);
+        int result = WndDefault(self);
         return result;
     }
 
     internal unsafe static void WndOnSize(CWnd* self, uint nType, int cx, int cy)
     {
-        dfu(self);
+        WndDefault(self);
     }
 
     /// <summary>
@@ -142,7 +142,7 @@ internal partial class Module1
     {
         // The method at offset 792 is written to dest, then MethodEditDlgSetModified is called
         // with 0, while edit paths call it with 1.
-        cbp(dest, CoreFLRXmlMethodGetXml(*(int*)((nint)self + 792)));
+        AssignBstr(dest, CoreFLRXmlMethodGetXml(*(int*)((nint)self + 792)));
         MethodEditDlgSetModified(self, 0);
     }
 
@@ -174,7 +174,7 @@ internal partial class Module1
 
     internal unsafe static AFX_MSGMAP* MethodEditDlgGetMessageMap(CMethodEditDlg* self)
     {
-        AFX_MSGMAP* result = cnm();
+        AFX_MSGMAP* result = MethodEditDlgGetThisMessageMap();
         return result;
     }
 
@@ -198,7 +198,7 @@ internal partial class Module1
         if ((nint)(nuint)(uint)hwndCaller == (nint)hwnd)
         {
             *(int*)((nint)self + 664) = (int)id;
-            czr((CWnd*)self, 1);
+            WndUpdateData((CWnd*)self, 1);
             *(int*)((nint)self + 664) = 0;
         }
         int result = 0;
@@ -238,13 +238,13 @@ internal partial class Module1
             }
             azt = false;
         }
-        result = dfx((CDialog*)self, pMsg);
+        result = DialogPreTranslateMessage((CDialog*)self, pMsg);
         return result;
     }
 
     internal unsafe static int MethodEditDlgOnUserMessage(CMethodEditDlg* self, uint wParam, int lParam)
     {
-        dbq((CWnd*)self);
+        WndUpdateWindow((CWnd*)self);
         int result = 0;
         return result;
     }
@@ -269,7 +269,7 @@ internal partial class Module1
 
     internal unsafe static AFX_MSGMAP* ModeControlDlgGetMessageMap(CModeControlDlg* self)
     {
-        AFX_MSGMAP* result = cof();
+        AFX_MSGMAP* result = ModeControlDlgGetThisMessageMap();
         return result;
     }
 
@@ -300,7 +300,7 @@ internal partial class Module1
         {
             int mode;
             // The parent window's object is used as the method edit dialog.
-            var methodEditDlg = (CMethodEditDlg*)dgq(GetParent(*(int*)((nint)self + 32)));
+            var methodEditDlg = (CMethodEditDlg*)WndFromHandle(GetParent(*(int*)((nint)self + 32)));
             MethodEditDlgSetModified(methodEditDlg, 1);
             // On acceptance only the other two buttons are unchecked, and the stored mode is
             // updated before MethodEditDlgRefreshPages runs.
@@ -346,7 +346,7 @@ internal partial class Module1
         if (*(int*)((nint)self + 1812) != 2)
         {
             int mode;
-            var methodEditDlg = (CMethodEditDlg*)dgq(GetParent(*(int*)((nint)self + 32)));
+            var methodEditDlg = (CMethodEditDlg*)WndFromHandle(GetParent(*(int*)((nint)self + 32)));
             MethodEditDlgSetModified(methodEditDlg, 1);
             if (MethodEditDlgChangeMode(methodEditDlg, 2))
             {
@@ -388,7 +388,7 @@ internal partial class Module1
         if (*(int*)((nint)self + 1812) != 3)
         {
             int mode;
-            var methodEditDlg = (CMethodEditDlg*)dgq(GetParent(*(int*)((nint)self + 32)));
+            var methodEditDlg = (CMethodEditDlg*)WndFromHandle(GetParent(*(int*)((nint)self + 32)));
             MethodEditDlgSetModified(methodEditDlg, 1);
             if (MethodEditDlgChangeMode(methodEditDlg, 3))
             {
@@ -434,7 +434,7 @@ internal partial class Module1
     {
         SendMessageA(*(int*)((nint)self + 1700 + 32), 1025u, 1u, 0);
         SendMessageA(*(int*)((nint)self + 1700 + 32), 1031u, 0u, pMsg);
-        int result = dfx((CDialog*)self, pMsg);
+        int result = DialogPreTranslateMessage((CDialog*)self, pMsg);
         return result;
     }
 
@@ -520,12 +520,12 @@ internal partial class Module1
 
     internal unsafe static void WndOnMouseMove(CWnd* self, uint nFlags, CPoint point)
     {
-        dfu(self);
+        WndDefault(self);
     }
 
     internal unsafe static int WndOnCreate(CWnd* self, tagCREATESTRUCTA* lpCreateStruct)
     {
-        int result = dfu(self);
+        int result = WndDefault(self);
         return result;
     }
 
@@ -536,7 +536,7 @@ internal partial class Module1
 
     internal unsafe static CWnd* WndChildWindowFromPoint(CWnd* self, tagPOINT point)
     {
-        CWnd* result = dgq(ChildWindowFromPoint(*(int*)((nint)self + 32), point));
+        CWnd* result = WndFromHandle(ChildWindowFromPoint(*(int*)((nint)self + 32), point));
         return result;
     }
 
@@ -549,7 +549,7 @@ internal partial class Module1
 
     internal unsafe static void WndOnSysCommand(CWnd* self, uint nID, int lParam)
     {
-        dfu(self);
+        WndDefault(self);
     }
 
     internal unsafe static void WndSetRedraw(CWnd* self, int bRedraw)
@@ -585,7 +585,7 @@ internal partial class Module1
 
     internal unsafe static CMenu* WndGetSystemMenu(CWnd* self, int bRevert)
     {
-        CMenu* result = dey(GetSystemMenu(*(int*)((nint)self + 32), bRevert));
+        CMenu* result = MenuFromHandle(GetSystemMenu(*(int*)((nint)self + 32), bRevert));
         return result;
     }
 
@@ -622,7 +622,7 @@ internal partial class Module1
 
     internal unsafe static CWnd* WndGetParent(CWnd* self)
     {
-        CWnd* result = dgq(GetParent(*(int*)((nint)self + 32)));
+        CWnd* result = WndFromHandle(GetParent(*(int*)((nint)self + 32)));
         return result;
     }
 
@@ -739,7 +739,7 @@ internal partial class Module1
 
     internal unsafe static AFX_MSGMAP* ScanPageGetMessageMap(CScanPage* self)
     {
-        AFX_MSGMAP* result = cqb();
+        AFX_MSGMAP* result = ScanPageGetThisMessageMap();
         return result;
     }
 
@@ -784,12 +784,12 @@ internal partial class Module1
 
     internal unsafe static void ScanPageOnEditChange(CScanPage* self)
     {
-        czr((CWnd*)self, 1);
+        WndUpdateData((CWnd*)self, 1);
     }
 
     internal unsafe static void ScanPageOnComboChange(CScanPage* self)
     {
-        czr((CWnd*)self, 1);
+        WndUpdateData((CWnd*)self, 1);
     }
 
     /// <summary>
@@ -822,7 +822,7 @@ internal partial class Module1
             }
             if ((byte)copyIsNull != 0)
             {
-                bpw(-2147024882);
+                AtlThrow(-2147024882);
             }
         }
         ATL.CComBSTR* result = self;
@@ -831,7 +831,7 @@ internal partial class Module1
 
     /// <summary>
     /// The type is cleared to 0 first so VariantCopy sees an empty destination. On failure the
-    /// destination records type 10 and the HRESULT at offset 8 before bpw is called.
+    /// destination records type 10 and the HRESULT at offset 8 before AtlThrow is called.
     /// </summary>
     [System.Runtime.CompilerServices.SpecialName]
     internal unsafe static ATL.CComVariant* ComVariantCopyConstruct(ATL.CComVariant* self, ATL.CComVariant* varSrc)
@@ -842,7 +842,7 @@ internal partial class Module1
         {
             *(short*)self = 10;
             *(int*)((nint)self + 8) = hr;
-            bpw(hr);
+            AtlThrow(hr);
         }
         ATL.CComVariant* result = self;
         return result;
@@ -864,7 +864,7 @@ internal partial class Module1
         {
             *(short*)self = 10;
             *(int*)((nint)self + 8) = hr;
-            bpw(hr);
+            AtlThrow(hr);
         }
     }
 
@@ -878,7 +878,7 @@ internal partial class Module1
     [System.Runtime.CompilerServices.SpecialName]
     internal unsafe static CArchive* ArchiveAssign(CArchive* self, CArchive* arSrc)
     {
-        cxb((ATL.bd*)((nint)self + 20));
+        StringEmpty((ATL.bd*)((nint)self + 20));
         return self;
     }
 

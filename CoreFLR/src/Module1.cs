@@ -178,7 +178,7 @@ internal partial class Module1
 
     internal unsafe static CRuntimeClass* ClearTableCmdGetRuntimeClass()
     {
-        CRuntimeClass* runtimeClass = cyz();
+        CRuntimeClass* runtimeClass = GXCommandGetThisClass();
         return runtimeClass;
     }
 
@@ -202,7 +202,7 @@ internal partial class Module1
 
     internal unsafe static CRuntimeClass* CopyTableCmdGetRuntimeClass()
     {
-        CRuntimeClass* runtimeClass = cyz();
+        CRuntimeClass* runtimeClass = GXCommandGetThisClass();
         return runtimeClass;
     }
 
@@ -223,7 +223,7 @@ internal partial class Module1
 
     internal unsafe static CRuntimeClass* PasteTableCmdGetRuntimeClass()
     {
-        CRuntimeClass* runtimeClass = cyz();
+        CRuntimeClass* runtimeClass = GXCommandGetThisClass();
         return runtimeClass;
     }
 
@@ -244,7 +244,7 @@ internal partial class Module1
 
     internal unsafe static CRuntimeClass* DeleteRowCmdGetRuntimeClass()
     {
-        CRuntimeClass* runtimeClass = cyz();
+        CRuntimeClass* runtimeClass = GXCommandGetThisClass();
         return runtimeClass;
     }
 
@@ -265,7 +265,7 @@ internal partial class Module1
 
     internal unsafe static CRuntimeClass* AppendRowCmdGetRuntimeClass()
     {
-        CRuntimeClass* runtimeClass = cyz();
+        CRuntimeClass* runtimeClass = GXCommandGetThisClass();
         return runtimeClass;
     }
 
@@ -286,7 +286,7 @@ internal partial class Module1
 
     internal unsafe static CRuntimeClass* InsertRowCmdGetRuntimeClass()
     {
-        CRuntimeClass* runtimeClass = cyz();
+        CRuntimeClass* runtimeClass = GXCommandGetThisClass();
         return runtimeClass;
     }
 
@@ -307,7 +307,7 @@ internal partial class Module1
 
     internal unsafe static CRuntimeClass* CutRowCmdGetRuntimeClass()
     {
-        CRuntimeClass* runtimeClass = cyz();
+        CRuntimeClass* runtimeClass = GXCommandGetThisClass();
         return runtimeClass;
     }
 
@@ -328,7 +328,7 @@ internal partial class Module1
 
     internal unsafe static CRuntimeClass* PasteRowCmdGetRuntimeClass()
     {
-        CRuntimeClass* runtimeClass = cyz();
+        CRuntimeClass* runtimeClass = GXCommandGetThisClass();
         return runtimeClass;
     }
 
@@ -369,10 +369,10 @@ internal partial class Module1
         bool valid;
         sbyte decimalPoint;
         int separatorCount = 0;
-        cxa(newValue);
-        decimalPoint = cwt();
-        cwy(newValue, 46, decimalPoint);
-        cursor = czl((ATL.br*)newValue);
+        StringTrimRight(newValue);
+        decimalPoint = LocaleDecimalPoint();
+        StringReplace(newValue, 46, decimalPoint);
+        cursor = StringGetPointer((ATL.br*)newValue);
         if (*cursor == 0)
         {
             return false;
@@ -429,7 +429,7 @@ internal partial class Module1
     internal unsafe static bool StringEquals(ATL.bd* str1, ATL.bd* str2)
     {
         int equal;
-        if (cxd(str1, czl((ATL.br*)str2)) == 0)
+        if (StringCompare(str1, StringGetPointer((ATL.br*)str2)) == 0)
         {
             equal = 1;
         }
@@ -445,7 +445,7 @@ internal partial class Module1
     internal unsafe static bool StringEquals(ATL.bd* str1, sbyte* psz2)
     {
         int equal;
-        if (cxd(str1, psz2) == 0)
+        if (StringCompare(str1, psz2) == 0)
         {
             equal = 1;
         }
@@ -717,13 +717,13 @@ internal partial class Module1
 
     internal unsafe static sbyte* LogicErrorWhat(std.logic_error* error)
     {
-        sbyte* message = czp((std.bl*)((nint)error + 12));
+        sbyte* message = StdStringCStr((std.bl*)((nint)error + 12));
         return message;
     }
 
     internal unsafe static sbyte* RuntimeErrorWhat(std.runtime_error* error)
     {
-        sbyte* message = czp((std.bl*)((nint)error + 12));
+        sbyte* message = StdStringCStr((std.bl*)((nint)error + 12));
         return message;
     }
 
@@ -741,13 +741,13 @@ internal partial class Module1
 
     internal unsafe static AFX_MSGMAP* AboutBoxGetMessageMap(CAboutBoxDlg* dialog)
     {
-        AFX_MSGMAP* messageMap = bqu();
+        AFX_MSGMAP* messageMap = AboutBoxGetThisMessageMap();
         return messageMap;
     }
 
     internal unsafe static int CreateDialogFromId(CDialog* dialog, uint nIDTemplate, CWnd* pParentWnd)
     {
-        int result = bqw(dialog, (ushort)nIDTemplate, pParentWnd);
+        int result = DialogCreate(dialog, (ushort)nIDTemplate, pParentWnd);
         return result;
     }
 
@@ -839,18 +839,18 @@ internal partial class Module1
 
     internal unsafe static AFX_MSGMAP* AnalogOutPageGetMessageMap(CAnalogOutPage* page)
     {
-        AFX_MSGMAP* messageMap = brk();
+        AFX_MSGMAP* messageMap = AnalogOutPageGetThisMessageMap();
         return messageMap;
     }
 
     internal unsafe static void AnalogOutPageSetModifiedA(CAnalogOutPage* page)
     {
-        czr((CWnd*)page, 1);
+        WndUpdateData((CWnd*)page, 1);
     }
 
     internal unsafe static void AnalogOutPageSetModifiedB(CAnalogOutPage* page)
     {
-        czr((CWnd*)page, 1);
+        WndUpdateData((CWnd*)page, 1);
     }
 
     internal unsafe static void AnalogOutPageEmptyHandler(CAnalogOutPage* page)
@@ -982,7 +982,7 @@ internal partial class Module1
 
     internal unsafe static AFX_MSGMAP* ChannelPageGetMessageMap(CChannelPage* page)
     {
-        AFX_MSGMAP* messageMap = bsv();
+        AFX_MSGMAP* messageMap = ChannelPageGetThisMessageMap();
         return messageMap;
     }
 
@@ -1005,12 +1005,12 @@ internal partial class Module1
         {
             enableFirst = 0;
         }
-        dbw(*(int*)((nint)page + 3704 + channel * 48 + 4), enableFirst);
-        dbw(*(int*)((nint)page + 3704 + channel * 48 + 8), (byte)(enabled ? 1 : 0));
-        dbw(*(int*)((nint)page + 3704 + channel * 48 + 12), (byte)(enabled ? 1 : 0));
-        dbw(*(int*)((nint)page + 3704 + channel * 48 + 16), (byte)(enabled ? 1 : 0));
-        dbw(*(int*)((nint)page + 3704 + channel * 48 + 20), (byte)(enabled ? 1 : 0));
-        dbw(*(int*)((nint)page + 3704 + channel * 48 + 24), (byte)(enabled ? 1 : 0));
+        WndEnableWindow(*(int*)((nint)page + 3704 + channel * 48 + 4), enableFirst);
+        WndEnableWindow(*(int*)((nint)page + 3704 + channel * 48 + 8), (byte)(enabled ? 1 : 0));
+        WndEnableWindow(*(int*)((nint)page + 3704 + channel * 48 + 12), (byte)(enabled ? 1 : 0));
+        WndEnableWindow(*(int*)((nint)page + 3704 + channel * 48 + 16), (byte)(enabled ? 1 : 0));
+        WndEnableWindow(*(int*)((nint)page + 3704 + channel * 48 + 20), (byte)(enabled ? 1 : 0));
+        WndEnableWindow(*(int*)((nint)page + 3704 + channel * 48 + 24), (byte)(enabled ? 1 : 0));
         // Visible controls get 5 and hidden ones get 0.
         if (visible && channel > 0)
         {
@@ -1020,7 +1020,7 @@ internal partial class Module1
         {
             showFirst = 0;
         }
-        daf(*(int*)((nint)page + 3704 + channel * 48 + 4), showFirst);
+        WndShowWindow(*(int*)((nint)page + 3704 + channel * 48 + 4), showFirst);
         if (visible)
         {
             showSecond = 5;
@@ -1029,7 +1029,7 @@ internal partial class Module1
         {
             showSecond = 0;
         }
-        daf(*(int*)((nint)page + 3704 + channel * 48 + 8), showSecond);
+        WndShowWindow(*(int*)((nint)page + 3704 + channel * 48 + 8), showSecond);
         if (visible)
         {
             showThird = 5;
@@ -1038,7 +1038,7 @@ internal partial class Module1
         {
             showThird = 0;
         }
-        daf(*(int*)((nint)page + 3704 + channel * 48 + 12), showThird);
+        WndShowWindow(*(int*)((nint)page + 3704 + channel * 48 + 12), showThird);
         if (visible)
         {
             showFourth = 5;
@@ -1047,7 +1047,7 @@ internal partial class Module1
         {
             showFourth = 0;
         }
-        daf(*(int*)((nint)page + 3704 + channel * 48 + 16), showFourth);
+        WndShowWindow(*(int*)((nint)page + 3704 + channel * 48 + 16), showFourth);
         if (visible)
         {
             showFifth = 5;
@@ -1056,7 +1056,7 @@ internal partial class Module1
         {
             showFifth = 0;
         }
-        daf(*(int*)((nint)page + 3704 + channel * 48 + 20), showFifth);
+        WndShowWindow(*(int*)((nint)page + 3704 + channel * 48 + 20), showFifth);
         if (visible)
         {
             showSixth = 5;
@@ -1065,18 +1065,18 @@ internal partial class Module1
         {
             showSixth = 0;
         }
-        daf(*(int*)((nint)page + 3704 + channel * 48 + 24), showSixth);
+        WndShowWindow(*(int*)((nint)page + 3704 + channel * 48 + 24), showSixth);
         // Channels 2 and 3 each also own two extra controls, bound to IDs 376 to 379 in
         // ChannelPageDoDataExchange. These follow visible only.
         if (channel == 2)
         {
-            daf((CWnd*)((nint)page + 1032), (byte)(visible ? 1 : 0));
-            daf((CWnd*)((nint)page + 1116), (byte)(visible ? 1 : 0));
+            WndShowWindow((CWnd*)((nint)page + 1032), (byte)(visible ? 1 : 0));
+            WndShowWindow((CWnd*)((nint)page + 1116), (byte)(visible ? 1 : 0));
         }
         if (channel == 3)
         {
-            daf((CWnd*)((nint)page + 1200), (byte)(visible ? 1 : 0));
-            daf((CWnd*)((nint)page + 1284), (byte)(visible ? 1 : 0));
+            WndShowWindow((CWnd*)((nint)page + 1200), (byte)(visible ? 1 : 0));
+            WndShowWindow((CWnd*)((nint)page + 1284), (byte)(visible ? 1 : 0));
         }
     }
 
@@ -1176,24 +1176,24 @@ internal partial class Module1
 
     internal unsafe static void ChannelPageSetModifiedA(CChannelPage* page)
     {
-        czr((CWnd*)page, 1);
+        WndUpdateData((CWnd*)page, 1);
     }
 
     internal unsafe static void ChannelPageSetModifiedB(CChannelPage* page)
     {
-        czr((CWnd*)page, 1);
+        WndUpdateData((CWnd*)page, 1);
     }
 
     internal unsafe static void ChannelPageSetModifiedC(CChannelPage* page)
     {
-        czr((CWnd*)page, 1);
+        WndUpdateData((CWnd*)page, 1);
     }
 
     [return:MarshalAs(UnmanagedType.U1)]
     internal unsafe static bool StringNotEquals(ATL.bd* str1, ATL.bd* str2)
     {
         int different;
-        if (cxd(str1, czl((ATL.br*)str2)) != 0)
+        if (StringCompare(str1, StringGetPointer((ATL.br*)str2)) != 0)
         {
             different = 1;
         }
@@ -1209,7 +1209,7 @@ internal partial class Module1
     internal unsafe static bool StringNotEquals(ATL.bd* str1, sbyte* psz2)
     {
         int different;
-        if (cxd(str1, psz2) != 0)
+        if (StringCompare(str1, psz2) != 0)
         {
             different = 1;
         }

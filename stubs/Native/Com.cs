@@ -69,13 +69,13 @@ internal partial class Module1
     internal static void _com_issue_error(int hr) => throw new COMException("_com_error", hr);
 
     // AtlThrow in an MFC module.
-    internal static void bpw(int hr) => ThrowHResult(hr);
+    internal static void AtlThrow(int hr) => ThrowHResult(hr);
 
     // CComBSTR::Copy
     internal unsafe static int bpk(ATL.CComBSTR* src) => (int)ComBstrCopy(src);
 
     // _bstr_t::operator=(const wchar_t*): drops the old data block, builds a new one.
-    internal unsafe static void cbp(_bstr_t* dest, char* text)
+    internal unsafe static void AssignBstr(_bstr_t* dest, char* text)
     {
         int old = *(int*)dest;
         if (old != 0 && InterlockedDecrement((int*)(old + 8)) == 0)

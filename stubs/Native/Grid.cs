@@ -58,7 +58,7 @@ internal partial class Module1
     internal unsafe static void cjl(int grid) => EditorGrid.Of(grid + 84).Transfers++;
 
     // CMethodEditorGrid::EnableGrid
-    internal unsafe static void bof(int grid, bool enable) => dbw(grid, enable ? 1 : 0);
+    internal unsafe static void bof(int grid, bool enable) => WndEnableWindow(grid, enable ? 1 : 0);
 
     /// <summary>Runs one command: undo puts back the rows the command saw; do and redo act and
     /// keep those rows. No grid, or nothing to act on, gives 0.</summary>

@@ -22,7 +22,7 @@ internal partial class Module1
     }
 
     // CMethodEditDlg::RefreshPages: the controls show the dialog's values again.
-    internal unsafe static void MethodEditDlgRefreshPages(CMethodEditDlg* dialog) => czr((CWnd*)dialog, 0);
+    internal unsafe static void MethodEditDlgRefreshPages(CMethodEditDlg* dialog) => WndUpdateData((CWnd*)dialog, 0);
 
     // CMethodEditDlg::SetModified
     internal unsafe static void MethodEditDlgSetModified(CMethodEditDlg* dialog, int modified) => *(int*)((nint)dialog + 660) = modified;
@@ -50,7 +50,7 @@ internal partial class Module1
     {
         if (update)
         {
-            czr((CWnd*)page, 1);
+            WndUpdateData((CWnd*)page, 1);
         }
         bool shown = NativeWindow.Of(*(int*)(*(int*)((nint)page + 3704 + channel * 48 + 8) + 32)).Shown;
         ChannelPageUpdateChannelControls(page, channel, shown, ChannelChecked(page, channel));
@@ -59,7 +59,7 @@ internal partial class Module1
     // CChannelPage::SelectChannel: only the selected channel's controls are shown.
     internal unsafe static void ChannelPageSelectChannel(CChannelPage* page, int channel)
     {
-        czr((CWnd*)page, 1);
+        WndUpdateData((CWnd*)page, 1);
         for (int i = 0; i < 4; i++)
         {
             ChannelPageUpdateChannelControls(page, i, i == channel, ChannelChecked(page, i));

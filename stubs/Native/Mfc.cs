@@ -49,7 +49,7 @@ internal partial class Module1
     internal unsafe static void SetText(ATL.bd* str, string text) => *(int*)str = (int)LowMemory.Ansi(text);
 
     // CWnd::FromHandle: the attached object, else a temporary CWnd for the handle.
-    internal unsafe static CWnd* dgq(int hWnd)
+    internal unsafe static CWnd* WndFromHandle(int hWnd)
     {
         NativeWindow w = NativeWindow.Of(hWnd);
         if (w == null)
@@ -65,7 +65,7 @@ internal partial class Module1
     }
 
     // CMenu::FromHandle: m_hMenu at offset 4.
-    internal unsafe static CMenu* dey(int hMenu)
+    internal unsafe static CMenu* MenuFromHandle(int hMenu)
     {
         if (hMenu == 0)
         {
@@ -81,34 +81,34 @@ internal partial class Module1
     }
 
     // CWnd::ShowWindow
-    internal unsafe static int daf(CWnd* wnd, int nCmdShow) => ShowWindow(*(int*)((nint)wnd + 32), nCmdShow);
+    internal unsafe static int WndShowWindow(CWnd* wnd, int nCmdShow) => ShowWindow(*(int*)((nint)wnd + 32), nCmdShow);
 
-    internal unsafe static int daf(int wnd, int nCmdShow) => daf((CWnd*)wnd, nCmdShow);
+    internal unsafe static int WndShowWindow(int wnd, int nCmdShow) => WndShowWindow((CWnd*)wnd, nCmdShow);
 
     // CWnd::EnableWindow
-    internal unsafe static int dbw(int wnd, int bEnable) => EnableWindow(*(int*)((nint)wnd + 32), bEnable);
+    internal unsafe static int WndEnableWindow(int wnd, int bEnable) => EnableWindow(*(int*)((nint)wnd + 32), bEnable);
 
     // CWnd::Default: the default window procedure, which does nothing here.
-    internal unsafe static int dfu(CWnd* wnd)
+    internal unsafe static int WndDefault(CWnd* wnd)
     {
         NativeWindow.Of(*(int*)((nint)wnd + 32))?.Note("Default");
         return 0;
     }
 
     // CWnd::DefWindowProc for the current message.
-    internal unsafe static int dfv(CWnd* wnd, uint wParam, int lParam) => dfu(wnd);
+    internal unsafe static int WndDefWindowProc(CWnd* wnd, uint wParam, int lParam) => WndDefault(wnd);
 
     // CDialog::PreTranslateMessage: no dialog keys are pending, so the message is not eaten.
-    internal unsafe static int dfx(CDialog* dialog, tagMSG* pMsg) => 0;
+    internal unsafe static int DialogPreTranslateMessage(CDialog* dialog, tagMSG* pMsg) => 0;
 
     // CWnd::UpdateWindow
-    internal unsafe static void dbq(CWnd* wnd)
+    internal unsafe static void WndUpdateWindow(CWnd* wnd)
     {
         NativeWindow.Of(*(int*)((nint)wnd + 32))?.Note("UpdateWindow");
     }
 
     // CWnd::UpdateData: runs the class's DoDataExchange in the asked direction.
-    internal unsafe static int czr(CWnd* wnd, int bSaveAndValidate)
+    internal unsafe static int WndUpdateData(CWnd* wnd, int bSaveAndValidate)
     {
         nint ddx = classes[*(int*)wnd];
         if (ddx != 0)
@@ -122,7 +122,7 @@ internal partial class Module1
     }
 
     // CDialog::Create: the dialog's window under the parent's, template id kept as its id.
-    internal unsafe static int bqw(CDialog* dialog, ushort nIDTemplate, CWnd* pParentWnd)
+    internal unsafe static int DialogCreate(CDialog* dialog, ushort nIDTemplate, CWnd* pParentWnd)
     {
         NativeWindow w = NativeWindow.Create(pParentWnd == null ? 0 : *(int*)((nint)pParentWnd + 32), nIDTemplate);
         w.Object = (nint)dialog;
@@ -214,13 +214,13 @@ internal partial class Module1
     internal unsafe static void DDX_TalrelorXmlFloat(CDataExchange* pDX, int nIDC, ATL.bd* value) => DDX_Text(pDX, nIDC, value);
 
     // CString::TrimRight
-    internal unsafe static void cxa(ATL.bd* str) => SetText(str, Text(str).TrimEnd());
+    internal unsafe static void StringTrimRight(ATL.bd* str) => SetText(str, Text(str).TrimEnd());
 
     // CString::Empty
-    internal unsafe static void cxb(ATL.bd* str) => SetText(str, "");
+    internal unsafe static void StringEmpty(ATL.bd* str) => SetText(str, "");
 
     // CString::Replace(char, char): the number of characters replaced.
-    internal unsafe static int cwy(ATL.bd* str, sbyte chOld, sbyte chNew)
+    internal unsafe static int StringReplace(ATL.bd* str, sbyte chOld, sbyte chNew)
     {
         string s = Text(str);
         int count = s.Split((char)chOld).Length - 1;
@@ -229,7 +229,7 @@ internal partial class Module1
     }
 
     // CString::operator LPCSTR
-    internal unsafe static sbyte* czl(ATL.br* str)
+    internal unsafe static sbyte* StringGetPointer(ATL.br* str)
     {
         if (*(int*)str == 0)
         {
@@ -239,13 +239,13 @@ internal partial class Module1
     }
 
     // CString::Compare: strcmp's sign.
-    internal unsafe static int cxd(ATL.bd* str, sbyte* psz) => Math.Sign(string.CompareOrdinal(Text(str), Text(psz)));
+    internal unsafe static int StringCompare(ATL.bd* str, sbyte* psz) => Math.Sign(string.CompareOrdinal(Text(str), Text(psz)));
 
     // The locale's decimal point.
-    internal static sbyte cwt() => (sbyte)CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0];
+    internal static sbyte LocaleDecimalPoint() => (sbyte)CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0];
 
     // std::string::c_str: the 16-byte buffer in place, or a pointer once the capacity (offset 20) outgrows it.
-    internal unsafe static sbyte* czp(std.bl* str) => *(int*)((nint)str + 20) >= 16 ? (sbyte*)*(int*)str : (sbyte*)str;
+    internal unsafe static sbyte* StdStringCStr(std.bl* str) => *(int*)((nint)str + 20) >= 16 ? (sbyte*)*(int*)str : (sbyte*)str;
 
     internal unsafe static void* AfxGetModuleState()
     {
@@ -271,18 +271,18 @@ internal partial class Module1
     {
     }
 
-    internal unsafe static AFX_MSGMAP* cnm() => (AFX_MSGMAP*)Static("CMethodEditDlg::messageMap");
+    internal unsafe static AFX_MSGMAP* MethodEditDlgGetThisMessageMap() => (AFX_MSGMAP*)Static("CMethodEditDlg::messageMap");
 
-    internal unsafe static AFX_MSGMAP* cof() => (AFX_MSGMAP*)Static("CModeControlDlg::messageMap");
+    internal unsafe static AFX_MSGMAP* ModeControlDlgGetThisMessageMap() => (AFX_MSGMAP*)Static("CModeControlDlg::messageMap");
 
-    internal unsafe static AFX_MSGMAP* cqb() => (AFX_MSGMAP*)Static("CScanPage::messageMap");
+    internal unsafe static AFX_MSGMAP* ScanPageGetThisMessageMap() => (AFX_MSGMAP*)Static("CScanPage::messageMap");
 
-    internal unsafe static AFX_MSGMAP* brk() => (AFX_MSGMAP*)Static("CAnalogOutPage::messageMap");
+    internal unsafe static AFX_MSGMAP* AnalogOutPageGetThisMessageMap() => (AFX_MSGMAP*)Static("CAnalogOutPage::messageMap");
 
-    internal unsafe static AFX_MSGMAP* bqu() => (AFX_MSGMAP*)Static("CAboutBoxDlg::messageMap");
+    internal unsafe static AFX_MSGMAP* AboutBoxGetThisMessageMap() => (AFX_MSGMAP*)Static("CAboutBoxDlg::messageMap");
 
-    internal unsafe static AFX_MSGMAP* bsv() => (AFX_MSGMAP*)Static("CChannelPage::messageMap");
+    internal unsafe static AFX_MSGMAP* ChannelPageGetThisMessageMap() => (AFX_MSGMAP*)Static("CChannelPage::messageMap");
 
     // CGXCommand's runtime class.
-    internal unsafe static CRuntimeClass* cyz() => (CRuntimeClass*)Static("CGXCommand");
+    internal unsafe static CRuntimeClass* GXCommandGetThisClass() => (CRuntimeClass*)Static("CGXCommand");
 }
