@@ -8,10 +8,10 @@ internal partial class Module1
     {
         bool result;
         // A zero at offset 904 means there is no child to process, so the method returns false
-        // without calling cjl.
+        // without calling EditorGridTransferCurrentCell.
         if (*(int*)((nint)self + 904) != 0)
         {
-            cjl(*(int*)((nint)self + 904));
+            EditorGridTransferCurrentCell(*(int*)((nint)self + 904));
             result = true;
         }
         else
@@ -44,8 +44,8 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// The flag at offset 816 is read only after WndUpdateData runs, so bof receives the value as it stands
-    /// after that call.
+    /// The flag at offset 816 is read only after WndUpdateData runs, so EditorGridEnableGrid
+    /// receives the value as it stands after that call.
     /// </summary>
     internal unsafe static void EventPageOnChange(CEventPage* self)
     {
@@ -59,7 +59,7 @@ internal partial class Module1
         {
             enabled = false;
         }
-        bof(*(int*)((nint)self + 904), enabled);
+        EditorGridEnableGrid(*(int*)((nint)self + 904), enabled);
         // Offset 136 holds the owning method edit dialog, the same slot ScanPageGetMethodEditDlg
         // reads.
         MethodEditDlgSetModified((CMethodEditDlg*)*(int*)((nint)self + 136), 1);

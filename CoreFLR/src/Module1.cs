@@ -196,7 +196,7 @@ internal partial class Module1
         {
             editorGrid = 0;
         }
-        int result = bna((CMethodEditorGrid*)editorGrid, ctType, command);
+        int result = EditorGridClearTable((CMethodEditorGrid*)editorGrid, ctType, command);
         return result;
     }
 
@@ -217,7 +217,7 @@ internal partial class Module1
         {
             editorGrid = 0;
         }
-        int result = bne((CMethodEditorGrid*)editorGrid, ctType, command);
+        int result = EditorGridCopyTable((CMethodEditorGrid*)editorGrid, ctType, command);
         return result;
     }
 
@@ -238,7 +238,7 @@ internal partial class Module1
         {
             editorGrid = 0;
         }
-        int result = bnf((CMethodEditorGrid*)editorGrid, ctType, command);
+        int result = EditorGridPasteTable((CMethodEditorGrid*)editorGrid, ctType, command);
         return result;
     }
 
@@ -259,7 +259,7 @@ internal partial class Module1
         {
             editorGrid = 0;
         }
-        int result = bnj((CMethodEditorGrid*)editorGrid, ctType, command);
+        int result = EditorGridDeleteRow((CMethodEditorGrid*)editorGrid, ctType, command);
         return result;
     }
 
@@ -280,7 +280,7 @@ internal partial class Module1
         {
             editorGrid = 0;
         }
-        int result = bmw((CMethodEditorGrid*)editorGrid, ctType, command);
+        int result = EditorGridAppendRow((CMethodEditorGrid*)editorGrid, ctType, command);
         return result;
     }
 
@@ -301,7 +301,7 @@ internal partial class Module1
         {
             editorGrid = 0;
         }
-        int result = bmr((CMethodEditorGrid*)editorGrid, ctType, command);
+        int result = EditorGridInsertRow((CMethodEditorGrid*)editorGrid, ctType, command);
         return result;
     }
 
@@ -322,7 +322,7 @@ internal partial class Module1
         {
             editorGrid = 0;
         }
-        int result = bnn((CMethodEditorGrid*)editorGrid, ctType, command);
+        int result = EditorGridCutRow((CMethodEditorGrid*)editorGrid, ctType, command);
         return result;
     }
 
@@ -343,18 +343,18 @@ internal partial class Module1
         {
             editorGrid = 0;
         }
-        int result = bnr((CMethodEditorGrid*)editorGrid, ctType, command);
+        int result = EditorGridPasteRow((CMethodEditorGrid*)editorGrid, ctType, command);
         return result;
     }
 
     internal unsafe static void InsertRowCmdDestruct(CInsertRowCmd* command)
     {
-        cyq((CGXCommand*)command);
+        GXCommandDestruct((CGXCommand*)command);
     }
 
     internal unsafe static void AppendRowCmdDestruct(CAppendRowCmd* command)
     {
-        cyq((CGXCommand*)command);
+        GXCommandDestruct((CGXCommand*)command);
     }
 
     /// <summary>
@@ -419,7 +419,7 @@ internal partial class Module1
         else
         {
             // The grid core sits 84 bytes inside CMethodEditorGrid.
-            cxi((CGXGridCore*)((nint)grid + 84), nRow, nCol, flags, point);
+            GridCoreOnLButtonClickedRowCol((CGXGridCore*)((nint)grid + 84), nRow, nCol, flags, point);
             result = 1;
         }
         return result;

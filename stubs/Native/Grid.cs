@@ -1,6 +1,7 @@
 // Stands in for the Objective Grid library (GXInit, GXDiscardNcActivate, CGXGridCore's row/col
 // click, CGXCommand's destructor) and the native CMethodEditorGrid of the method editor: its
-// rows, current cell and clipboard, and the table and row commands (bna ... bnr) with undo.
+// rows, current cell and clipboard, and the table and row commands (EditorGridClearTable ...
+// EditorGridPasteRow) with undo.
 // Grid state is found by the grid core's address (the editor grid plus 84).
 using System;
 using System.Collections.Generic;
@@ -39,7 +40,7 @@ internal partial class Module1
     internal static int GXDiscardNcActivate() => DiscardNcActivate;
 
     // CGXGridCore::OnLButtonClickedRowCol: the clicked cell becomes current.
-    internal unsafe static int cxi(CGXGridCore* core, uint nRow, uint nCol, uint flags, CPoint point)
+    internal unsafe static int GridCoreOnLButtonClickedRowCol(CGXGridCore* core, uint nRow, uint nCol, uint flags, CPoint point)
     {
         EditorGrid g = EditorGrid.Of((nint)core);
         g.Row = (int)nRow;
@@ -48,17 +49,17 @@ internal partial class Module1
     }
 
     // CGXCommand::~CGXCommand: its undo record goes, and so does its vtable.
-    internal unsafe static void cyq(CGXCommand* command)
+    internal unsafe static void GXCommandDestruct(CGXCommand* command)
     {
         EditorGrid.Undo.Remove((nint)command);
         *(int*)command = 0;
     }
 
     // CMethodEditorGrid::TransferCurrentCell (commits the cell being edited).
-    internal unsafe static void cjl(int grid) => EditorGrid.Of(grid + 84).Transfers++;
+    internal unsafe static void EditorGridTransferCurrentCell(int grid) => EditorGrid.Of(grid + 84).Transfers++;
 
     // CMethodEditorGrid::EnableGrid
-    internal unsafe static void bof(int grid, bool enable) => WndEnableWindow(grid, enable ? 1 : 0);
+    internal unsafe static void EditorGridEnableGrid(int grid, bool enable) => WndEnableWindow(grid, enable ? 1 : 0);
 
     /// <summary>Runs one command: undo puts back the rows the command saw; do and redo act and
     /// keep those rows. No grid, or nothing to act on, gives 0.</summary>
@@ -104,21 +105,21 @@ internal partial class Module1
         return true;
     }
 
-    internal unsafe static int bna(CMethodEditorGrid* grid, GXCmdType ctType, CClearTableCmd* command) => GridCommand(grid, ctType, command, g => { g.Rows.Clear(); return true; });
+    internal unsafe static int EditorGridClearTable(CMethodEditorGrid* grid, GXCmdType ctType, CClearTableCmd* command) => GridCommand(grid, ctType, command, g => { g.Rows.Clear(); return true; });
 
-    internal unsafe static int bne(CMethodEditorGrid* grid, GXCmdType ctType, CCopyTableCmd* command) => GridCommand(grid, ctType, command, g => { g.Clipboard = new List<string>(g.Rows); return true; });
+    internal unsafe static int EditorGridCopyTable(CMethodEditorGrid* grid, GXCmdType ctType, CCopyTableCmd* command) => GridCommand(grid, ctType, command, g => { g.Clipboard = new List<string>(g.Rows); return true; });
 
-    internal unsafe static int bnf(CMethodEditorGrid* grid, GXCmdType ctType, CPasteTableCmd* command) => GridCommand(grid, ctType, command, g => { g.Rows = new List<string>(g.Clipboard); return g.Clipboard.Count > 0; });
+    internal unsafe static int EditorGridPasteTable(CMethodEditorGrid* grid, GXCmdType ctType, CPasteTableCmd* command) => GridCommand(grid, ctType, command, g => { g.Rows = new List<string>(g.Clipboard); return g.Clipboard.Count > 0; });
 
-    internal unsafe static int bnj(CMethodEditorGrid* grid, GXCmdType ctType, CDeleteRowCmd* command) => GridCommand(grid, ctType, command, g => TakeRow(g, false));
+    internal unsafe static int EditorGridDeleteRow(CMethodEditorGrid* grid, GXCmdType ctType, CDeleteRowCmd* command) => GridCommand(grid, ctType, command, g => TakeRow(g, false));
 
-    internal unsafe static int bmw(CMethodEditorGrid* grid, GXCmdType ctType, CAppendRowCmd* command) => GridCommand(grid, ctType, command, g => { g.Rows.Add(""); return true; });
+    internal unsafe static int EditorGridAppendRow(CMethodEditorGrid* grid, GXCmdType ctType, CAppendRowCmd* command) => GridCommand(grid, ctType, command, g => { g.Rows.Add(""); return true; });
 
-    internal unsafe static int bmr(CMethodEditorGrid* grid, GXCmdType ctType, CInsertRowCmd* command) => GridCommand(grid, ctType, command, g => { g.Rows.Insert(HasRow(g) ? g.Row - 1 : g.Rows.Count, ""); return true; });
+    internal unsafe static int EditorGridInsertRow(CMethodEditorGrid* grid, GXCmdType ctType, CInsertRowCmd* command) => GridCommand(grid, ctType, command, g => { g.Rows.Insert(HasRow(g) ? g.Row - 1 : g.Rows.Count, ""); return true; });
 
-    internal unsafe static int bnn(CMethodEditorGrid* grid, GXCmdType ctType, CCutRowCmd* command) => GridCommand(grid, ctType, command, g => TakeRow(g, true));
+    internal unsafe static int EditorGridCutRow(CMethodEditorGrid* grid, GXCmdType ctType, CCutRowCmd* command) => GridCommand(grid, ctType, command, g => TakeRow(g, true));
 
-    internal unsafe static int bnr(CMethodEditorGrid* grid, GXCmdType ctType, CPasteRowCmd* command) => GridCommand(grid, ctType, command, g =>
+    internal unsafe static int EditorGridPasteRow(CMethodEditorGrid* grid, GXCmdType ctType, CPasteRowCmd* command) => GridCommand(grid, ctType, command, g =>
     {
         g.Rows.InsertRange(HasRow(g) ? g.Row - 1 : g.Rows.Count, g.Clipboard);
         return g.Clipboard.Count > 0;
