@@ -10,9 +10,9 @@ public unsafe class Part001Tests
     {
         Module1.RefuseModeChange = Module1.HasNativeInitializers = false;
         Module1.__native_startup_state = default;
-        Module1.azt = Module1.bis = Module1.bih = Module1.bij = false;
-        Module1.bhz = Module1.bhp = 0;
-        Module1.bik = 1;
+        Module1.InToolTipRelay = Module1.DefaultDomainInitialized = Module1.bih = Module1.bij = false;
+        Module1.UnloadRegistered = Module1.UnloadHandled = 0;
+        Module1.LoadedDomains = 1;
         Module1.__native_dllmain_reason = Module1.__native_vcclrit_reason = uint.MaxValue;
         Module1.AppExitCalls = Module1.CexitCalls = 0;
         Module1.UnloadHandlers = null;

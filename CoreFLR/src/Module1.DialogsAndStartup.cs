@@ -221,22 +221,22 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// azt is set before the tooltip calls, so a nested call made while they run skips the relay.
-    /// The tooltip at offset 668 is used only if it has a window. Default dialog processing's
-    /// result is returned.
+    /// InToolTipRelay is set before the tooltip calls, so a nested call made while they run skips
+    /// the relay. The tooltip at offset 668 is used only if it has a window. Default dialog
+    /// processing's result is returned.
     /// </summary>
     internal unsafe static int MethodEditDlgPreTranslateMessage(CMethodEditDlg* self, tagMSG* pMsg)
     {
         int result;
-        if (!azt)
+        if (!InToolTipRelay)
         {
-            azt = true;
+            InToolTipRelay = true;
             if (*(int*)((nint)self + 668 + 32) != 0)
             {
                 SendMessageA(*(int*)((nint)self + 668 + 32), 1025u, 1u, 0);
                 SendMessageA(*(int*)((nint)self + 668 + 32), 1031u, 0u, pMsg);
             }
-            azt = false;
+            InToolTipRelay = false;
         }
         result = DialogPreTranslateMessage((CDialog*)self, pMsg);
         return result;
@@ -1061,12 +1061,12 @@ internal partial class Module1
 
     internal static void ResetUnloadRegistered()
     {
-        bhz = 0;
+        UnloadRegistered = 0;
     }
 
     internal static void ResetUnloadHandled()
     {
-        bhp = 0;
+        UnloadHandled = 0;
     }
 
     internal static void ResetStartupFlag()
@@ -1096,16 +1096,16 @@ internal partial class Module1
 
     internal static unsafe void InitializeDefaultAppDomain(b.LanguageSupport* self)
     {
-        cuu((ui*)self, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+        SetFailureMessage((ui*)self, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
         ctv();
     }
 
     [System.Diagnostics.DebuggerStepThrough]
     internal static unsafe void InitializeUninitializer(b.LanguageSupport* self)
     {
-        cuu((ui*)self, "The C++ module failed to load during registration for the unload events.\n");
+        SetFailureMessage((ui*)self, "The C++ module failed to load during registration for the unload events.\n");
         // DomainUnload is the handler registered for unload here.
-        dgz(new System.EventHandler(DomainUnload));
+        ModuleUninitializerAddHandler(new System.EventHandler(DomainUnload));
     }
 
     internal static void RunAppExitCallback()
@@ -1117,13 +1117,14 @@ internal partial class Module1
     {
         _exit_callback();
         bih = false;
-        // _cexit and the startup-state reset run only while bis is set. Clearing bis keeps a
-        // second call from repeating them, while bih and bij are cleared every time.
-        if (bis)
+        // _cexit and the startup-state reset run only while DefaultDomainInitialized is set.
+        // Clearing it keeps a second call from repeating them, while bih and bij are cleared
+        // every time.
+        if (DefaultDomainInitialized)
         {
             _cexit();
             __native_startup_state = default(__enative_startup_state);
-            bis = false;
+            DefaultDomainInitialized = false;
         }
         bij = false;
         return 0;
@@ -1133,14 +1134,14 @@ internal partial class Module1
     [System.Runtime.ConstrainedExecution.ReliabilityContract(System.Runtime.ConstrainedExecution.Consistency.WillNotCorruptState, System.Runtime.ConstrainedExecution.Cer.Success)]
     internal unsafe static void DomainUnload(object source, System.EventArgs arguments)
     {
-        // Runs only if unload handling was registered (bhz nonzero) and at most once.
-        // Interlocked.Exchange sets bhp to 1, so only the first caller sees 0. ResetUnloadHandled
-        // must clear bhp before this can run again.
-        if (bhz != 0 && System.Threading.Interlocked.Exchange(ref bhp, 1) == 0)
+        // Runs only if unload handling was registered (UnloadRegistered nonzero) and at most once.
+        // Interlocked.Exchange sets UnloadHandled to 1, so only the first caller sees 0.
+        // ResetUnloadHandled must clear UnloadHandled before this can run again.
+        if (UnloadRegistered != 0 && System.Threading.Interlocked.Exchange(ref UnloadHandled, 1) == 0)
         {
             // Every caller that gets past the guard runs _app_exit_callback. Only the one whose
-            // decrement brings bik to 0 also runs cum, and only after that callback.
-            bool isLast = System.Threading.Interlocked.Decrement(ref bik) == 0;
+            // decrement brings LoadedDomains to 0 also runs cum, and only after that callback.
+            bool isLast = System.Threading.Interlocked.Decrement(ref LoadedDomains) == 0;
             _app_exit_callback();
             if ((byte)(isLast ? 1 : 0) != 0)
             {

@@ -11,10 +11,10 @@ internal partial class Module1
     internal static uint __native_vcclrit_reason = uint.MaxValue;
     internal static __enative_startup_state __native_startup_state;
     /// <summary>Start-up flags: initialized (bih), vtables initialized (bij), initialized reported
-    /// (bii), default domain initialized (bis), started (bhu); unload registered (bhz) and handled
-    /// (bhp); the count of domains still loaded (bik); the tooltip relay guard (azt).</summary>
-    internal static bool bih, bij, bii, bis, bhu, azt;
-    internal static int bhz, bhp, bik = 1;
+    /// (bii), default domain initialized, started (bhu); unload registered and handled; the count
+    /// of domains still loaded; the tooltip relay guard.</summary>
+    internal static bool bih, bij, bii, DefaultDomainInitialized, bhu, InToolTipRelay;
+    internal static int UnloadRegistered, UnloadHandled, LoadedDomains = 1;
     internal static b.Progress.State bic, bhx, bif, bhs;
     /// <summary>What the runtime answers for "appdomain initializers present" (ctr) and
     /// "native initializers present" (cts).</summary>
@@ -51,19 +51,19 @@ internal partial class Module1
     internal static bool cts() => HasNativeInitializers;
 
     // LanguageSupport::InitializeDefaultAppDomain's work.
-    internal static void ctv() => bis = true;
+    internal static void ctv() => DefaultDomainInitialized = true;
 
     // LanguageSupport: the message reported if the step that follows fails.
-    internal unsafe static void cuu(ui* self, string message) => FailureMessage = message;
+    internal unsafe static void SetFailureMessage(ui* self, string message) => FailureMessage = message;
 
     // The uninitializer of the last domain: the native exit callback.
     internal unsafe static void cum() => NativeExitCallback(null);
 
     // ModuleUninitializer::AddHandler
-    internal static void dgz(EventHandler handler)
+    internal static void ModuleUninitializerAddHandler(EventHandler handler)
     {
         UnloadHandlers += handler;
-        bhz = 1;
+        UnloadRegistered = 1;
     }
 
     internal static int RawDllMain(int hInstance, uint dwReason, int lpReserved)
