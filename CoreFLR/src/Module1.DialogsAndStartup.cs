@@ -39,8 +39,7 @@ internal partial class Module1
 
     internal unsafe static int EventPageDefWindowProc(CEventPage* self, uint wParam, int lParam)
     {
-        int result = WndDefWindowProc((CWnd*)self, wParam, lParam);
-        return result;
+        return WndDefWindowProc((CWnd*)self, wParam, lParam);
     }
 
     /// <summary>
@@ -77,8 +76,7 @@ internal partial class Module1
 
     internal unsafe static int WndOnNcActivate(CWnd* self, int bActive)
     {
-        int result = WndDefault(self);
-        return result;
+        return WndDefault(self);
     }
 
     internal unsafe static void WndOnSize(CWnd* self, uint nType, int cx, int cy)
@@ -108,15 +106,13 @@ internal partial class Module1
         {
             _com_issue_error(-2147024882);
         }
-        _bstr_t.Data_t* result = self;
-        return result;
+        return self;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal unsafe static bool MethodEditDlgQuery(CMethodEditDlg* self)
     {
-        bool result = false;
-        return result;
+        return false;
     }
 
     internal unsafe static void MethodEditDlgDoDataExchange(CMethodEditDlg* self, CDataExchange* pDX)
@@ -174,8 +170,7 @@ internal partial class Module1
 
     internal unsafe static AFX_MSGMAP* MethodEditDlgGetMessageMap(CMethodEditDlg* self)
     {
-        AFX_MSGMAP* result = MethodEditDlgGetThisMessageMap();
-        return result;
+        return MethodEditDlgGetThisMessageMap();
     }
 
     /// <summary>
@@ -201,8 +196,7 @@ internal partial class Module1
             WndUpdateData((CWnd*)self, 1);
             *(int*)((nint)self + 664) = 0;
         }
-        int result = 0;
-        return result;
+        return 0;
     }
 
     internal unsafe static void MethodEditDlgPostUpdate(CMethodEditDlg* self)
@@ -245,8 +239,7 @@ internal partial class Module1
     internal unsafe static int MethodEditDlgOnUserMessage(CMethodEditDlg* self, uint wParam, int lParam)
     {
         WndUpdateWindow((CWnd*)self);
-        int result = 0;
-        return result;
+        return 0;
     }
 
     /// <summary>
@@ -269,8 +262,7 @@ internal partial class Module1
 
     internal unsafe static AFX_MSGMAP* ModeControlDlgGetMessageMap(CModeControlDlg* self)
     {
-        AFX_MSGMAP* result = ModeControlDlgGetThisMessageMap();
-        return result;
+        return ModeControlDlgGetThisMessageMap();
     }
 
     internal unsafe static void ModeControlDlgDoDataExchange(CModeControlDlg* self, CDataExchange* pDX)
@@ -434,8 +426,7 @@ internal partial class Module1
     {
         SendMessageA(*(int*)((nint)self + 1700 + 32), 1025u, 1u, 0);
         SendMessageA(*(int*)((nint)self + 1700 + 32), 1031u, 0u, pMsg);
-        int result = DialogPreTranslateMessage((CDialog*)self, pMsg);
-        return result;
+        return DialogPreTranslateMessage((CDialog*)self, pMsg);
     }
 
     /// <summary>
@@ -449,8 +440,7 @@ internal partial class Module1
         {
             _com_issue_error(-2147467261);
         }
-        dh* result = self;
-        return result;
+        return self;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -502,8 +492,7 @@ internal partial class Module1
         {
             isNull = 0;
         }
-        bool result = isNull != 0;
-        return result;
+        return isNull != 0;
     }
 
     /// <summary>
@@ -525,8 +514,7 @@ internal partial class Module1
 
     internal unsafe static int WndOnCreate(CWnd* self, tagCREATESTRUCTA* lpCreateStruct)
     {
-        int result = WndDefault(self);
-        return result;
+        return WndDefault(self);
     }
 
     internal unsafe static void ToolTipRelayEvent(CToolTipCtrl* self, tagMSG* lpMsg)
@@ -536,8 +524,7 @@ internal partial class Module1
 
     internal unsafe static CWnd* WndChildWindowFromPoint(CWnd* self, tagPOINT point)
     {
-        CWnd* result = WndFromHandle(ChildWindowFromPoint(*(int*)((nint)self + 32), point));
-        return result;
+        return WndFromHandle(ChildWindowFromPoint(*(int*)((nint)self + 32), point));
     }
 
     internal unsafe static CPoint* PointConstruct(CPoint* self, int initX, int initY)
@@ -563,8 +550,7 @@ internal partial class Module1
     /// </summary>
     internal unsafe static int RectWidth(CRect* self)
     {
-        int result = *(int*)((nint)self + 8) - *(int*)self;
-        return result;
+        return *(int*)((nint)self + 8) - *(int*)self;
     }
 
     /// <summary>
@@ -573,26 +559,22 @@ internal partial class Module1
     /// </summary>
     internal unsafe static int RectHeight(CRect* self)
     {
-        int result = *(int*)((nint)self + 12) - *(int*)((nint)self + 4);
-        return result;
+        return *(int*)((nint)self + 12) - *(int*)((nint)self + 4);
     }
 
     internal unsafe static int WndPostMessage(CWnd* self, uint message, uint wParam, int lParam)
     {
-        int result = PostMessageA(*(int*)((nint)self + 32), message, wParam, lParam);
-        return result;
+        return PostMessageA(*(int*)((nint)self + 32), message, wParam, lParam);
     }
 
     internal unsafe static CMenu* WndGetSystemMenu(CWnd* self, int bRevert)
     {
-        CMenu* result = MenuFromHandle(GetSystemMenu(*(int*)((nint)self + 32), bRevert));
-        return result;
+        return MenuFromHandle(GetSystemMenu(*(int*)((nint)self + 32), bRevert));
     }
 
     internal unsafe static HICON__* WndSetIcon(CWnd* self, HICON__* hIcon, int bBigIcon)
     {
-        HICON__* result = (HICON__*)SendMessageA(*(int*)((nint)self + 32), 128u, (uint)bBigIcon, hIcon);
-        return result;
+        return (HICON__*)SendMessageA(*(int*)((nint)self + 32), 128u, (uint)bBigIcon, hIcon);
     }
 
     /// <summary>
@@ -600,8 +582,7 @@ internal partial class Module1
     /// </summary>
     internal unsafe static tagRECT* RectToTagRect(CRect* self)
     {
-        tagRECT* result = (tagRECT*)self;
-        return result;
+        return (tagRECT*)self;
     }
 
     internal unsafe static CRect* RectSelf(CRect* self)
@@ -622,8 +603,7 @@ internal partial class Module1
 
     internal unsafe static CWnd* WndGetParent(CWnd* self)
     {
-        CWnd* result = WndFromHandle(GetParent(*(int*)((nint)self + 32)));
-        return result;
+        return WndFromHandle(GetParent(*(int*)((nint)self + 32)));
     }
 
     /// <summary>
@@ -640,8 +620,7 @@ internal partial class Module1
         {
             handle = *(int*)((nint)self + 32);
         }
-        HWND__* result = (HWND__*)handle;
-        return result;
+        return (HWND__*)handle;
     }
 
     internal unsafe static void WndGetClientRect(CWnd* self, tagRECT* lpRect)
@@ -664,8 +643,7 @@ internal partial class Module1
 
     internal unsafe static CMethodEditDlg* ScanPageGetMethodEditDlg(CScanPage* self)
     {
-        CMethodEditDlg* result = (CMethodEditDlg*)*(int*)((nint)self + 136);
-        return result;
+        return (CMethodEditDlg*)*(int*)((nint)self + 136);
     }
 
     internal unsafe static void ScanPageDoDataExchange(CScanPage* self, CDataExchange* pDX)
@@ -739,8 +717,7 @@ internal partial class Module1
 
     internal unsafe static AFX_MSGMAP* ScanPageGetMessageMap(CScanPage* self)
     {
-        AFX_MSGMAP* result = ScanPageGetThisMessageMap();
-        return result;
+        return ScanPageGetThisMessageMap();
     }
 
     /// <summary>
@@ -825,8 +802,7 @@ internal partial class Module1
                 AtlThrow(-2147024882);
             }
         }
-        ATL.CComBSTR* result = self;
-        return result;
+        return self;
     }
 
     /// <summary>
@@ -844,8 +820,7 @@ internal partial class Module1
             *(int*)((nint)self + 8) = hr;
             AtlThrow(hr);
         }
-        ATL.CComVariant* result = self;
-        return result;
+        return self;
     }
 
     /// <summary>
@@ -853,8 +828,7 @@ internal partial class Module1
     /// </summary>
     internal unsafe static int ComVariantInternalCopy(ATL.CComVariant* self, tagVARIANT* pSrc)
     {
-        int hr = VariantCopy((tagVARIANT*)self, pSrc);
-        return hr;
+        return VariantCopy((tagVARIANT*)self, pSrc);
     }
 
     internal unsafe static void ComVariantCopyOrThrow(ATL.CComVariant* self, tagVARIANT* pSrc)

@@ -21,8 +21,7 @@ internal partial class Module1
     [return:MarshalAs(UnmanagedType.U1)]
     internal unsafe static bool EditorGridAcceptsRow(CMethodEditorGrid* grid, uint id, uint nRow)
     {
-        bool result = true;
-        return result;
+        return true;
     }
 
     internal unsafe static void EditorGridEmptyHandlerA(CMethodEditorGrid* grid)
@@ -61,11 +60,9 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void* DetachHandle(ATL.CHandle* handle)
     {
-        void* result;
         void* value = (void*)(*(int*)handle);
         *(int*)handle = 0;
-        result = value;
-        return result;
+        return value;
     }
 
     internal unsafe static ATL.CAtlReleaseManagedClassFactories* InitReleaseManagedClassFactories(ATL.CAtlReleaseManagedClassFactories* factories)
@@ -99,12 +96,10 @@ internal partial class Module1
     /// </summary>
     internal unsafe static HKEY__* DetachRegKey(ATL.CRegKey* regKey)
     {
-        HKEY__* result;
         HKEY__* value = (HKEY__*)(*(int*)regKey);
         *(int*)regKey = 0;
         *(int*)((nint)regKey + 4) = 0;
-        result = value;
-        return result;
+        return value;
     }
 
     /// <summary>
@@ -155,8 +150,7 @@ internal partial class Module1
     internal unsafe static uint AddRefBstrData(_bstr_t.Data_t* data)
     {
         InterlockedIncrement((int*)((nint)data + 8));
-        uint count = (uint)(*(int*)((nint)data + 8));
-        return count;
+        return (uint)(*(int*)((nint)data + 8));
     }
 
     /// <summary>
@@ -172,14 +166,12 @@ internal partial class Module1
         {
             _com_issue_error(hr);
         }
-        _variant_t* result = target;
-        return result;
+        return target;
     }
 
     internal unsafe static CRuntimeClass* ClearTableCmdGetRuntimeClass()
     {
-        CRuntimeClass* runtimeClass = GXCommandGetThisClass();
-        return runtimeClass;
+        return GXCommandGetThisClass();
     }
 
     internal unsafe static int ClearTableCmdExecute(CClearTableCmd* command, CGXGridCore* pGrid, GXCmdType ctType)
@@ -196,14 +188,12 @@ internal partial class Module1
         {
             editorGrid = 0;
         }
-        int result = EditorGridClearTable((CMethodEditorGrid*)editorGrid, ctType, command);
-        return result;
+        return EditorGridClearTable((CMethodEditorGrid*)editorGrid, ctType, command);
     }
 
     internal unsafe static CRuntimeClass* CopyTableCmdGetRuntimeClass()
     {
-        CRuntimeClass* runtimeClass = GXCommandGetThisClass();
-        return runtimeClass;
+        return GXCommandGetThisClass();
     }
 
     internal unsafe static int CopyTableCmdExecute(CCopyTableCmd* command, CGXGridCore* pGrid, GXCmdType ctType)
@@ -217,14 +207,12 @@ internal partial class Module1
         {
             editorGrid = 0;
         }
-        int result = EditorGridCopyTable((CMethodEditorGrid*)editorGrid, ctType, command);
-        return result;
+        return EditorGridCopyTable((CMethodEditorGrid*)editorGrid, ctType, command);
     }
 
     internal unsafe static CRuntimeClass* PasteTableCmdGetRuntimeClass()
     {
-        CRuntimeClass* runtimeClass = GXCommandGetThisClass();
-        return runtimeClass;
+        return GXCommandGetThisClass();
     }
 
     internal unsafe static int PasteTableCmdExecute(CPasteTableCmd* command, CGXGridCore* pGrid, GXCmdType ctType)
@@ -238,14 +226,12 @@ internal partial class Module1
         {
             editorGrid = 0;
         }
-        int result = EditorGridPasteTable((CMethodEditorGrid*)editorGrid, ctType, command);
-        return result;
+        return EditorGridPasteTable((CMethodEditorGrid*)editorGrid, ctType, command);
     }
 
     internal unsafe static CRuntimeClass* DeleteRowCmdGetRuntimeClass()
     {
-        CRuntimeClass* runtimeClass = GXCommandGetThisClass();
-        return runtimeClass;
+        return GXCommandGetThisClass();
     }
 
     internal unsafe static int DeleteRowCmdExecute(CDeleteRowCmd* command, CGXGridCore* pGrid, GXCmdType ctType)
@@ -259,14 +245,12 @@ internal partial class Module1
         {
             editorGrid = 0;
         }
-        int result = EditorGridDeleteRow((CMethodEditorGrid*)editorGrid, ctType, command);
-        return result;
+        return EditorGridDeleteRow((CMethodEditorGrid*)editorGrid, ctType, command);
     }
 
     internal unsafe static CRuntimeClass* AppendRowCmdGetRuntimeClass()
     {
-        CRuntimeClass* runtimeClass = GXCommandGetThisClass();
-        return runtimeClass;
+        return GXCommandGetThisClass();
     }
 
     internal unsafe static int AppendRowCmdExecute(CAppendRowCmd* command, CGXGridCore* pGrid, GXCmdType ctType)
@@ -280,14 +264,12 @@ internal partial class Module1
         {
             editorGrid = 0;
         }
-        int result = EditorGridAppendRow((CMethodEditorGrid*)editorGrid, ctType, command);
-        return result;
+        return EditorGridAppendRow((CMethodEditorGrid*)editorGrid, ctType, command);
     }
 
     internal unsafe static CRuntimeClass* InsertRowCmdGetRuntimeClass()
     {
-        CRuntimeClass* runtimeClass = GXCommandGetThisClass();
-        return runtimeClass;
+        return GXCommandGetThisClass();
     }
 
     internal unsafe static int InsertRowCmdExecute(CInsertRowCmd* command, CGXGridCore* pGrid, GXCmdType ctType)
@@ -301,14 +283,12 @@ internal partial class Module1
         {
             editorGrid = 0;
         }
-        int result = EditorGridInsertRow((CMethodEditorGrid*)editorGrid, ctType, command);
-        return result;
+        return EditorGridInsertRow((CMethodEditorGrid*)editorGrid, ctType, command);
     }
 
     internal unsafe static CRuntimeClass* CutRowCmdGetRuntimeClass()
     {
-        CRuntimeClass* runtimeClass = GXCommandGetThisClass();
-        return runtimeClass;
+        return GXCommandGetThisClass();
     }
 
     internal unsafe static int CutRowCmdExecute(CCutRowCmd* command, CGXGridCore* pGrid, GXCmdType ctType)
@@ -322,14 +302,12 @@ internal partial class Module1
         {
             editorGrid = 0;
         }
-        int result = EditorGridCutRow((CMethodEditorGrid*)editorGrid, ctType, command);
-        return result;
+        return EditorGridCutRow((CMethodEditorGrid*)editorGrid, ctType, command);
     }
 
     internal unsafe static CRuntimeClass* PasteRowCmdGetRuntimeClass()
     {
-        CRuntimeClass* runtimeClass = GXCommandGetThisClass();
-        return runtimeClass;
+        return GXCommandGetThisClass();
     }
 
     internal unsafe static int PasteRowCmdExecute(CPasteRowCmd* command, CGXGridCore* pGrid, GXCmdType ctType)
@@ -343,8 +321,7 @@ internal partial class Module1
         {
             editorGrid = 0;
         }
-        int result = EditorGridPasteRow((CMethodEditorGrid*)editorGrid, ctType, command);
-        return result;
+        return EditorGridPasteRow((CMethodEditorGrid*)editorGrid, ctType, command);
     }
 
     internal unsafe static void InsertRowCmdDestruct(CInsertRowCmd* command)
@@ -437,8 +414,7 @@ internal partial class Module1
         {
             equal = 0;
         }
-        bool result = equal != 0;
-        return result;
+        return equal != 0;
     }
 
     [return:MarshalAs(UnmanagedType.U1)]
@@ -453,8 +429,7 @@ internal partial class Module1
         {
             equal = 0;
         }
-        bool result = equal != 0;
-        return result;
+        return equal != 0;
     }
 
     /// <summary>
@@ -477,14 +452,12 @@ internal partial class Module1
 
     internal unsafe static HINSTANCE__* AfxGetInstanceHandle()
     {
-        HINSTANCE__* instance = (HINSTANCE__*)(*(int*)((nint)AfxGetModuleState() + 8));
-        return instance;
+        return (HINSTANCE__*)(*(int*)((nint)AfxGetModuleState() + 8));
     }
 
     internal unsafe static int ModifyMenuItem(CMenu* menu, uint nPosition, uint nFlags, uint nIDNewItem, sbyte* lpszNewItem)
     {
-        int result = ModifyMenuA(*(int*)((nint)menu + 4), nPosition, nFlags, nIDNewItem, lpszNewItem);
-        return result;
+        return ModifyMenuA(*(int*)((nint)menu + 4), nPosition, nFlags, nIDNewItem, lpszNewItem);
     }
 
     /// <summary>
@@ -493,8 +466,7 @@ internal partial class Module1
     /// </summary>
     internal unsafe static CObject** ObListGetHead(CObList* list)
     {
-        CObject** head = (CObject**)(*(int*)((nint)list + 4) + 8);
-        return head;
+        return (CObject**)(*(int*)((nint)list + 4) + 8);
     }
 
     /// <summary>
@@ -511,8 +483,7 @@ internal partial class Module1
         {
             empty = 0;
         }
-        int result = empty;
-        return result;
+        return empty;
     }
 
     /// <summary>
@@ -525,8 +496,7 @@ internal partial class Module1
         {
             AfxThrowInvalidArgException();
         }
-        uint* element = (uint*)(*(int*)((nint)array + 4) + nIndex * 4);
-        return element;
+        return (uint*)(*(int*)((nint)array + 4) + nIndex * 4);
     }
 
     internal unsafe static uint* DWordArrayItem(CDWordArray* array, int nIndex)
@@ -535,8 +505,7 @@ internal partial class Module1
         {
             AfxThrowInvalidArgException();
         }
-        uint* element = (uint*)(*(int*)((nint)array + 4) + nIndex * 4);
-        return element;
+        return (uint*)(*(int*)((nint)array + 4) + nIndex * 4);
     }
 
     internal unsafe static void ObjectSerialize(CObject* obj, CArchive* ar)
@@ -622,14 +591,12 @@ internal partial class Module1
                 }
             }
         }
-        ATL.CComBSTR* result = target;
-        return result;
+        return target;
     }
 
     internal unsafe static char* ComBstrGetPointer(ATL.CComBSTR* bstr)
     {
-        char* value = (char*)(*(int*)bstr);
-        return value;
+        return (char*)(*(int*)bstr);
     }
 
     [return:MarshalAs(UnmanagedType.U1)]
@@ -644,8 +611,7 @@ internal partial class Module1
         {
             isNull = 0;
         }
-        bool result = isNull != 0;
-        return result;
+        return isNull != 0;
     }
 
     /// <summary>
@@ -665,8 +631,7 @@ internal partial class Module1
 
     internal static int _AfxInitManaged()
     {
-        int result = 0;
-        return result;
+        return 0;
     }
 
     /// <summary>
@@ -675,14 +640,12 @@ internal partial class Module1
     internal unsafe static int CriticalSectionTerm(ATL.CComCriticalSection* section)
     {
         DeleteCriticalSection((_RTL_CRITICAL_SECTION*)section);
-        int result = 0;
-        return result;
+        return 0;
     }
 
     internal unsafe static void* AllocateObject(uint nSize)
     {
-        void* memory = @new(nSize);
-        return memory;
+        return @new(nSize);
     }
 
     internal unsafe static void ObjectDestruct(CObject* obj)
@@ -717,14 +680,12 @@ internal partial class Module1
 
     internal unsafe static sbyte* LogicErrorWhat(std.logic_error* error)
     {
-        sbyte* message = StdStringCStr((std.bl*)((nint)error + 12));
-        return message;
+        return StdStringCStr((std.bl*)((nint)error + 12));
     }
 
     internal unsafe static sbyte* RuntimeErrorWhat(std.runtime_error* error)
     {
-        sbyte* message = StdStringCStr((std.bl*)((nint)error + 12));
-        return message;
+        return StdStringCStr((std.bl*)((nint)error + 12));
     }
 
     internal unsafe static void RegisterStaticCleanup2()
@@ -741,14 +702,12 @@ internal partial class Module1
 
     internal unsafe static AFX_MSGMAP* AboutBoxGetMessageMap(CAboutBoxDlg* dialog)
     {
-        AFX_MSGMAP* messageMap = AboutBoxGetThisMessageMap();
-        return messageMap;
+        return AboutBoxGetThisMessageMap();
     }
 
     internal unsafe static int CreateDialogFromId(CDialog* dialog, uint nIDTemplate, CWnd* pParentWnd)
     {
-        int result = DialogCreate(dialog, (ushort)nIDTemplate, pParentWnd);
-        return result;
+        return DialogCreate(dialog, (ushort)nIDTemplate, pParentWnd);
     }
 
     internal unsafe static void RegisterStaticCleanup3()
@@ -762,20 +721,17 @@ internal partial class Module1
     /// </summary>
     internal unsafe static CMethodEditDlg* AnalogOutPageGetParentDlg(CAnalogOutPage* page)
     {
-        CMethodEditDlg* parent = (CMethodEditDlg*)(*(int*)((nint)page + 136));
-        return parent;
+        return (CMethodEditDlg*)(*(int*)((nint)page + 136));
     }
 
     internal unsafe static CoreFLRXmlMethod* MethodEditDlgGetMethod(CMethodEditDlg* dialog)
     {
-        CoreFLRXmlMethod* method = (CoreFLRXmlMethod*)(*(int*)((nint)dialog + 792));
-        return method;
+        return (CoreFLRXmlMethod*)(*(int*)((nint)dialog + 792));
     }
 
     internal unsafe static int MethodEditDlgGetState(CMethodEditDlg* dialog)
     {
-        int state = *(int*)((nint)dialog + 796);
-        return state;
+        return *(int*)((nint)dialog + 796);
     }
 
     internal unsafe static int MethodEditDlgIsFlagClear(CMethodEditDlg* dialog)
@@ -789,8 +745,7 @@ internal partial class Module1
         {
             clear = 0;
         }
-        int result = clear;
-        return result;
+        return clear;
     }
 
     /// <summary>
@@ -839,8 +794,7 @@ internal partial class Module1
 
     internal unsafe static AFX_MSGMAP* AnalogOutPageGetMessageMap(CAnalogOutPage* page)
     {
-        AFX_MSGMAP* messageMap = AnalogOutPageGetThisMessageMap();
-        return messageMap;
+        return AnalogOutPageGetThisMessageMap();
     }
 
     internal unsafe static void AnalogOutPageSetModifiedA(CAnalogOutPage* page)
@@ -862,14 +816,12 @@ internal partial class Module1
     /// </summary>
     internal unsafe static int ComboSetCurSel(CComboBox* combo, int nSelect)
     {
-        int result = SendMessageA(*(int*)((nint)combo + 32), 334U, (uint)nSelect, 0);
-        return result;
+        return SendMessageA(*(int*)((nint)combo + 32), 334U, (uint)nSelect, 0);
     }
 
     internal unsafe static int ComboAddString(CComboBox* combo, sbyte* lpszString)
     {
-        int result = SendMessageA(*(int*)((nint)combo + 32), 323U, 0U, lpszString);
-        return result;
+        return SendMessageA(*(int*)((nint)combo + 32), 323U, 0U, lpszString);
     }
 
     internal unsafe static void ComboResetContent(CComboBox* combo)
@@ -879,8 +831,7 @@ internal partial class Module1
 
     internal unsafe static int ComboGetCurSel(CComboBox* combo)
     {
-        int result = SendMessageA(*(int*)((nint)combo + 32), 327U, 0U, 0);
-        return result;
+        return SendMessageA(*(int*)((nint)combo + 32), 327U, 0U, 0);
     }
 
     /// <summary>
@@ -889,14 +840,12 @@ internal partial class Module1
     /// </summary>
     internal unsafe static HICON__* ButtonSetIcon(CButton* button, HICON__* hIcon)
     {
-        HICON__* previous = SendMessageA(*(int*)((nint)button + 32), 247U, 1U, hIcon);
-        return previous;
+        return SendMessageA(*(int*)((nint)button + 32), 247U, 1U, hIcon);
     }
 
     internal unsafe static int SendMessage(HWND__* hWnd, uint Msg, uint wParam, int lParam)
     {
-        int result = SendMessageA(hWnd, Msg, wParam, lParam);
-        return result;
+        return SendMessageA(hWnd, Msg, wParam, lParam);
     }
 
     internal unsafe static void RegisterStaticCleanup4()
@@ -906,8 +855,7 @@ internal partial class Module1
 
     internal unsafe static CMethodEditDlg* ChannelPageGetParentDlg(CChannelPage* page)
     {
-        CMethodEditDlg* parent = (CMethodEditDlg*)(*(int*)((nint)page + 136));
-        return parent;
+        return (CMethodEditDlg*)(*(int*)((nint)page + 136));
     }
 
     /// <summary>
@@ -982,8 +930,7 @@ internal partial class Module1
 
     internal unsafe static AFX_MSGMAP* ChannelPageGetMessageMap(CChannelPage* page)
     {
-        AFX_MSGMAP* messageMap = ChannelPageGetThisMessageMap();
-        return messageMap;
+        return ChannelPageGetThisMessageMap();
     }
 
     /// <summary>
@@ -1201,8 +1148,7 @@ internal partial class Module1
         {
             different = 0;
         }
-        bool result = different != 0;
-        return result;
+        return different != 0;
     }
 
     [return:MarshalAs(UnmanagedType.U1)]
@@ -1217,8 +1163,7 @@ internal partial class Module1
         {
             different = 0;
         }
-        bool result = different != 0;
-        return result;
+        return different != 0;
     }
 
     internal unsafe static void ButtonSetCheck(CButton* button, int nCheck)
@@ -1228,14 +1173,12 @@ internal partial class Module1
 
     internal unsafe static int ButtonGetCheck(CButton* button)
     {
-        int result = SendMessageA(*(int*)((nint)button + 32), 240U, 0U, 0);
-        return result;
+        return SendMessageA(*(int*)((nint)button + 32), 240U, 0U, 0);
     }
 
     internal unsafe static int ComboGetCount(CComboBox* combo)
     {
-        int result = SendMessageA(*(int*)((nint)combo + 32), 326U, 0U, 0);
-        return result;
+        return SendMessageA(*(int*)((nint)combo + 32), 326U, 0U, 0);
     }
 
     internal unsafe static void GXInit(sbyte* pszLang, sbyte* pszPath)
@@ -1253,8 +1196,7 @@ internal partial class Module1
     /// </summary>
     internal unsafe static int AtlModuleLock(ATL.CAtlModule* module)
     {
-        int count = InterlockedIncrement((int*)((nint)module + 8));
-        return count;
+        return InterlockedIncrement((int*)((nint)module + 8));
     }
 
     /// <summary>
@@ -1262,7 +1204,6 @@ internal partial class Module1
     /// </summary>
     internal unsafe static int AtlModuleUnlock(ATL.CAtlModule* module)
     {
-        int count = InterlockedDecrement((int*)((nint)module + 8));
-        return count;
+        return InterlockedDecrement((int*)((nint)module + 8));
     }
 }
