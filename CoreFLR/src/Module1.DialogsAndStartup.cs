@@ -89,7 +89,7 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void RegisterFirstCleanup()
     {
-        _atexit_m((delegate*<void>)(&cmx));
+        _atexit_m(&cmx);
     }
 
     /// <summary>
@@ -574,7 +574,7 @@ internal partial class Module1
 
     internal unsafe static HICON__* WndSetIcon(CWnd* self, HICON__* hIcon, int bBigIcon)
     {
-        return (HICON__*)SendMessageA(*(int*)((nint)self + 32), 128u, (uint)bBigIcon, hIcon);
+        return SendMessageA(*(int*)((nint)self + 32), 128u, (uint)bBigIcon, hIcon);
     }
 
     /// <summary>
@@ -638,7 +638,7 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void RegisterSecondCleanup()
     {
-        _atexit_m((delegate*<void>)(&cps));
+        _atexit_m(&cps);
     }
 
     internal unsafe static CMethodEditDlg* ScanPageGetMethodEditDlg(CScanPage* self)
@@ -786,7 +786,7 @@ internal partial class Module1
         {
             sourceIsNull = 0;
         }
-        if ((byte)sourceIsNull == 0)
+        if (sourceIsNull == 0)
         {
             int copyIsNull;
             if (*(int*)self == 0)
@@ -797,7 +797,7 @@ internal partial class Module1
             {
                 copyIsNull = 0;
             }
-            if ((byte)copyIsNull != 0)
+            if (copyIsNull != 0)
             {
                 AtlThrow(-2147024882);
             }
@@ -905,7 +905,7 @@ internal partial class Module1
     internal unsafe static void RawDllMainAttach()
     {
         RawDllMain(0, 1u, 0);
-        _atexit_m((delegate*<void>)(&RawDllMainDetach));
+        _atexit_m(&RawDllMainDetach);
     }
 
     internal unsafe static void RawDllMainDetach()
@@ -928,19 +928,19 @@ internal partial class Module1
         {
             state = 1;
         }
-        return (byte)state != 0;
+        return state != 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool IsInProcessAttach()
     {
-        return (byte)(__native_dllmain_reason == 1u ? 1 : 0) != 0;
+        return __native_dllmain_reason == 1u;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool IsInProcessDetach()
     {
-        return (byte)(__native_dllmain_reason == 0u ? 1 : 0) != 0;
+        return __native_dllmain_reason == 0u;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -955,7 +955,7 @@ internal partial class Module1
         {
             state = 1;
         }
-        return (byte)state != 0;
+        return state != 0;
     }
 
     /// <summary>
@@ -975,7 +975,7 @@ internal partial class Module1
         {
             inDllMain = 1;
         }
-        if ((byte)inDllMain == 0)
+        if (inDllMain == 0)
         {
             return true;
         }
@@ -988,12 +988,12 @@ internal partial class Module1
         {
             inVcclrit = 1;
         }
-        if ((byte)inVcclrit != 0)
+        if (inVcclrit != 0)
         {
             return true;
         }
         int state;
-        if ((byte)(__native_dllmain_reason == 1u ? 1 : 0) == 0 && (byte)(__native_dllmain_reason == 0u ? 1 : 0) == 0)
+        if (__native_dllmain_reason != 1u && __native_dllmain_reason != 0u)
         {
             state = 1;
         }
@@ -1001,12 +1001,12 @@ internal partial class Module1
         {
             state = 0;
         }
-        return (byte)state != 0;
+        return state != 0;
     }
 
     internal unsafe static int KeepAliveCallback(void* cookie)
     {
-        System.GC.KeepAlive((object)int.MaxValue);
+        System.GC.KeepAlive(int.MaxValue);
         return 0;
     }
 
@@ -1024,7 +1024,7 @@ internal partial class Module1
         {
             state = 0;
         }
-        return (byte)state != 0;
+        return state != 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -1117,7 +1117,7 @@ internal partial class Module1
             // decrement brings LoadedDomains to 0 also runs cum, and only after that callback.
             bool isLast = System.Threading.Interlocked.Decrement(ref LoadedDomains) == 0;
             _app_exit_callback();
-            if ((byte)(isLast ? 1 : 0) != 0)
+            if (isLast)
             {
                 cum();
             }

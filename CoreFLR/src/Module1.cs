@@ -536,7 +536,7 @@ internal partial class Module1
             isNull = 0;
         }
         char* copy;
-        if ((byte)isNull != 0)
+        if (isNull != 0)
         {
             copy = null;
         }
@@ -574,7 +574,7 @@ internal partial class Module1
             }
             // A null copy is an error only when the source was non-null; a null source properly
             // gives a null target. ThrowHResult turns this code into a memory exception.
-            if ((byte)sourceIsNull == 0)
+            if (sourceIsNull == 0)
             {
                 int targetIsNull;
                 if (*(int*)target == 0)
@@ -585,7 +585,7 @@ internal partial class Module1
                 {
                     targetIsNull = 0;
                 }
-                if ((byte)targetIsNull != 0)
+                if (targetIsNull != 0)
                 {
                     ThrowHResult(-2147024882);
                 }
@@ -953,11 +953,11 @@ internal partial class Module1
             enableFirst = 0;
         }
         WndEnableWindow(*(int*)((nint)page + 3704 + channel * 48 + 4), enableFirst);
-        WndEnableWindow(*(int*)((nint)page + 3704 + channel * 48 + 8), (byte)(enabled ? 1 : 0));
-        WndEnableWindow(*(int*)((nint)page + 3704 + channel * 48 + 12), (byte)(enabled ? 1 : 0));
-        WndEnableWindow(*(int*)((nint)page + 3704 + channel * 48 + 16), (byte)(enabled ? 1 : 0));
-        WndEnableWindow(*(int*)((nint)page + 3704 + channel * 48 + 20), (byte)(enabled ? 1 : 0));
-        WndEnableWindow(*(int*)((nint)page + 3704 + channel * 48 + 24), (byte)(enabled ? 1 : 0));
+        WndEnableWindow(*(int*)((nint)page + 3704 + channel * 48 + 8), enabled ? 1 : 0);
+        WndEnableWindow(*(int*)((nint)page + 3704 + channel * 48 + 12), enabled ? 1 : 0);
+        WndEnableWindow(*(int*)((nint)page + 3704 + channel * 48 + 16), enabled ? 1 : 0);
+        WndEnableWindow(*(int*)((nint)page + 3704 + channel * 48 + 20), enabled ? 1 : 0);
+        WndEnableWindow(*(int*)((nint)page + 3704 + channel * 48 + 24), enabled ? 1 : 0);
         // Visible controls get 5 and hidden ones get 0.
         if (visible && channel > 0)
         {
@@ -1017,13 +1017,13 @@ internal partial class Module1
         // ChannelPageDoDataExchange. These follow visible only.
         if (channel == 2)
         {
-            WndShowWindow((CWnd*)((nint)page + 1032), (byte)(visible ? 1 : 0));
-            WndShowWindow((CWnd*)((nint)page + 1116), (byte)(visible ? 1 : 0));
+            WndShowWindow((CWnd*)((nint)page + 1032), visible ? 1 : 0);
+            WndShowWindow((CWnd*)((nint)page + 1116), visible ? 1 : 0);
         }
         if (channel == 3)
         {
-            WndShowWindow((CWnd*)((nint)page + 1200), (byte)(visible ? 1 : 0));
-            WndShowWindow((CWnd*)((nint)page + 1284), (byte)(visible ? 1 : 0));
+            WndShowWindow((CWnd*)((nint)page + 1200), visible ? 1 : 0);
+            WndShowWindow((CWnd*)((nint)page + 1284), visible ? 1 : 0);
         }
     }
 
