@@ -39,9 +39,9 @@ public unsafe class Part001Tests
         return w;
     }
 
-    static ATL.bd* Str(string text)
+    static ATL.CStringT* Str(string text)
     {
-        var str = LowMemory.New<ATL.bd>();
+        var str = LowMemory.New<ATL.CStringT>();
         Module1.SetText(str, text);
         return str;
     }
@@ -388,7 +388,7 @@ public unsafe class Part001Tests
         CAnalogOutPage* page = Dialog<CAnalogOutPage>(&Module1.AnalogOutPageDoDataExchange);
         int hwnd = Win(page).Handle;
         *(int*)((nint)page + 692) = 1;
-        Module1.SetText((ATL.bd*)((nint)page + 720), "1000");
+        Module1.SetText((ATL.CStringT*)((nint)page + 720), "1000");
         Module1.WndUpdateData((CWnd*)page, 0);
         Assert.Equal(1, NativeWindow.Child(hwnd, 339).Check);
         Assert.Equal("1000", NativeWindow.Child(hwnd, 342).Text);
@@ -402,7 +402,7 @@ public unsafe class Part001Tests
 
         var about = Module1.New<CAboutBoxDlg>(&Module1.AboutBoxDoDataExchange);
         Assert.Equal(1, Module1.CreateDialogFromId((CDialog*)about, 102, (CWnd*)page));
-        Module1.SetText((ATL.bd*)((nint)about + 116), "CoreFLR 1.0");
+        Module1.SetText((ATL.CStringT*)((nint)about + 116), "CoreFLR 1.0");
         Module1.WndUpdateData((CWnd*)about, 0);
         Assert.Equal("CoreFLR 1.0", NativeWindow.Child(Win(about).Handle, 380).Text);
         Assert.Equal(hwnd, Module1.GetParent(Win(about).Handle));

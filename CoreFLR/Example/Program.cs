@@ -10,7 +10,7 @@ internal static unsafe class Program
 
         // Numeric entry validation.
         var grid = Module1.New<CMethodEditorGrid>();
-        var text = LowMemory.New<ATL.bd>();
+        var text = LowMemory.New<ATL.CStringT>();
         foreach (string entry in new[] { "-12.5", ".5", "42 ", "1.2.3", "1e5", " 5", "" })
         {
             Module1.SetText(text, entry);

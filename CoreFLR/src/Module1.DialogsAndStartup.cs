@@ -683,8 +683,8 @@ internal partial class Module1
         DDX_CBIndex(pDX, 314, (int*)((nint)self + 248));
         DDX_CBIndex(pDX, 307, (int*)((nint)self + 252));
         DDX_TalrelorXmlFloat(pDX, 316, (float*)((nint)self + 256));
-        DDX_TalrelorXmlFloat(pDX, 288, (ATL.bd*)((nint)self + 260));
-        DDX_Text(pDX, 214, (ATL.bd*)((nint)self + 264));
+        DDX_TalrelorXmlFloat(pDX, 288, (ATL.CStringT*)((nint)self + 260));
+        DDX_Text(pDX, 214, (ATL.CStringT*)((nint)self + 264));
         DDX_Control(pDX, 391, (CWnd*)((nint)self + 4600));
         DDX_Control(pDX, 467, (CWnd*)((nint)self + 272));
         DDX_Control(pDX, 466, (CWnd*)((nint)self + 356));
@@ -852,7 +852,7 @@ internal partial class Module1
     [System.Runtime.CompilerServices.SpecialName]
     internal unsafe static CArchive* ArchiveAssign(CArchive* self, CArchive* arSrc)
     {
-        StringEmpty((ATL.bd*)((nint)self + 20));
+        StringEmpty((ATL.CStringT*)((nint)self + 20));
         return self;
     }
 

@@ -340,7 +340,7 @@ internal partial class Module1
     /// string fail.
     /// </summary>
     [return:MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool ValidateNumericValue(CMethodEditorGrid* grid, ATL.bd* newValue)
+    internal unsafe static bool ValidateNumericValue(CMethodEditorGrid* grid, ATL.CStringT* newValue)
     {
         sbyte* cursor;
         bool valid;
@@ -349,7 +349,7 @@ internal partial class Module1
         StringTrimRight(newValue);
         decimalPoint = LocaleDecimalPoint();
         StringReplace(newValue, 46, decimalPoint);
-        cursor = StringGetPointer((ATL.br*)newValue);
+        cursor = StringGetPointer((ATL.CSimpleStringT*)newValue);
         if (*cursor == 0)
         {
             return false;
@@ -403,10 +403,10 @@ internal partial class Module1
     }
 
     [return:MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool StringEquals(ATL.bd* str1, ATL.bd* str2)
+    internal unsafe static bool StringEquals(ATL.CStringT* str1, ATL.CStringT* str2)
     {
         int equal;
-        if (StringCompare(str1, StringGetPointer((ATL.br*)str2)) == 0)
+        if (StringCompare(str1, StringGetPointer((ATL.CSimpleStringT*)str2)) == 0)
         {
             equal = 1;
         }
@@ -418,7 +418,7 @@ internal partial class Module1
     }
 
     [return:MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool StringEquals(ATL.bd* str1, sbyte* psz2)
+    internal unsafe static bool StringEquals(ATL.CStringT* str1, sbyte* psz2)
     {
         int equal;
         if (StringCompare(str1, psz2) == 0)
@@ -680,12 +680,12 @@ internal partial class Module1
 
     internal unsafe static sbyte* LogicErrorWhat(std.logic_error* error)
     {
-        return StdStringCStr((std.bl*)((nint)error + 12));
+        return StdStringCStr((std.basic_string*)((nint)error + 12));
     }
 
     internal unsafe static sbyte* RuntimeErrorWhat(std.runtime_error* error)
     {
-        return StdStringCStr((std.bl*)((nint)error + 12));
+        return StdStringCStr((std.basic_string*)((nint)error + 12));
     }
 
     internal unsafe static void RegisterStaticCleanup2()
@@ -695,9 +695,9 @@ internal partial class Module1
 
     internal unsafe static void AboutBoxDoDataExchange(CAboutBoxDlg* dialog, CDataExchange* pDX)
     {
-        DDX_Text(pDX, 380, (ATL.bd*)((nint)dialog + 116));
-        DDX_Text(pDX, 381, (ATL.bd*)((nint)dialog + 120));
-        DDX_Text(pDX, 271, (ATL.bd*)((nint)dialog + 124));
+        DDX_Text(pDX, 380, (ATL.CStringT*)((nint)dialog + 116));
+        DDX_Text(pDX, 381, (ATL.CStringT*)((nint)dialog + 120));
+        DDX_Text(pDX, 271, (ATL.CStringT*)((nint)dialog + 124));
     }
 
     internal unsafe static AFX_MSGMAP* AboutBoxGetMessageMap(CAboutBoxDlg* dialog)
@@ -764,7 +764,7 @@ internal partial class Module1
         DDX_CBIndex(pDX, 333, (int*)((nint)page + 684));
         DDX_TalrelorXmlInt(pDX, 337, (int*)((nint)page + 688));
         DDX_Check(pDX, 339, (int*)((nint)page + 692));
-        DDX_Text(pDX, 341, (ATL.bd*)((nint)page + 696));
+        DDX_Text(pDX, 341, (ATL.CStringT*)((nint)page + 696));
         DDX_Control(pDX, 387, (CWnd*)((nint)page + 724));
         DDX_Control(pDX, 331, (CWnd*)((nint)page + 808));
         DDX_Control(pDX, 333, (CWnd*)((nint)page + 892));
@@ -778,7 +778,7 @@ internal partial class Module1
         DDX_CBIndex(pDX, 334, (int*)((nint)page + 708));
         DDX_TalrelorXmlInt(pDX, 338, (int*)((nint)page + 712));
         DDX_Check(pDX, 340, (int*)((nint)page + 716));
-        DDX_Text(pDX, 342, (ATL.bd*)((nint)page + 720));
+        DDX_Text(pDX, 342, (ATL.CStringT*)((nint)page + 720));
         DDX_Control(pDX, 388, (CWnd*)((nint)page + 1228));
         DDX_Control(pDX, 332, (CWnd*)((nint)page + 1312));
         DDX_Control(pDX, 334, (CWnd*)((nint)page + 1396));
@@ -914,13 +914,13 @@ internal partial class Module1
         DDX_TalrelorXmlInt(pDX, 323, (int*)((nint)page + 3496));
         DDX_TalrelorXmlInt(pDX, 324, (int*)((nint)page + 3500));
         DDX_TalrelorXmlFloat(pDX, 316, (float*)((nint)page + 3504));
-        DDX_TalrelorXmlFloat(pDX, 288, (ATL.bd*)((nint)page + 3508));
+        DDX_TalrelorXmlFloat(pDX, 288, (ATL.CStringT*)((nint)page + 3508));
         DDX_CBIndex(pDX, 295, (int*)((nint)page + 3512));
         DDX_CBIndex(pDX, 296, (int*)((nint)page + 3516));
-        DDX_Text(pDX, 298, (ATL.bd*)((nint)page + 3688));
-        DDX_Text(pDX, 299, (ATL.bd*)((nint)page + 3692));
-        DDX_Text(pDX, 300, (ATL.bd*)((nint)page + 3696));
-        DDX_Text(pDX, 301, (ATL.bd*)((nint)page + 3700));
+        DDX_Text(pDX, 298, (ATL.CStringT*)((nint)page + 3688));
+        DDX_Text(pDX, 299, (ATL.CStringT*)((nint)page + 3692));
+        DDX_Text(pDX, 300, (ATL.CStringT*)((nint)page + 3696));
+        DDX_Text(pDX, 301, (ATL.CStringT*)((nint)page + 3700));
         DDX_Control(pDX, 376, (CWnd*)((nint)page + 1032));
         DDX_Control(pDX, 377, (CWnd*)((nint)page + 1116));
         DDX_Control(pDX, 378, (CWnd*)((nint)page + 1200));
@@ -1137,10 +1137,10 @@ internal partial class Module1
     }
 
     [return:MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool StringNotEquals(ATL.bd* str1, ATL.bd* str2)
+    internal unsafe static bool StringNotEquals(ATL.CStringT* str1, ATL.CStringT* str2)
     {
         int different;
-        if (StringCompare(str1, StringGetPointer((ATL.br*)str2)) != 0)
+        if (StringCompare(str1, StringGetPointer((ATL.CSimpleStringT*)str2)) != 0)
         {
             different = 1;
         }
@@ -1152,7 +1152,7 @@ internal partial class Module1
     }
 
     [return:MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool StringNotEquals(ATL.bd* str1, sbyte* psz2)
+    internal unsafe static bool StringNotEquals(ATL.CStringT* str1, sbyte* psz2)
     {
         int different;
         if (StringCompare(str1, psz2) != 0)

@@ -44,9 +44,9 @@ internal partial class Module1
 
     internal unsafe static string Text(sbyte* psz) => psz == null ? "" : new string(psz);
 
-    internal unsafe static string Text(ATL.bd* str) => Text((sbyte*)*(int*)str);
+    internal unsafe static string Text(ATL.CStringT* str) => Text((sbyte*)*(int*)str);
 
-    internal unsafe static void SetText(ATL.bd* str, string text) => *(int*)str = (int)LowMemory.Ansi(text);
+    internal unsafe static void SetText(ATL.CStringT* str, string text) => *(int*)str = (int)LowMemory.Ansi(text);
 
     // CWnd::FromHandle: the attached object, else a temporary CWnd for the handle.
     internal unsafe static CWnd* WndFromHandle(int hWnd)
@@ -144,7 +144,7 @@ internal partial class Module1
         }
     }
 
-    internal unsafe static void DDX_Text(CDataExchange* pDX, int nIDC, ATL.bd* value)
+    internal unsafe static void DDX_Text(CDataExchange* pDX, int nIDC, ATL.CStringT* value)
     {
         NativeWindow w = Item(pDX, nIDC);
         if (Saving(pDX))
@@ -211,16 +211,16 @@ internal partial class Module1
     }
 
     /// <summary>A float kept as its text.</summary>
-    internal unsafe static void DDX_TalrelorXmlFloat(CDataExchange* pDX, int nIDC, ATL.bd* value) => DDX_Text(pDX, nIDC, value);
+    internal unsafe static void DDX_TalrelorXmlFloat(CDataExchange* pDX, int nIDC, ATL.CStringT* value) => DDX_Text(pDX, nIDC, value);
 
     // CString::TrimRight
-    internal unsafe static void StringTrimRight(ATL.bd* str) => SetText(str, Text(str).TrimEnd());
+    internal unsafe static void StringTrimRight(ATL.CStringT* str) => SetText(str, Text(str).TrimEnd());
 
     // CString::Empty
-    internal unsafe static void StringEmpty(ATL.bd* str) => SetText(str, "");
+    internal unsafe static void StringEmpty(ATL.CStringT* str) => SetText(str, "");
 
     // CString::Replace(char, char): the number of characters replaced.
-    internal unsafe static int StringReplace(ATL.bd* str, sbyte chOld, sbyte chNew)
+    internal unsafe static int StringReplace(ATL.CStringT* str, sbyte chOld, sbyte chNew)
     {
         string s = Text(str);
         int count = s.Split((char)chOld).Length - 1;
@@ -229,23 +229,23 @@ internal partial class Module1
     }
 
     // CString::operator LPCSTR
-    internal unsafe static sbyte* StringGetPointer(ATL.br* str)
+    internal unsafe static sbyte* StringGetPointer(ATL.CSimpleStringT* str)
     {
         if (*(int*)str == 0)
         {
-            SetText((ATL.bd*)str, "");
+            SetText((ATL.CStringT*)str, "");
         }
         return (sbyte*)*(int*)str;
     }
 
     // CString::Compare: strcmp's sign.
-    internal unsafe static int StringCompare(ATL.bd* str, sbyte* psz) => Math.Sign(string.CompareOrdinal(Text(str), Text(psz)));
+    internal unsafe static int StringCompare(ATL.CStringT* str, sbyte* psz) => Math.Sign(string.CompareOrdinal(Text(str), Text(psz)));
 
     // The locale's decimal point.
     internal static sbyte LocaleDecimalPoint() => (sbyte)CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0];
 
     // std::string::c_str: the 16-byte buffer in place, or a pointer once the capacity (offset 20) outgrows it.
-    internal unsafe static sbyte* StdStringCStr(std.bl* str) => *(int*)((nint)str + 20) >= 16 ? (sbyte*)*(int*)str : (sbyte*)str;
+    internal unsafe static sbyte* StdStringCStr(std.basic_string* str) => *(int*)((nint)str + 20) >= 16 ? (sbyte*)*(int*)str : (sbyte*)str;
 
     internal unsafe static void* AfxGetModuleState()
     {

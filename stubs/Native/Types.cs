@@ -78,15 +78,15 @@ namespace ATL
     [StructLayout(LayoutKind.Sequential, Size = 16)] internal struct CAtlModule { }
     [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct CAtlReleaseManagedClassFactories { }
     /// <summary>CString: one pointer to its null-terminated ANSI text.</summary>
-    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct bd { }
-    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct br { }
+    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct CStringT { }
+    [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct CSimpleStringT { }
 }
 
 namespace std
 {
     [StructLayout(LayoutKind.Sequential, Size = 4)] internal struct _Container_base_aux { }
     /// <summary>basic_string: 16-byte buffer or pointer, size at 16, capacity at 20.</summary>
-    [StructLayout(LayoutKind.Sequential, Size = 24)] internal struct bl { }
+    [StructLayout(LayoutKind.Sequential, Size = 24)] internal struct basic_string { }
     [StructLayout(LayoutKind.Sequential, Size = 36)] internal struct logic_error { }
     [StructLayout(LayoutKind.Sequential, Size = 36)] internal struct runtime_error { }
 }
