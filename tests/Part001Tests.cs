@@ -156,16 +156,16 @@ public unsafe class Part001Tests
         Module1.MethodEditDlgApplyChanges(dialog);
         Assert.Equal(2.5f, *(float*)((nint)method + 80));
         Assert.Equal(2, *(int*)((nint)method + 208));
-        Assert.Equal(0, Module1.MethodEditDlgIsFlagClear(dialog));
+        Assert.Equal(0, Module1.MethodEditDlgIsUnmodified(dialog));
 
         var saved = LowMemory.New<_bstr_t>();
         Module1.MethodEditDlgSaveMethod(dialog, saved);
         Assert.Equal("<Method value=\"2.5\" mode=\"2\"/>", Module1.BstrText(*(int*)*(int*)saved));
-        Assert.Equal(1, Module1.MethodEditDlgIsFlagClear(dialog));
+        Assert.Equal(1, Module1.MethodEditDlgIsUnmodified(dialog));
 
         // Nothing changed: the method is left alone and not marked modified.
         Module1.MethodEditDlgApplyChanges(dialog);
-        Assert.Equal(1, Module1.MethodEditDlgIsFlagClear(dialog));
+        Assert.Equal(1, Module1.MethodEditDlgIsUnmodified(dialog));
     }
 
     [Fact]
@@ -215,7 +215,7 @@ public unsafe class Part001Tests
 
         Module1.EventPageOnChange(page);
         Assert.Equal(enabled, gridWindow.Enabled);
-        Assert.Equal(0, Module1.MethodEditDlgIsFlagClear(dialog));
+        Assert.Equal(0, Module1.MethodEditDlgIsUnmodified(dialog));
 
         Assert.False(Module1.MethodEditDlgProcessEventPage(dialog));
         *(int*)((nint)dialog + 632) = (int)page;
@@ -253,8 +253,8 @@ public unsafe class Part001Tests
         SelectMode(dialog, chosen);
         Assert.Equal(modeAfter, *(int*)((nint)dialog + 1812));
         Assert.Equal(buttons, Buttons(dialog));
-        Assert.Equal(accept ? chosen : 0, Module1.MethodEditDlgGetState(editor));
-        Assert.Equal(0, Module1.MethodEditDlgIsFlagClear(editor));
+        Assert.Equal(accept ? chosen : 0, Module1.MethodEditDlgGetMode(editor));
+        Assert.Equal(0, Module1.MethodEditDlgIsUnmodified(editor));
     }
 
     [Fact]
@@ -264,7 +264,7 @@ public unsafe class Part001Tests
         CModeControlDlg* dialog = Dialog<CModeControlDlg>(&Module1.ModeControlDlgDoDataExchange, editor);
         *(int*)((nint)dialog + 1812) = 2;
         Module1.ModeControlDlgSelectMode2(dialog);
-        Assert.Equal(1, Module1.MethodEditDlgIsFlagClear(editor));
+        Assert.Equal(1, Module1.MethodEditDlgIsUnmodified(editor));
     }
 
     static CChannelPage* ChannelPage()

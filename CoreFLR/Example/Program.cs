@@ -40,7 +40,7 @@ internal static unsafe class Program
         Module1.ButtonSetCheck((CButton*)((nint)modeDlg + 116), 1);
         Module1.ButtonSetCheck((CButton*)((nint)modeDlg + 200), 1);
         Module1.ModeControlDlgSelectMode2(modeDlg);
-        Console.WriteLine($"select mode 2: stored mode {*(int*)((nint)modeDlg + 1812)}, editor mode {Module1.MethodEditDlgGetState(editDlg)}, buttons {Checks(modeDlg)}");
+        Console.WriteLine($"select mode 2: stored mode {*(int*)((nint)modeDlg + 1812)}, editor mode {Module1.MethodEditDlgGetMode(editDlg)}, buttons {Checks(modeDlg)}");
         Module1.RefuseModeChange = true;
         Module1.ButtonSetCheck((CButton*)((nint)modeDlg + 284), 1);
         Module1.ModeControlDlgSelectMode3(modeDlg);

@@ -729,12 +729,12 @@ internal partial class Module1
         return (CoreFLRXmlMethod*)(*(int*)((nint)dialog + 792));
     }
 
-    internal unsafe static int MethodEditDlgGetState(CMethodEditDlg* dialog)
+    internal unsafe static int MethodEditDlgGetMode(CMethodEditDlg* dialog)
     {
         return *(int*)((nint)dialog + 796);
     }
 
-    internal unsafe static int MethodEditDlgIsFlagClear(CMethodEditDlg* dialog)
+    internal unsafe static int MethodEditDlgIsUnmodified(CMethodEditDlg* dialog)
     {
         int clear;
         if (*(int*)((nint)dialog + 660) == 0)
