@@ -1,4 +1,4 @@
-// Part 001: Module1's method-editor jobs M1-M10 on the native stand-ins.
+// Part 001: Module1's method-editor helpers on the native stand-ins.
 using System;
 using System.Linq;
 using System.Runtime.InteropServices;
@@ -10,9 +10,9 @@ public unsafe class Part001Tests
     {
         Module1.RefuseModeChange = Module1.HasNativeInitializers = false;
         Module1.__native_startup_state = default;
-        Module1.azt = Module1.bis = Module1.bih = Module1.bij = false;
-        Module1.bhz = Module1.bhp = 0;
-        Module1.bik = 1;
+        Module1.InToolTipRelay = Module1.DefaultDomainInitialized = Module1.bih = Module1.bij = false;
+        Module1.UnloadRegistered = Module1.UnloadHandled = 0;
+        Module1.LoadedDomains = 1;
         Module1.__native_dllmain_reason = Module1.__native_vcclrit_reason = uint.MaxValue;
         Module1.AppExitCalls = Module1.CexitCalls = 0;
         Module1.UnloadHandlers = null;
@@ -25,7 +25,7 @@ public unsafe class Part001Tests
     {
         T* dialog = Module1.New<T>(ddx);
         Module1.CreateDialogFromId((CDialog*)dialog, 100, (CWnd*)parent);
-        Module1.czr((CWnd*)dialog, 0);
+        Module1.WndUpdateData((CWnd*)dialog, 0);
         return dialog;
     }
 
@@ -39,9 +39,9 @@ public unsafe class Part001Tests
         return w;
     }
 
-    static ATL.bd* Str(string text)
+    static ATL.CStringT* Str(string text)
     {
-        var str = LowMemory.New<ATL.bd>();
+        var str = LowMemory.New<ATL.CStringT>();
         Module1.SetText(str, text);
         return str;
     }
@@ -68,13 +68,12 @@ public unsafe class Part001Tests
         CMethodEditDlg* dialog = Module1.New<CMethodEditDlg>(&Module1.MethodEditDlgDoDataExchange);
         *(int*)((nint)dialog + 792) = (int)method;
         Module1.CreateDialogFromId((CDialog*)dialog, 100, null);
-        Module1.czr((CWnd*)dialog, 0);
+        Module1.WndUpdateData((CWnd*)dialog, 0);
         return dialog;
     }
 
-    // M1
     [Fact]
-    public void M1_RowCommandsActOnTheClickedRowAndUndo()
+    public void RowCommandsActOnTheClickedRowAndUndo()
     {
         CMethodEditorGrid* editor = LowMemory.New<CMethodEditorGrid>();
         var core = (CGXGridCore*)((nint)editor + 84);
@@ -113,7 +112,7 @@ public unsafe class Part001Tests
     [InlineData(0u, 1, 3)]
     [InlineData(4u, 0, 1)]
     [InlineData(5u, 0, 1)]
-    public void M1_ClickWithShiftBitIsNotForwarded(uint flags, int result, int currentRow)
+    public void ClickWithShiftBitIsNotForwarded(uint flags, int result, int currentRow)
     {
         CMethodEditorGrid* editor = LowMemory.New<CMethodEditorGrid>();
         var core = (CGXGridCore*)((nint)editor + 84);
@@ -123,14 +122,13 @@ public unsafe class Part001Tests
     }
 
     [Fact]
-    public void M1_CommandWithoutGridOrRowFails()
+    public void CommandWithoutGridOrRowFails()
     {
         Assert.Equal(0, Module1.DeleteRowCmdExecute(LowMemory.New<CDeleteRowCmd>(), null, GXCmdType.gxDo));
         var core = (CGXGridCore*)((nint)LowMemory.New<CMethodEditorGrid>() + 84);
         Assert.Equal(0, Module1.CutRowCmdExecute(LowMemory.New<CCutRowCmd>(), core, GXCmdType.gxDo));
     }
 
-    // M2
     [Theory]
     [InlineData("-12.5", true)]
     [InlineData(".5", true)]
@@ -141,38 +139,37 @@ public unsafe class Part001Tests
     [InlineData(" 5", false)]
     [InlineData("", false)]
     [InlineData("--1", false)]
-    public void M2_ValidateNumericValue(string text, bool valid)
+    public void ValidateNumericValue(string text, bool valid)
     {
         Assert.Equal(valid, Module1.ValidateNumericValue(null, Str(text)));
     }
 
-    // M3
     [Fact]
-    public void M3_EditedValueIsAppliedAndSaved()
+    public void EditedValueIsAppliedAndSaved()
     {
         CMethodEditDlg* dialog = EditDialog(out CoreFLRXmlMethod* method);
         NativeWindow value = NativeWindow.Child(Win(dialog).Handle, 268);
         value.Text = "2.5";
-        Module1.czr((CWnd*)dialog, 1);
+        Module1.WndUpdateData((CWnd*)dialog, 1);
         *(int*)((nint)dialog + 796) = 2;
 
         Module1.MethodEditDlgApplyChanges(dialog);
         Assert.Equal(2.5f, *(float*)((nint)method + 80));
         Assert.Equal(2, *(int*)((nint)method + 208));
-        Assert.Equal(0, Module1.MethodEditDlgIsFlagClear(dialog));
+        Assert.Equal(0, Module1.MethodEditDlgIsUnmodified(dialog));
 
         var saved = LowMemory.New<_bstr_t>();
         Module1.MethodEditDlgSaveMethod(dialog, saved);
         Assert.Equal("<Method value=\"2.5\" mode=\"2\"/>", Module1.BstrText(*(int*)*(int*)saved));
-        Assert.Equal(1, Module1.MethodEditDlgIsFlagClear(dialog));
+        Assert.Equal(1, Module1.MethodEditDlgIsUnmodified(dialog));
 
         // Nothing changed: the method is left alone and not marked modified.
         Module1.MethodEditDlgApplyChanges(dialog);
-        Assert.Equal(1, Module1.MethodEditDlgIsFlagClear(dialog));
+        Assert.Equal(1, Module1.MethodEditDlgIsUnmodified(dialog));
     }
 
     [Fact]
-    public void M3_PostedUpdateReachesOnlyItsOwnDialog()
+    public void PostedUpdateReachesOnlyItsOwnDialog()
     {
         CMethodEditDlg* dialog = EditDialog(out _);
         int hwnd = Win(dialog).Handle;
@@ -188,13 +185,13 @@ public unsafe class Part001Tests
     }
 
     [Fact]
-    public void M3_ToolTipGetsMessagesOnceItHasAWindow()
+    public void ToolTipGetsMessagesOnceItHasAWindow()
     {
         CMethodEditDlg* dialog = EditDialog(out _);
         var msg = LowMemory.New<tagMSG>();
         Assert.Equal(0, Module1.MethodEditDlgPreTranslateMessage(dialog, msg));
 
-        // Fault mended: the guard stayed set after a call without a tooltip window.
+        // The guard does not stay set after a call without a tooltip window.
         NativeWindow tip = NewWindow((CWnd*)((nint)dialog + 668), Win(dialog).Handle);
         Module1.MethodEditDlgPreTranslateMessage(dialog, msg);
         Module1.MethodEditDlgPreTranslateMessage(dialog, msg);
@@ -206,7 +203,7 @@ public unsafe class Part001Tests
     [Theory]
     [InlineData(0, false)]
     [InlineData(1, true)]
-    public void M3_EventPageChangeEnablesGridAndMarksDialog(int flag, bool enabled)
+    public void EventPageChangeEnablesGridAndMarksDialog(int flag, bool enabled)
     {
         CMethodEditDlg* dialog = EditDialog(out _);
         var page = LowMemory.New<CEventPage>();
@@ -218,7 +215,7 @@ public unsafe class Part001Tests
 
         Module1.EventPageOnChange(page);
         Assert.Equal(enabled, gridWindow.Enabled);
-        Assert.Equal(0, Module1.MethodEditDlgIsFlagClear(dialog));
+        Assert.Equal(0, Module1.MethodEditDlgIsUnmodified(dialog));
 
         Assert.False(Module1.MethodEditDlgProcessEventPage(dialog));
         *(int*)((nint)dialog + 632) = (int)page;
@@ -226,7 +223,6 @@ public unsafe class Part001Tests
         Assert.Equal(1, EditorGrid.Of((nint)grid + 84).Transfers);
     }
 
-    // M4
     static void SelectMode(CModeControlDlg* dialog, int mode)
     {
         if (mode == 1) Module1.ModeControlDlgSelectMode1(dialog);
@@ -243,7 +239,7 @@ public unsafe class Part001Tests
     [InlineData(3, 1, false, 3, "001")]
     [InlineData(1, 3, true, 3, "001")]
     [InlineData(3, 2, true, 2, "010")]
-    public void M4_SelectModeAcceptedOrRefused(int stored, int chosen, bool accept, int modeAfter, string buttons)
+    public void SelectModeAcceptedOrRefused(int stored, int chosen, bool accept, int modeAfter, string buttons)
     {
         CMethodEditDlg* editor = EditDialog(out _);
         CModeControlDlg* dialog = Dialog<CModeControlDlg>(&Module1.ModeControlDlgDoDataExchange, editor);
@@ -257,21 +253,20 @@ public unsafe class Part001Tests
         SelectMode(dialog, chosen);
         Assert.Equal(modeAfter, *(int*)((nint)dialog + 1812));
         Assert.Equal(buttons, Buttons(dialog));
-        Assert.Equal(accept ? chosen : 0, Module1.MethodEditDlgGetState(editor));
-        Assert.Equal(0, Module1.MethodEditDlgIsFlagClear(editor));
+        Assert.Equal(accept ? chosen : 0, Module1.MethodEditDlgGetMode(editor));
+        Assert.Equal(0, Module1.MethodEditDlgIsUnmodified(editor));
     }
 
     [Fact]
-    public void M4_CurrentModeAgainDoesNothing()
+    public void CurrentModeAgainDoesNothing()
     {
         CMethodEditDlg* editor = EditDialog(out _);
         CModeControlDlg* dialog = Dialog<CModeControlDlg>(&Module1.ModeControlDlgDoDataExchange, editor);
         *(int*)((nint)dialog + 1812) = 2;
         Module1.ModeControlDlgSelectMode2(dialog);
-        Assert.Equal(1, Module1.MethodEditDlgIsFlagClear(editor));
+        Assert.Equal(1, Module1.MethodEditDlgIsUnmodified(editor));
     }
 
-    // M5
     static CChannelPage* ChannelPage()
     {
         CChannelPage* page = Dialog<CChannelPage>(&Module1.ChannelPageDoDataExchange);
@@ -298,7 +293,7 @@ public unsafe class Part001Tests
     [InlineData(0, 7, 0f, 5f)]
     [InlineData(0, -1, 0f, 5f)]
     [InlineData(3, 4, 0f, 5f)]
-    public void M5_TimeConstantRangePerSelection(int mode, int filter, float min, float max)
+    public void TimeConstantRangePerSelection(int mode, int filter, float min, float max)
     {
         CChannelPage* page = ChannelPage();
         Fill((CComboBox*)((nint)page + 2924), 8);
@@ -316,7 +311,7 @@ public unsafe class Part001Tests
     [InlineData(1)]
     [InlineData(2)]
     [InlineData(3)]
-    public void M5_ChannelControlsShownAndEnabledPerChannel(int channel)
+    public void ChannelControlsShownAndEnabledPerChannel(int channel)
     {
         CChannelPage* page = ChannelPage();
         Module1.ChannelPageUpdateChannelControls(page, channel, true, false);
@@ -334,7 +329,7 @@ public unsafe class Part001Tests
     }
 
     [Fact]
-    public void M5_SelectAndCheckChannelHandlers()
+    public void SelectAndCheckChannelHandlers()
     {
         CChannelPage* page = ChannelPage();
         NativeWindow.Child(Win(page).Handle, 291).Check = 1;
@@ -349,19 +344,18 @@ public unsafe class Part001Tests
         Assert.Equal(0, *(int*)((nint)page + 3456));
     }
 
-    // M6
     [Theory]
     [InlineData(0, 0, 1f, 5f)]
     [InlineData(2, 1, 1f, 5f)]
     [InlineData(0, 2, 0f, 0f)]
     [InlineData(3, 0, 0f, 0f)]
-    public void M6_ScanPageCombosAndTimeConstantRange(int mode, int selection, float min, float max)
+    public void ScanPageCombosAndTimeConstantRange(int mode, int selection, float min, float max)
     {
         CMethodEditDlg* editor = EditDialog(out CoreFLRXmlMethod* method);
         var page = Module1.New<CScanPage>(&Module1.ScanPageDoDataExchange);
         *(int*)((nint)page + 136) = (int)editor;
         Module1.CreateDialogFromId((CDialog*)page, 100, (CWnd*)editor);
-        Module1.czr((CWnd*)page, 0);
+        Module1.WndUpdateData((CWnd*)page, 0);
         Module1.XmlEnumInit((TalrelorXmlEnum*)((nint)method + 6660), 0, "1 s", "2 s", "slow");
         Module1.XmlEnumInit((TalrelorXmlEnum*)((nint)method + 6532), 0, "a", "b");
         Module1.XmlEnumInit((TalrelorXmlEnum*)((nint)method + 4400), 0, "x");
@@ -380,7 +374,7 @@ public unsafe class Part001Tests
 
         // Data exchange both ways: field to control, control edit back to field.
         *(int*)((nint)page + 200) = 7;
-        Module1.czr((CWnd*)page, 0);
+        Module1.WndUpdateData((CWnd*)page, 0);
         NativeWindow scans = NativeWindow.Child(Win(page).Handle, 353);
         Assert.Equal("7", scans.Text);
         scans.Text = "9";
@@ -388,15 +382,14 @@ public unsafe class Part001Tests
         Assert.Equal(9, *(int*)((nint)page + 200));
     }
 
-    // M7
     [Fact]
-    public void M7_AnalogOutAndAboutBoxExchangeData()
+    public void AnalogOutAndAboutBoxExchangeData()
     {
         CAnalogOutPage* page = Dialog<CAnalogOutPage>(&Module1.AnalogOutPageDoDataExchange);
         int hwnd = Win(page).Handle;
         *(int*)((nint)page + 692) = 1;
-        Module1.SetText((ATL.bd*)((nint)page + 720), "1000");
-        Module1.czr((CWnd*)page, 0);
+        Module1.SetText((ATL.CStringT*)((nint)page + 720), "1000");
+        Module1.WndUpdateData((CWnd*)page, 0);
         Assert.Equal(1, NativeWindow.Child(hwnd, 339).Check);
         Assert.Equal("1000", NativeWindow.Child(hwnd, 342).Text);
         Assert.Equal(NativeWindow.Child(hwnd, 342).Handle, Win(page, 1648).Handle);
@@ -409,15 +402,14 @@ public unsafe class Part001Tests
 
         var about = Module1.New<CAboutBoxDlg>(&Module1.AboutBoxDoDataExchange);
         Assert.Equal(1, Module1.CreateDialogFromId((CDialog*)about, 102, (CWnd*)page));
-        Module1.SetText((ATL.bd*)((nint)about + 116), "CoreFLR 1.0");
-        Module1.czr((CWnd*)about, 0);
+        Module1.SetText((ATL.CStringT*)((nint)about + 116), "CoreFLR 1.0");
+        Module1.WndUpdateData((CWnd*)about, 0);
         Assert.Equal("CoreFLR 1.0", NativeWindow.Child(Win(about).Handle, 380).Text);
         Assert.Equal(hwnd, Module1.GetParent(Win(about).Handle));
     }
 
-    // M8
     [Fact]
-    public void M8_ControlWrappersRoundTrip()
+    public void ControlWrappersRoundTrip()
     {
         var combo = LowMemory.New<CComboBox>();
         NewWindow((CWnd*)combo);
@@ -449,7 +441,7 @@ public unsafe class Part001Tests
     [Theory]
     [InlineData(0, 1)]
     [InlineData(1, 0)]
-    public void M8_EditSetSelScrollsUnlessAsked(int noScroll, int scrolls)
+    public void EditSetSelScrollsUnlessAsked(int noScroll, int scrolls)
     {
         var edit = LowMemory.New<CEdit>();
         NativeWindow e = NewWindow((CWnd*)edit);
@@ -459,7 +451,7 @@ public unsafe class Part001Tests
     }
 
     [Fact]
-    public void M8_WindowGeometryMenuAndLists()
+    public void WindowGeometryMenuAndLists()
     {
         var parent = LowMemory.New<CWnd>();
         var child = LowMemory.New<CWnd>();
@@ -492,7 +484,7 @@ public unsafe class Part001Tests
     [InlineData(0, true)]
     [InlineData(2, true)]
     [InlineData(3, false)]
-    public void M8_DWordArrayIndexChecked(int index, bool inRange)
+    public void DWordArrayIndexChecked(int index, bool inRange)
     {
         var array = LowMemory.New<CDWordArray>();
         var data = (uint*)LowMemory.Alloc(12);
@@ -509,9 +501,8 @@ public unsafe class Part001Tests
         }
     }
 
-    // M9
     [Fact]
-    public void M9_ComBstrAssignSelfKeepsNullGivesNull()
+    public void ComBstrAssignSelfKeepsNullGivesNull()
     {
         var target = LowMemory.New<ATL.CComBSTR>();
         var source = LowMemory.New<ATL.CComBSTR>();
@@ -532,7 +523,7 @@ public unsafe class Part001Tests
     }
 
     [Fact]
-    public void M9_BstrAndVariantCopies()
+    public void BstrAndVariantCopies()
     {
         var data = LowMemory.New<_bstr_t.Data_t>();
         fixed (char* s = "lamp")
@@ -557,7 +548,7 @@ public unsafe class Part001Tests
     }
 
     [Fact]
-    public void M9_FailedVariantCopyRecordsErrorAndThrows()
+    public void FailedVariantCopyRecordsErrorAndThrows()
     {
         var src = LowMemory.New<ATL.CComVariant>();
         *(short*)src = 99;
@@ -573,7 +564,7 @@ public unsafe class Part001Tests
     [Theory]
     [InlineData(-2147024882, typeof(OutOfMemoryException))]
     [InlineData(-2147467259, typeof(COMException))]
-    public void M9_ThrowHResultKinds(int hr, Type kind)
+    public void ThrowHResultKinds(int hr, Type kind)
     {
         Assert.IsType(kind, Record.Exception(() => Module1.ThrowHResult(hr)));
         Module1.CheckComError(1);
@@ -581,7 +572,7 @@ public unsafe class Part001Tests
     }
 
     [Fact]
-    public void M9_OwnershipHelpers()
+    public void OwnershipHelpers()
     {
         var ptr = LowMemory.New<dh>();
         Assert.True(Module1.ComPtrEqualsNull(Module1.ComPtrConstructNull(ptr, 0), 0));
@@ -605,7 +596,6 @@ public unsafe class Part001Tests
         Assert.Equal(1, Module1.AtlModuleUnlock(module));
     }
 
-    // M10
     [Theory]
     [InlineData(uint.MaxValue, uint.MaxValue, true)]
     [InlineData(0u, uint.MaxValue, false)]
@@ -613,7 +603,7 @@ public unsafe class Part001Tests
     [InlineData(2u, uint.MaxValue, true)]
     [InlineData(3u, uint.MaxValue, true)]
     [InlineData(1u, 1u, true)]
-    public void M10_IsSafeForManagedCodePerReason(uint reason, uint vcclrit, bool safe)
+    public void IsSafeForManagedCodePerReason(uint reason, uint vcclrit, bool safe)
     {
         Module1.__native_dllmain_reason = reason;
         Module1.__native_vcclrit_reason = vcclrit;
@@ -621,7 +611,7 @@ public unsafe class Part001Tests
     }
 
     [Fact]
-    public void M10_ExitCallbackRunsCleanupsOnceInReverse()
+    public void ExitCallbackRunsCleanupsOnceInReverse()
     {
         Module1.RegisterFirstCleanup();
         Module1.RegisterStaticCleanup1();
@@ -641,7 +631,7 @@ public unsafe class Part001Tests
     }
 
     [Fact]
-    public void M10_DomainUnloadHandledOnceAfterRegistration()
+    public void DomainUnloadHandledOnceAfterRegistration()
     {
         Module1.DomainUnload(null, EventArgs.Empty);
         Assert.Equal(0, Module1.AppExitCalls);

@@ -21,8 +21,7 @@ internal partial class Module1
     [return:MarshalAs(UnmanagedType.U1)]
     internal unsafe static bool EditorGridAcceptsRow(CMethodEditorGrid* grid, uint id, uint nRow)
     {
-        bool result = true;
-        return result;
+        return true;
     }
 
     internal unsafe static void EditorGridEmptyHandlerA(CMethodEditorGrid* grid)
@@ -61,11 +60,9 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void* DetachHandle(ATL.CHandle* handle)
     {
-        void* result;
         void* value = (void*)(*(int*)handle);
         *(int*)handle = 0;
-        result = value;
-        return result;
+        return value;
     }
 
     internal unsafe static ATL.CAtlReleaseManagedClassFactories* InitReleaseManagedClassFactories(ATL.CAtlReleaseManagedClassFactories* factories)
@@ -99,12 +96,10 @@ internal partial class Module1
     /// </summary>
     internal unsafe static HKEY__* DetachRegKey(ATL.CRegKey* regKey)
     {
-        HKEY__* result;
         HKEY__* value = (HKEY__*)(*(int*)regKey);
         *(int*)regKey = 0;
         *(int*)((nint)regKey + 4) = 0;
-        result = value;
-        return result;
+        return value;
     }
 
     /// <summary>
@@ -155,8 +150,7 @@ internal partial class Module1
     internal unsafe static uint AddRefBstrData(_bstr_t.Data_t* data)
     {
         InterlockedIncrement((int*)((nint)data + 8));
-        uint count = (uint)(*(int*)((nint)data + 8));
-        return count;
+        return (uint)(*(int*)((nint)data + 8));
     }
 
     /// <summary>
@@ -172,14 +166,12 @@ internal partial class Module1
         {
             _com_issue_error(hr);
         }
-        _variant_t* result = target;
-        return result;
+        return target;
     }
 
     internal unsafe static CRuntimeClass* ClearTableCmdGetRuntimeClass()
     {
-        CRuntimeClass* runtimeClass = cyz();
-        return runtimeClass;
+        return GXCommandGetThisClass();
     }
 
     internal unsafe static int ClearTableCmdExecute(CClearTableCmd* command, CGXGridCore* pGrid, GXCmdType ctType)
@@ -196,14 +188,12 @@ internal partial class Module1
         {
             editorGrid = 0;
         }
-        int result = bna((CMethodEditorGrid*)editorGrid, ctType, command);
-        return result;
+        return EditorGridClearTable((CMethodEditorGrid*)editorGrid, ctType, command);
     }
 
     internal unsafe static CRuntimeClass* CopyTableCmdGetRuntimeClass()
     {
-        CRuntimeClass* runtimeClass = cyz();
-        return runtimeClass;
+        return GXCommandGetThisClass();
     }
 
     internal unsafe static int CopyTableCmdExecute(CCopyTableCmd* command, CGXGridCore* pGrid, GXCmdType ctType)
@@ -217,14 +207,12 @@ internal partial class Module1
         {
             editorGrid = 0;
         }
-        int result = bne((CMethodEditorGrid*)editorGrid, ctType, command);
-        return result;
+        return EditorGridCopyTable((CMethodEditorGrid*)editorGrid, ctType, command);
     }
 
     internal unsafe static CRuntimeClass* PasteTableCmdGetRuntimeClass()
     {
-        CRuntimeClass* runtimeClass = cyz();
-        return runtimeClass;
+        return GXCommandGetThisClass();
     }
 
     internal unsafe static int PasteTableCmdExecute(CPasteTableCmd* command, CGXGridCore* pGrid, GXCmdType ctType)
@@ -238,14 +226,12 @@ internal partial class Module1
         {
             editorGrid = 0;
         }
-        int result = bnf((CMethodEditorGrid*)editorGrid, ctType, command);
-        return result;
+        return EditorGridPasteTable((CMethodEditorGrid*)editorGrid, ctType, command);
     }
 
     internal unsafe static CRuntimeClass* DeleteRowCmdGetRuntimeClass()
     {
-        CRuntimeClass* runtimeClass = cyz();
-        return runtimeClass;
+        return GXCommandGetThisClass();
     }
 
     internal unsafe static int DeleteRowCmdExecute(CDeleteRowCmd* command, CGXGridCore* pGrid, GXCmdType ctType)
@@ -259,14 +245,12 @@ internal partial class Module1
         {
             editorGrid = 0;
         }
-        int result = bnj((CMethodEditorGrid*)editorGrid, ctType, command);
-        return result;
+        return EditorGridDeleteRow((CMethodEditorGrid*)editorGrid, ctType, command);
     }
 
     internal unsafe static CRuntimeClass* AppendRowCmdGetRuntimeClass()
     {
-        CRuntimeClass* runtimeClass = cyz();
-        return runtimeClass;
+        return GXCommandGetThisClass();
     }
 
     internal unsafe static int AppendRowCmdExecute(CAppendRowCmd* command, CGXGridCore* pGrid, GXCmdType ctType)
@@ -280,14 +264,12 @@ internal partial class Module1
         {
             editorGrid = 0;
         }
-        int result = bmw((CMethodEditorGrid*)editorGrid, ctType, command);
-        return result;
+        return EditorGridAppendRow((CMethodEditorGrid*)editorGrid, ctType, command);
     }
 
     internal unsafe static CRuntimeClass* InsertRowCmdGetRuntimeClass()
     {
-        CRuntimeClass* runtimeClass = cyz();
-        return runtimeClass;
+        return GXCommandGetThisClass();
     }
 
     internal unsafe static int InsertRowCmdExecute(CInsertRowCmd* command, CGXGridCore* pGrid, GXCmdType ctType)
@@ -301,14 +283,12 @@ internal partial class Module1
         {
             editorGrid = 0;
         }
-        int result = bmr((CMethodEditorGrid*)editorGrid, ctType, command);
-        return result;
+        return EditorGridInsertRow((CMethodEditorGrid*)editorGrid, ctType, command);
     }
 
     internal unsafe static CRuntimeClass* CutRowCmdGetRuntimeClass()
     {
-        CRuntimeClass* runtimeClass = cyz();
-        return runtimeClass;
+        return GXCommandGetThisClass();
     }
 
     internal unsafe static int CutRowCmdExecute(CCutRowCmd* command, CGXGridCore* pGrid, GXCmdType ctType)
@@ -322,14 +302,12 @@ internal partial class Module1
         {
             editorGrid = 0;
         }
-        int result = bnn((CMethodEditorGrid*)editorGrid, ctType, command);
-        return result;
+        return EditorGridCutRow((CMethodEditorGrid*)editorGrid, ctType, command);
     }
 
     internal unsafe static CRuntimeClass* PasteRowCmdGetRuntimeClass()
     {
-        CRuntimeClass* runtimeClass = cyz();
-        return runtimeClass;
+        return GXCommandGetThisClass();
     }
 
     internal unsafe static int PasteRowCmdExecute(CPasteRowCmd* command, CGXGridCore* pGrid, GXCmdType ctType)
@@ -343,18 +321,17 @@ internal partial class Module1
         {
             editorGrid = 0;
         }
-        int result = bnr((CMethodEditorGrid*)editorGrid, ctType, command);
-        return result;
+        return EditorGridPasteRow((CMethodEditorGrid*)editorGrid, ctType, command);
     }
 
     internal unsafe static void InsertRowCmdDestruct(CInsertRowCmd* command)
     {
-        cyq((CGXCommand*)command);
+        GXCommandDestruct((CGXCommand*)command);
     }
 
     internal unsafe static void AppendRowCmdDestruct(CAppendRowCmd* command)
     {
-        cyq((CGXCommand*)command);
+        GXCommandDestruct((CGXCommand*)command);
     }
 
     /// <summary>
@@ -363,16 +340,16 @@ internal partial class Module1
     /// string fail.
     /// </summary>
     [return:MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool ValidateNumericValue(CMethodEditorGrid* grid, ATL.bd* newValue)
+    internal unsafe static bool ValidateNumericValue(CMethodEditorGrid* grid, ATL.CStringT* newValue)
     {
         sbyte* cursor;
         bool valid;
         sbyte decimalPoint;
         int separatorCount = 0;
-        cxa(newValue);
-        decimalPoint = cwt();
-        cwy(newValue, 46, decimalPoint);
-        cursor = czl((ATL.br*)newValue);
+        StringTrimRight(newValue);
+        decimalPoint = LocaleDecimalPoint();
+        StringReplace(newValue, 46, decimalPoint);
+        cursor = StringGetPointer((ATL.CSimpleStringT*)newValue);
         if (*cursor == 0)
         {
             return false;
@@ -419,17 +396,17 @@ internal partial class Module1
         else
         {
             // The grid core sits 84 bytes inside CMethodEditorGrid.
-            cxi((CGXGridCore*)((nint)grid + 84), nRow, nCol, flags, point);
+            GridCoreOnLButtonClickedRowCol((CGXGridCore*)((nint)grid + 84), nRow, nCol, flags, point);
             result = 1;
         }
         return result;
     }
 
     [return:MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool StringEquals(ATL.bd* str1, ATL.bd* str2)
+    internal unsafe static bool StringEquals(ATL.CStringT* str1, ATL.CStringT* str2)
     {
         int equal;
-        if (cxd(str1, czl((ATL.br*)str2)) == 0)
+        if (StringCompare(str1, StringGetPointer((ATL.CSimpleStringT*)str2)) == 0)
         {
             equal = 1;
         }
@@ -437,15 +414,14 @@ internal partial class Module1
         {
             equal = 0;
         }
-        bool result = equal != 0;
-        return result;
+        return equal != 0;
     }
 
     [return:MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool StringEquals(ATL.bd* str1, sbyte* psz2)
+    internal unsafe static bool StringEquals(ATL.CStringT* str1, sbyte* psz2)
     {
         int equal;
-        if (cxd(str1, psz2) == 0)
+        if (StringCompare(str1, psz2) == 0)
         {
             equal = 1;
         }
@@ -453,8 +429,7 @@ internal partial class Module1
         {
             equal = 0;
         }
-        bool result = equal != 0;
-        return result;
+        return equal != 0;
     }
 
     /// <summary>
@@ -477,14 +452,12 @@ internal partial class Module1
 
     internal unsafe static HINSTANCE__* AfxGetInstanceHandle()
     {
-        HINSTANCE__* instance = (HINSTANCE__*)(*(int*)((nint)AfxGetModuleState() + 8));
-        return instance;
+        return (HINSTANCE__*)(*(int*)((nint)AfxGetModuleState() + 8));
     }
 
     internal unsafe static int ModifyMenuItem(CMenu* menu, uint nPosition, uint nFlags, uint nIDNewItem, sbyte* lpszNewItem)
     {
-        int result = ModifyMenuA(*(int*)((nint)menu + 4), nPosition, nFlags, nIDNewItem, lpszNewItem);
-        return result;
+        return ModifyMenuA(*(int*)((nint)menu + 4), nPosition, nFlags, nIDNewItem, lpszNewItem);
     }
 
     /// <summary>
@@ -493,8 +466,7 @@ internal partial class Module1
     /// </summary>
     internal unsafe static CObject** ObListGetHead(CObList* list)
     {
-        CObject** head = (CObject**)(*(int*)((nint)list + 4) + 8);
-        return head;
+        return (CObject**)(*(int*)((nint)list + 4) + 8);
     }
 
     /// <summary>
@@ -511,8 +483,7 @@ internal partial class Module1
         {
             empty = 0;
         }
-        int result = empty;
-        return result;
+        return empty;
     }
 
     /// <summary>
@@ -525,8 +496,7 @@ internal partial class Module1
         {
             AfxThrowInvalidArgException();
         }
-        uint* element = (uint*)(*(int*)((nint)array + 4) + nIndex * 4);
-        return element;
+        return (uint*)(*(int*)((nint)array + 4) + nIndex * 4);
     }
 
     internal unsafe static uint* DWordArrayItem(CDWordArray* array, int nIndex)
@@ -535,8 +505,7 @@ internal partial class Module1
         {
             AfxThrowInvalidArgException();
         }
-        uint* element = (uint*)(*(int*)((nint)array + 4) + nIndex * 4);
-        return element;
+        return (uint*)(*(int*)((nint)array + 4) + nIndex * 4);
     }
 
     internal unsafe static void ObjectSerialize(CObject* obj, CArchive* ar)
@@ -567,7 +536,7 @@ internal partial class Module1
             isNull = 0;
         }
         char* copy;
-        if ((byte)isNull != 0)
+        if (isNull != 0)
         {
             copy = null;
         }
@@ -605,7 +574,7 @@ internal partial class Module1
             }
             // A null copy is an error only when the source was non-null; a null source properly
             // gives a null target. ThrowHResult turns this code into a memory exception.
-            if ((byte)sourceIsNull == 0)
+            if (sourceIsNull == 0)
             {
                 int targetIsNull;
                 if (*(int*)target == 0)
@@ -616,20 +585,18 @@ internal partial class Module1
                 {
                     targetIsNull = 0;
                 }
-                if ((byte)targetIsNull != 0)
+                if (targetIsNull != 0)
                 {
                     ThrowHResult(-2147024882);
                 }
             }
         }
-        ATL.CComBSTR* result = target;
-        return result;
+        return target;
     }
 
     internal unsafe static char* ComBstrGetPointer(ATL.CComBSTR* bstr)
     {
-        char* value = (char*)(*(int*)bstr);
-        return value;
+        return (char*)(*(int*)bstr);
     }
 
     [return:MarshalAs(UnmanagedType.U1)]
@@ -644,8 +611,7 @@ internal partial class Module1
         {
             isNull = 0;
         }
-        bool result = isNull != 0;
-        return result;
+        return isNull != 0;
     }
 
     /// <summary>
@@ -665,8 +631,7 @@ internal partial class Module1
 
     internal static int _AfxInitManaged()
     {
-        int result = 0;
-        return result;
+        return 0;
     }
 
     /// <summary>
@@ -675,14 +640,12 @@ internal partial class Module1
     internal unsafe static int CriticalSectionTerm(ATL.CComCriticalSection* section)
     {
         DeleteCriticalSection((_RTL_CRITICAL_SECTION*)section);
-        int result = 0;
-        return result;
+        return 0;
     }
 
     internal unsafe static void* AllocateObject(uint nSize)
     {
-        void* memory = @new(nSize);
-        return memory;
+        return @new(nSize);
     }
 
     internal unsafe static void ObjectDestruct(CObject* obj)
@@ -717,14 +680,12 @@ internal partial class Module1
 
     internal unsafe static sbyte* LogicErrorWhat(std.logic_error* error)
     {
-        sbyte* message = czp((std.bl*)((nint)error + 12));
-        return message;
+        return StdStringCStr((std.basic_string*)((nint)error + 12));
     }
 
     internal unsafe static sbyte* RuntimeErrorWhat(std.runtime_error* error)
     {
-        sbyte* message = czp((std.bl*)((nint)error + 12));
-        return message;
+        return StdStringCStr((std.basic_string*)((nint)error + 12));
     }
 
     internal unsafe static void RegisterStaticCleanup2()
@@ -734,21 +695,19 @@ internal partial class Module1
 
     internal unsafe static void AboutBoxDoDataExchange(CAboutBoxDlg* dialog, CDataExchange* pDX)
     {
-        DDX_Text(pDX, 380, (ATL.bd*)((nint)dialog + 116));
-        DDX_Text(pDX, 381, (ATL.bd*)((nint)dialog + 120));
-        DDX_Text(pDX, 271, (ATL.bd*)((nint)dialog + 124));
+        DDX_Text(pDX, 380, (ATL.CStringT*)((nint)dialog + 116));
+        DDX_Text(pDX, 381, (ATL.CStringT*)((nint)dialog + 120));
+        DDX_Text(pDX, 271, (ATL.CStringT*)((nint)dialog + 124));
     }
 
     internal unsafe static AFX_MSGMAP* AboutBoxGetMessageMap(CAboutBoxDlg* dialog)
     {
-        AFX_MSGMAP* messageMap = bqu();
-        return messageMap;
+        return AboutBoxGetThisMessageMap();
     }
 
     internal unsafe static int CreateDialogFromId(CDialog* dialog, uint nIDTemplate, CWnd* pParentWnd)
     {
-        int result = bqw(dialog, (ushort)nIDTemplate, pParentWnd);
-        return result;
+        return DialogCreate(dialog, (ushort)nIDTemplate, pParentWnd);
     }
 
     internal unsafe static void RegisterStaticCleanup3()
@@ -762,23 +721,20 @@ internal partial class Module1
     /// </summary>
     internal unsafe static CMethodEditDlg* AnalogOutPageGetParentDlg(CAnalogOutPage* page)
     {
-        CMethodEditDlg* parent = (CMethodEditDlg*)(*(int*)((nint)page + 136));
-        return parent;
+        return (CMethodEditDlg*)(*(int*)((nint)page + 136));
     }
 
     internal unsafe static CoreFLRXmlMethod* MethodEditDlgGetMethod(CMethodEditDlg* dialog)
     {
-        CoreFLRXmlMethod* method = (CoreFLRXmlMethod*)(*(int*)((nint)dialog + 792));
-        return method;
+        return (CoreFLRXmlMethod*)(*(int*)((nint)dialog + 792));
     }
 
-    internal unsafe static int MethodEditDlgGetState(CMethodEditDlg* dialog)
+    internal unsafe static int MethodEditDlgGetMode(CMethodEditDlg* dialog)
     {
-        int state = *(int*)((nint)dialog + 796);
-        return state;
+        return *(int*)((nint)dialog + 796);
     }
 
-    internal unsafe static int MethodEditDlgIsFlagClear(CMethodEditDlg* dialog)
+    internal unsafe static int MethodEditDlgIsUnmodified(CMethodEditDlg* dialog)
     {
         int clear;
         if (*(int*)((nint)dialog + 660) == 0)
@@ -789,8 +745,7 @@ internal partial class Module1
         {
             clear = 0;
         }
-        int result = clear;
-        return result;
+        return clear;
     }
 
     /// <summary>
@@ -809,7 +764,7 @@ internal partial class Module1
         DDX_CBIndex(pDX, 333, (int*)((nint)page + 684));
         DDX_TalrelorXmlInt(pDX, 337, (int*)((nint)page + 688));
         DDX_Check(pDX, 339, (int*)((nint)page + 692));
-        DDX_Text(pDX, 341, (ATL.bd*)((nint)page + 696));
+        DDX_Text(pDX, 341, (ATL.CStringT*)((nint)page + 696));
         DDX_Control(pDX, 387, (CWnd*)((nint)page + 724));
         DDX_Control(pDX, 331, (CWnd*)((nint)page + 808));
         DDX_Control(pDX, 333, (CWnd*)((nint)page + 892));
@@ -823,7 +778,7 @@ internal partial class Module1
         DDX_CBIndex(pDX, 334, (int*)((nint)page + 708));
         DDX_TalrelorXmlInt(pDX, 338, (int*)((nint)page + 712));
         DDX_Check(pDX, 340, (int*)((nint)page + 716));
-        DDX_Text(pDX, 342, (ATL.bd*)((nint)page + 720));
+        DDX_Text(pDX, 342, (ATL.CStringT*)((nint)page + 720));
         DDX_Control(pDX, 388, (CWnd*)((nint)page + 1228));
         DDX_Control(pDX, 332, (CWnd*)((nint)page + 1312));
         DDX_Control(pDX, 334, (CWnd*)((nint)page + 1396));
@@ -839,18 +794,17 @@ internal partial class Module1
 
     internal unsafe static AFX_MSGMAP* AnalogOutPageGetMessageMap(CAnalogOutPage* page)
     {
-        AFX_MSGMAP* messageMap = brk();
-        return messageMap;
+        return AnalogOutPageGetThisMessageMap();
     }
 
     internal unsafe static void AnalogOutPageSetModifiedA(CAnalogOutPage* page)
     {
-        czr((CWnd*)page, 1);
+        WndUpdateData((CWnd*)page, 1);
     }
 
     internal unsafe static void AnalogOutPageSetModifiedB(CAnalogOutPage* page)
     {
-        czr((CWnd*)page, 1);
+        WndUpdateData((CWnd*)page, 1);
     }
 
     internal unsafe static void AnalogOutPageEmptyHandler(CAnalogOutPage* page)
@@ -862,14 +816,12 @@ internal partial class Module1
     /// </summary>
     internal unsafe static int ComboSetCurSel(CComboBox* combo, int nSelect)
     {
-        int result = SendMessageA(*(int*)((nint)combo + 32), 334U, (uint)nSelect, 0);
-        return result;
+        return SendMessageA(*(int*)((nint)combo + 32), 334U, (uint)nSelect, 0);
     }
 
     internal unsafe static int ComboAddString(CComboBox* combo, sbyte* lpszString)
     {
-        int result = SendMessageA(*(int*)((nint)combo + 32), 323U, 0U, lpszString);
-        return result;
+        return SendMessageA(*(int*)((nint)combo + 32), 323U, 0U, lpszString);
     }
 
     internal unsafe static void ComboResetContent(CComboBox* combo)
@@ -879,8 +831,7 @@ internal partial class Module1
 
     internal unsafe static int ComboGetCurSel(CComboBox* combo)
     {
-        int result = SendMessageA(*(int*)((nint)combo + 32), 327U, 0U, 0);
-        return result;
+        return SendMessageA(*(int*)((nint)combo + 32), 327U, 0U, 0);
     }
 
     /// <summary>
@@ -889,14 +840,12 @@ internal partial class Module1
     /// </summary>
     internal unsafe static HICON__* ButtonSetIcon(CButton* button, HICON__* hIcon)
     {
-        HICON__* previous = SendMessageA(*(int*)((nint)button + 32), 247U, 1U, hIcon);
-        return previous;
+        return SendMessageA(*(int*)((nint)button + 32), 247U, 1U, hIcon);
     }
 
     internal unsafe static int SendMessage(HWND__* hWnd, uint Msg, uint wParam, int lParam)
     {
-        int result = SendMessageA(hWnd, Msg, wParam, lParam);
-        return result;
+        return SendMessageA(hWnd, Msg, wParam, lParam);
     }
 
     internal unsafe static void RegisterStaticCleanup4()
@@ -906,8 +855,7 @@ internal partial class Module1
 
     internal unsafe static CMethodEditDlg* ChannelPageGetParentDlg(CChannelPage* page)
     {
-        CMethodEditDlg* parent = (CMethodEditDlg*)(*(int*)((nint)page + 136));
-        return parent;
+        return (CMethodEditDlg*)(*(int*)((nint)page + 136));
     }
 
     /// <summary>
@@ -966,13 +914,13 @@ internal partial class Module1
         DDX_TalrelorXmlInt(pDX, 323, (int*)((nint)page + 3496));
         DDX_TalrelorXmlInt(pDX, 324, (int*)((nint)page + 3500));
         DDX_TalrelorXmlFloat(pDX, 316, (float*)((nint)page + 3504));
-        DDX_TalrelorXmlFloat(pDX, 288, (ATL.bd*)((nint)page + 3508));
+        DDX_TalrelorXmlFloat(pDX, 288, (ATL.CStringT*)((nint)page + 3508));
         DDX_CBIndex(pDX, 295, (int*)((nint)page + 3512));
         DDX_CBIndex(pDX, 296, (int*)((nint)page + 3516));
-        DDX_Text(pDX, 298, (ATL.bd*)((nint)page + 3688));
-        DDX_Text(pDX, 299, (ATL.bd*)((nint)page + 3692));
-        DDX_Text(pDX, 300, (ATL.bd*)((nint)page + 3696));
-        DDX_Text(pDX, 301, (ATL.bd*)((nint)page + 3700));
+        DDX_Text(pDX, 298, (ATL.CStringT*)((nint)page + 3688));
+        DDX_Text(pDX, 299, (ATL.CStringT*)((nint)page + 3692));
+        DDX_Text(pDX, 300, (ATL.CStringT*)((nint)page + 3696));
+        DDX_Text(pDX, 301, (ATL.CStringT*)((nint)page + 3700));
         DDX_Control(pDX, 376, (CWnd*)((nint)page + 1032));
         DDX_Control(pDX, 377, (CWnd*)((nint)page + 1116));
         DDX_Control(pDX, 378, (CWnd*)((nint)page + 1200));
@@ -982,8 +930,7 @@ internal partial class Module1
 
     internal unsafe static AFX_MSGMAP* ChannelPageGetMessageMap(CChannelPage* page)
     {
-        AFX_MSGMAP* messageMap = bsv();
-        return messageMap;
+        return ChannelPageGetThisMessageMap();
     }
 
     /// <summary>
@@ -1005,12 +952,12 @@ internal partial class Module1
         {
             enableFirst = 0;
         }
-        dbw(*(int*)((nint)page + 3704 + channel * 48 + 4), enableFirst);
-        dbw(*(int*)((nint)page + 3704 + channel * 48 + 8), (byte)(enabled ? 1 : 0));
-        dbw(*(int*)((nint)page + 3704 + channel * 48 + 12), (byte)(enabled ? 1 : 0));
-        dbw(*(int*)((nint)page + 3704 + channel * 48 + 16), (byte)(enabled ? 1 : 0));
-        dbw(*(int*)((nint)page + 3704 + channel * 48 + 20), (byte)(enabled ? 1 : 0));
-        dbw(*(int*)((nint)page + 3704 + channel * 48 + 24), (byte)(enabled ? 1 : 0));
+        WndEnableWindow(*(int*)((nint)page + 3704 + channel * 48 + 4), enableFirst);
+        WndEnableWindow(*(int*)((nint)page + 3704 + channel * 48 + 8), enabled ? 1 : 0);
+        WndEnableWindow(*(int*)((nint)page + 3704 + channel * 48 + 12), enabled ? 1 : 0);
+        WndEnableWindow(*(int*)((nint)page + 3704 + channel * 48 + 16), enabled ? 1 : 0);
+        WndEnableWindow(*(int*)((nint)page + 3704 + channel * 48 + 20), enabled ? 1 : 0);
+        WndEnableWindow(*(int*)((nint)page + 3704 + channel * 48 + 24), enabled ? 1 : 0);
         // Visible controls get 5 and hidden ones get 0.
         if (visible && channel > 0)
         {
@@ -1020,7 +967,7 @@ internal partial class Module1
         {
             showFirst = 0;
         }
-        daf(*(int*)((nint)page + 3704 + channel * 48 + 4), showFirst);
+        WndShowWindow(*(int*)((nint)page + 3704 + channel * 48 + 4), showFirst);
         if (visible)
         {
             showSecond = 5;
@@ -1029,7 +976,7 @@ internal partial class Module1
         {
             showSecond = 0;
         }
-        daf(*(int*)((nint)page + 3704 + channel * 48 + 8), showSecond);
+        WndShowWindow(*(int*)((nint)page + 3704 + channel * 48 + 8), showSecond);
         if (visible)
         {
             showThird = 5;
@@ -1038,7 +985,7 @@ internal partial class Module1
         {
             showThird = 0;
         }
-        daf(*(int*)((nint)page + 3704 + channel * 48 + 12), showThird);
+        WndShowWindow(*(int*)((nint)page + 3704 + channel * 48 + 12), showThird);
         if (visible)
         {
             showFourth = 5;
@@ -1047,7 +994,7 @@ internal partial class Module1
         {
             showFourth = 0;
         }
-        daf(*(int*)((nint)page + 3704 + channel * 48 + 16), showFourth);
+        WndShowWindow(*(int*)((nint)page + 3704 + channel * 48 + 16), showFourth);
         if (visible)
         {
             showFifth = 5;
@@ -1056,7 +1003,7 @@ internal partial class Module1
         {
             showFifth = 0;
         }
-        daf(*(int*)((nint)page + 3704 + channel * 48 + 20), showFifth);
+        WndShowWindow(*(int*)((nint)page + 3704 + channel * 48 + 20), showFifth);
         if (visible)
         {
             showSixth = 5;
@@ -1065,18 +1012,18 @@ internal partial class Module1
         {
             showSixth = 0;
         }
-        daf(*(int*)((nint)page + 3704 + channel * 48 + 24), showSixth);
+        WndShowWindow(*(int*)((nint)page + 3704 + channel * 48 + 24), showSixth);
         // Channels 2 and 3 each also own two extra controls, bound to IDs 376 to 379 in
         // ChannelPageDoDataExchange. These follow visible only.
         if (channel == 2)
         {
-            daf((CWnd*)((nint)page + 1032), (byte)(visible ? 1 : 0));
-            daf((CWnd*)((nint)page + 1116), (byte)(visible ? 1 : 0));
+            WndShowWindow((CWnd*)((nint)page + 1032), visible ? 1 : 0);
+            WndShowWindow((CWnd*)((nint)page + 1116), visible ? 1 : 0);
         }
         if (channel == 3)
         {
-            daf((CWnd*)((nint)page + 1200), (byte)(visible ? 1 : 0));
-            daf((CWnd*)((nint)page + 1284), (byte)(visible ? 1 : 0));
+            WndShowWindow((CWnd*)((nint)page + 1200), visible ? 1 : 0);
+            WndShowWindow((CWnd*)((nint)page + 1284), visible ? 1 : 0);
         }
     }
 
@@ -1085,42 +1032,42 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void ChannelPageOnCheckChannel1(CChannelPage* page)
     {
-        btk(page, 0, true);
+        ChannelPageOnChannelCheck(page, 0, true);
     }
 
     internal unsafe static void ChannelPageOnCheckChannel2(CChannelPage* page)
     {
-        btk(page, 1, true);
+        ChannelPageOnChannelCheck(page, 1, true);
     }
 
     internal unsafe static void ChannelPageOnCheckChannel3(CChannelPage* page)
     {
-        btk(page, 2, true);
+        ChannelPageOnChannelCheck(page, 2, true);
     }
 
     internal unsafe static void ChannelPageOnCheckChannel4(CChannelPage* page)
     {
-        btk(page, 3, true);
+        ChannelPageOnChannelCheck(page, 3, true);
     }
 
     internal unsafe static void ChannelPageOnSelectChannel1(CChannelPage* page)
     {
-        bts(page, 0);
+        ChannelPageSelectChannel(page, 0);
     }
 
     internal unsafe static void ChannelPageOnSelectChannel2(CChannelPage* page)
     {
-        bts(page, 1);
+        ChannelPageSelectChannel(page, 1);
     }
 
     internal unsafe static void ChannelPageOnSelectChannel3(CChannelPage* page)
     {
-        bts(page, 2);
+        ChannelPageSelectChannel(page, 2);
     }
 
     internal unsafe static void ChannelPageOnSelectChannel4(CChannelPage* page)
     {
-        bts(page, 3);
+        ChannelPageSelectChannel(page, 3);
     }
 
     /// <summary>
@@ -1176,24 +1123,24 @@ internal partial class Module1
 
     internal unsafe static void ChannelPageSetModifiedA(CChannelPage* page)
     {
-        czr((CWnd*)page, 1);
+        WndUpdateData((CWnd*)page, 1);
     }
 
     internal unsafe static void ChannelPageSetModifiedB(CChannelPage* page)
     {
-        czr((CWnd*)page, 1);
+        WndUpdateData((CWnd*)page, 1);
     }
 
     internal unsafe static void ChannelPageSetModifiedC(CChannelPage* page)
     {
-        czr((CWnd*)page, 1);
+        WndUpdateData((CWnd*)page, 1);
     }
 
     [return:MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool StringNotEquals(ATL.bd* str1, ATL.bd* str2)
+    internal unsafe static bool StringNotEquals(ATL.CStringT* str1, ATL.CStringT* str2)
     {
         int different;
-        if (cxd(str1, czl((ATL.br*)str2)) != 0)
+        if (StringCompare(str1, StringGetPointer((ATL.CSimpleStringT*)str2)) != 0)
         {
             different = 1;
         }
@@ -1201,15 +1148,14 @@ internal partial class Module1
         {
             different = 0;
         }
-        bool result = different != 0;
-        return result;
+        return different != 0;
     }
 
     [return:MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool StringNotEquals(ATL.bd* str1, sbyte* psz2)
+    internal unsafe static bool StringNotEquals(ATL.CStringT* str1, sbyte* psz2)
     {
         int different;
-        if (cxd(str1, psz2) != 0)
+        if (StringCompare(str1, psz2) != 0)
         {
             different = 1;
         }
@@ -1217,8 +1163,7 @@ internal partial class Module1
         {
             different = 0;
         }
-        bool result = different != 0;
-        return result;
+        return different != 0;
     }
 
     internal unsafe static void ButtonSetCheck(CButton* button, int nCheck)
@@ -1228,14 +1173,12 @@ internal partial class Module1
 
     internal unsafe static int ButtonGetCheck(CButton* button)
     {
-        int result = SendMessageA(*(int*)((nint)button + 32), 240U, 0U, 0);
-        return result;
+        return SendMessageA(*(int*)((nint)button + 32), 240U, 0U, 0);
     }
 
     internal unsafe static int ComboGetCount(CComboBox* combo)
     {
-        int result = SendMessageA(*(int*)((nint)combo + 32), 326U, 0U, 0);
-        return result;
+        return SendMessageA(*(int*)((nint)combo + 32), 326U, 0U, 0);
     }
 
     internal unsafe static void GXInit(sbyte* pszLang, sbyte* pszPath)
@@ -1253,8 +1196,7 @@ internal partial class Module1
     /// </summary>
     internal unsafe static int AtlModuleLock(ATL.CAtlModule* module)
     {
-        int count = InterlockedIncrement((int*)((nint)module + 8));
-        return count;
+        return InterlockedIncrement((int*)((nint)module + 8));
     }
 
     /// <summary>
@@ -1262,7 +1204,6 @@ internal partial class Module1
     /// </summary>
     internal unsafe static int AtlModuleUnlock(ATL.CAtlModule* module)
     {
-        int count = InterlockedDecrement((int*)((nint)module + 8));
-        return count;
+        return InterlockedDecrement((int*)((nint)module + 8));
     }
 }

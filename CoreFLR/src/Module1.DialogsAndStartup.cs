@@ -8,10 +8,10 @@ internal partial class Module1
     {
         bool result;
         // A zero at offset 904 means there is no child to process, so the method returns false
-        // without calling cjl.
+        // without calling EditorGridTransferCurrentCell.
         if (*(int*)((nint)self + 904) != 0)
         {
-            cjl(*(int*)((nint)self + 904));
+            EditorGridTransferCurrentCell(*(int*)((nint)self + 904));
             result = true;
         }
         else
@@ -32,24 +32,23 @@ internal partial class Module1
         }
         else
         {
-            result = dfu((CWnd*)self);
+            result = WndDefault((CWnd*)self);
         }
         return result;
     }
 
     internal unsafe static int EventPageDefWindowProc(CEventPage* self, uint wParam, int lParam)
     {
-        int result = dfv((CWnd*)self, wParam, lParam);
-        return result;
+        return WndDefWindowProc((CWnd*)self, wParam, lParam);
     }
 
     /// <summary>
-    /// The flag at offset 816 is read only after czr runs, so bof receives the value as it stands
-    /// after that call.
+    /// The flag at offset 816 is read only after WndUpdateData runs, so EditorGridEnableGrid
+    /// receives the value as it stands after that call.
     /// </summary>
     internal unsafe static void EventPageOnChange(CEventPage* self)
     {
-        czr((CWnd*)self, 1);
+        WndUpdateData((CWnd*)self, 1);
         bool enabled;
         if (*(int*)((nint)self + 816) != 0)
         {
@@ -59,15 +58,15 @@ internal partial class Module1
         {
             enabled = false;
         }
-        bof(*(int*)((nint)self + 904), enabled);
+        EditorGridEnableGrid(*(int*)((nint)self + 904), enabled);
         // Offset 136 holds the owning method edit dialog, the same slot ScanPageGetMethodEditDlg
         // reads.
-        cor((CMethodEditDlg*)*(int*)((nint)self + 136), 1);
+        MethodEditDlgSetModified((CMethodEditDlg*)*(int*)((nint)self + 136), 1);
     }
 
     internal unsafe static void EventPageUpdateData(CEventPage* self)
     {
-        czr((CWnd*)self, 1);
+        WndUpdateData((CWnd*)self, 1);
     }
 
     internal unsafe static void WndGetWindowRect(CWnd* self, tagRECT* lpRect)
@@ -77,13 +76,12 @@ internal partial class Module1
 
     internal unsafe static int WndOnNcActivate(CWnd* self, int bActive)
     {
-        int result = dfu(self);
-        return result;
+        return WndDefault(self);
     }
 
     internal unsafe static void WndOnSize(CWnd* self, uint nType, int cx, int cy)
     {
-        dfu(self);
+        WndDefault(self);
     }
 
     /// <summary>
@@ -91,7 +89,7 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void RegisterFirstCleanup()
     {
-        _atexit_m((delegate*<void>)(&cmx));
+        _atexit_m(&cmx);
     }
 
     /// <summary>
@@ -108,15 +106,13 @@ internal partial class Module1
         {
             _com_issue_error(-2147024882);
         }
-        _bstr_t.Data_t* result = self;
-        return result;
+        return self;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal unsafe static bool MethodEditDlgQuery(CMethodEditDlg* self)
     {
-        bool result = false;
-        return result;
+        return false;
     }
 
     internal unsafe static void MethodEditDlgDoDataExchange(CMethodEditDlg* self, CDataExchange* pDX)
@@ -126,7 +122,7 @@ internal partial class Module1
         // 608.
         if (*(int*)((nint)self + 664) != 0)
         {
-            cnv(self, (uint)(*(int*)((nint)self + 664)));
+            MethodEditDlgUpdateControl(self, (uint)(*(int*)((nint)self + 664)));
         }
         else
         {
@@ -140,42 +136,41 @@ internal partial class Module1
 
     internal unsafe static void MethodEditDlgSaveMethod(CMethodEditDlg* self, _bstr_t* dest)
     {
-        // The method at offset 792 is written to dest, then cor is called with 0, while edit paths
-        // call it with 1.
-        cbp(dest, dgm(*(int*)((nint)self + 792)));
-        cor(self, 0);
+        // The method at offset 792 is written to dest, then MethodEditDlgSetModified is called
+        // with 0, while edit paths call it with 1.
+        AssignBstr(dest, CoreFLRXmlMethodGetXml(*(int*)((nint)self + 792)));
+        MethodEditDlgSetModified(self, 0);
     }
 
     /// <summary>
     /// Both the float and the enum are compared first. Both are written back together only if
-    /// either differs, so an unchanged method is left untouched and cor(self, 1) is not called. For
-    /// example, if only the mode at offset 796 changed, the float is rewritten with its current
-    /// value as well.
+    /// either differs, so an unchanged method is left untouched and
+    /// MethodEditDlgSetModified(self, 1) is not called. For example, if only the mode at offset
+    /// 796 changed, the float is rewritten with its current value as well.
     /// </summary>
     internal unsafe static void MethodEditDlgApplyChanges(CMethodEditDlg* self)
     {
         bool changed = false;
         CoreFLRXmlMethod* method = (CoreFLRXmlMethod*)*(int*)((nint)self + 792);
-        if (dbd((TalrelorXmlFloat*)((nint)method + 80), *(float*)((nint)self + 608)))
+        if (XmlFloatNotEquals((TalrelorXmlFloat*)((nint)method + 80), *(float*)((nint)self + 608)))
         {
             changed = true;
         }
-        if (das((TalrelorXmlEnum*)((nint)method + 208)) != *(int*)((nint)self + 796))
+        if (XmlEnumGetValue((TalrelorXmlEnum*)((nint)method + 208)) != *(int*)((nint)self + 796))
         {
             changed = true;
         }
         if (changed)
         {
-            dbu((TalrelorXmlFloat*)((nint)method + 80), *(float*)((nint)self + 608));
-            dac((TalrelorXmlEnum*)((nint)method + 208), *(int*)((nint)self + 796));
-            cor(self, 1);
+            XmlFloatAssign((TalrelorXmlFloat*)((nint)method + 80), *(float*)((nint)self + 608));
+            XmlEnumAssign((TalrelorXmlEnum*)((nint)method + 208), *(int*)((nint)self + 796));
+            MethodEditDlgSetModified(self, 1);
         }
     }
 
     internal unsafe static AFX_MSGMAP* MethodEditDlgGetMessageMap(CMethodEditDlg* self)
     {
-        AFX_MSGMAP* result = cnm();
-        return result;
+        return MethodEditDlgGetThisMessageMap();
     }
 
     /// <summary>
@@ -198,11 +193,10 @@ internal partial class Module1
         if ((nint)(nuint)(uint)hwndCaller == (nint)hwnd)
         {
             *(int*)((nint)self + 664) = (int)id;
-            czr((CWnd*)self, 1);
+            WndUpdateData((CWnd*)self, 1);
             *(int*)((nint)self + 664) = 0;
         }
-        int result = 0;
-        return result;
+        return 0;
     }
 
     internal unsafe static void MethodEditDlgPostUpdate(CMethodEditDlg* self)
@@ -221,32 +215,31 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// azt is set before the tooltip calls, so a nested call made while they run skips the relay.
-    /// The tooltip at offset 668 is used only if it has a window. Default dialog processing's
-    /// result is returned.
+    /// InToolTipRelay is set before the tooltip calls, so a nested call made while they run skips
+    /// the relay. The tooltip at offset 668 is used only if it has a window. Default dialog
+    /// processing's result is returned.
     /// </summary>
     internal unsafe static int MethodEditDlgPreTranslateMessage(CMethodEditDlg* self, tagMSG* pMsg)
     {
         int result;
-        if (!azt)
+        if (!InToolTipRelay)
         {
-            azt = true;
+            InToolTipRelay = true;
             if (*(int*)((nint)self + 668 + 32) != 0)
             {
                 SendMessageA(*(int*)((nint)self + 668 + 32), 1025u, 1u, 0);
                 SendMessageA(*(int*)((nint)self + 668 + 32), 1031u, 0u, pMsg);
             }
-            azt = false;
+            InToolTipRelay = false;
         }
-        result = dfx((CDialog*)self, pMsg);
+        result = DialogPreTranslateMessage((CDialog*)self, pMsg);
         return result;
     }
 
     internal unsafe static int MethodEditDlgOnUserMessage(CMethodEditDlg* self, uint wParam, int lParam)
     {
-        dbq((CWnd*)self);
-        int result = 0;
-        return result;
+        WndUpdateWindow((CWnd*)self);
+        return 0;
     }
 
     /// <summary>
@@ -269,8 +262,7 @@ internal partial class Module1
 
     internal unsafe static AFX_MSGMAP* ModeControlDlgGetMessageMap(CModeControlDlg* self)
     {
-        AFX_MSGMAP* result = cof();
-        return result;
+        return ModeControlDlgGetThisMessageMap();
     }
 
     internal unsafe static void ModeControlDlgDoDataExchange(CModeControlDlg* self, CDataExchange* pDX)
@@ -291,7 +283,8 @@ internal partial class Module1
 
     /// <summary>
     /// Offset 1812 holds the current mode, 1 to 3, and choosing the mode already in place does
-    /// nothing. cor(methodEditDlg, 1) runs before cnq, even when the change is then refused.
+    /// nothing. MethodEditDlgSetModified(methodEditDlg, 1) runs before MethodEditDlgChangeMode,
+    /// even when the change is then refused.
     /// </summary>
     internal unsafe static void ModeControlDlgSelectMode1(CModeControlDlg* self)
     {
@@ -299,16 +292,16 @@ internal partial class Module1
         {
             int mode;
             // The parent window's object is used as the method edit dialog.
-            var methodEditDlg = (CMethodEditDlg*)dgq(GetParent(*(int*)((nint)self + 32)));
-            cor(methodEditDlg, 1);
+            var methodEditDlg = (CMethodEditDlg*)WndFromHandle(GetParent(*(int*)((nint)self + 32)));
+            MethodEditDlgSetModified(methodEditDlg, 1);
             // On acceptance only the other two buttons are unchecked, and the stored mode is
-            // updated before cos runs.
-            if (cnq(methodEditDlg, 1))
+            // updated before MethodEditDlgRefreshPages runs.
+            if (MethodEditDlgChangeMode(methodEditDlg, 1))
             {
                 *(int*)((nint)self + 1812) = 1;
                 SendMessageA(*(int*)((nint)self + 200 + 32), 241u, 0u, 0);
                 SendMessageA(*(int*)((nint)self + 284 + 32), 241u, 0u, 0);
-                cos(methodEditDlg);
+                MethodEditDlgRefreshPages(methodEditDlg);
             }
             else
             {
@@ -345,14 +338,14 @@ internal partial class Module1
         if (*(int*)((nint)self + 1812) != 2)
         {
             int mode;
-            var methodEditDlg = (CMethodEditDlg*)dgq(GetParent(*(int*)((nint)self + 32)));
-            cor(methodEditDlg, 1);
-            if (cnq(methodEditDlg, 2))
+            var methodEditDlg = (CMethodEditDlg*)WndFromHandle(GetParent(*(int*)((nint)self + 32)));
+            MethodEditDlgSetModified(methodEditDlg, 1);
+            if (MethodEditDlgChangeMode(methodEditDlg, 2))
             {
                 *(int*)((nint)self + 1812) = 2;
                 SendMessageA(*(int*)((nint)self + 116 + 32), 241u, 0u, 0);
                 SendMessageA(*(int*)((nint)self + 284 + 32), 241u, 0u, 0);
-                cos(methodEditDlg);
+                MethodEditDlgRefreshPages(methodEditDlg);
             }
             else
             {
@@ -387,14 +380,14 @@ internal partial class Module1
         if (*(int*)((nint)self + 1812) != 3)
         {
             int mode;
-            var methodEditDlg = (CMethodEditDlg*)dgq(GetParent(*(int*)((nint)self + 32)));
-            cor(methodEditDlg, 1);
-            if (cnq(methodEditDlg, 3))
+            var methodEditDlg = (CMethodEditDlg*)WndFromHandle(GetParent(*(int*)((nint)self + 32)));
+            MethodEditDlgSetModified(methodEditDlg, 1);
+            if (MethodEditDlgChangeMode(methodEditDlg, 3))
             {
                 *(int*)((nint)self + 1812) = 3;
                 SendMessageA(*(int*)((nint)self + 116 + 32), 241u, 0u, 0);
                 SendMessageA(*(int*)((nint)self + 200 + 32), 241u, 0u, 0);
-                cos(methodEditDlg);
+                MethodEditDlgRefreshPages(methodEditDlg);
             }
             else
             {
@@ -433,8 +426,7 @@ internal partial class Module1
     {
         SendMessageA(*(int*)((nint)self + 1700 + 32), 1025u, 1u, 0);
         SendMessageA(*(int*)((nint)self + 1700 + 32), 1031u, 0u, pMsg);
-        int result = dfx((CDialog*)self, pMsg);
-        return result;
+        return DialogPreTranslateMessage((CDialog*)self, pMsg);
     }
 
     /// <summary>
@@ -448,8 +440,7 @@ internal partial class Module1
         {
             _com_issue_error(-2147467261);
         }
-        dh* result = self;
-        return result;
+        return self;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -501,8 +492,7 @@ internal partial class Module1
         {
             isNull = 0;
         }
-        bool result = isNull != 0;
-        return result;
+        return isNull != 0;
     }
 
     /// <summary>
@@ -519,13 +509,12 @@ internal partial class Module1
 
     internal unsafe static void WndOnMouseMove(CWnd* self, uint nFlags, CPoint point)
     {
-        dfu(self);
+        WndDefault(self);
     }
 
     internal unsafe static int WndOnCreate(CWnd* self, tagCREATESTRUCTA* lpCreateStruct)
     {
-        int result = dfu(self);
-        return result;
+        return WndDefault(self);
     }
 
     internal unsafe static void ToolTipRelayEvent(CToolTipCtrl* self, tagMSG* lpMsg)
@@ -535,8 +524,7 @@ internal partial class Module1
 
     internal unsafe static CWnd* WndChildWindowFromPoint(CWnd* self, tagPOINT point)
     {
-        CWnd* result = dgq(ChildWindowFromPoint(*(int*)((nint)self + 32), point));
-        return result;
+        return WndFromHandle(ChildWindowFromPoint(*(int*)((nint)self + 32), point));
     }
 
     internal unsafe static CPoint* PointConstruct(CPoint* self, int initX, int initY)
@@ -548,7 +536,7 @@ internal partial class Module1
 
     internal unsafe static void WndOnSysCommand(CWnd* self, uint nID, int lParam)
     {
-        dfu(self);
+        WndDefault(self);
     }
 
     internal unsafe static void WndSetRedraw(CWnd* self, int bRedraw)
@@ -562,8 +550,7 @@ internal partial class Module1
     /// </summary>
     internal unsafe static int RectWidth(CRect* self)
     {
-        int result = *(int*)((nint)self + 8) - *(int*)self;
-        return result;
+        return *(int*)((nint)self + 8) - *(int*)self;
     }
 
     /// <summary>
@@ -572,26 +559,22 @@ internal partial class Module1
     /// </summary>
     internal unsafe static int RectHeight(CRect* self)
     {
-        int result = *(int*)((nint)self + 12) - *(int*)((nint)self + 4);
-        return result;
+        return *(int*)((nint)self + 12) - *(int*)((nint)self + 4);
     }
 
     internal unsafe static int WndPostMessage(CWnd* self, uint message, uint wParam, int lParam)
     {
-        int result = PostMessageA(*(int*)((nint)self + 32), message, wParam, lParam);
-        return result;
+        return PostMessageA(*(int*)((nint)self + 32), message, wParam, lParam);
     }
 
     internal unsafe static CMenu* WndGetSystemMenu(CWnd* self, int bRevert)
     {
-        CMenu* result = dey(GetSystemMenu(*(int*)((nint)self + 32), bRevert));
-        return result;
+        return MenuFromHandle(GetSystemMenu(*(int*)((nint)self + 32), bRevert));
     }
 
     internal unsafe static HICON__* WndSetIcon(CWnd* self, HICON__* hIcon, int bBigIcon)
     {
-        HICON__* result = (HICON__*)SendMessageA(*(int*)((nint)self + 32), 128u, (uint)bBigIcon, hIcon);
-        return result;
+        return SendMessageA(*(int*)((nint)self + 32), 128u, (uint)bBigIcon, hIcon);
     }
 
     /// <summary>
@@ -599,8 +582,7 @@ internal partial class Module1
     /// </summary>
     internal unsafe static tagRECT* RectToTagRect(CRect* self)
     {
-        tagRECT* result = (tagRECT*)self;
-        return result;
+        return (tagRECT*)self;
     }
 
     internal unsafe static CRect* RectSelf(CRect* self)
@@ -621,8 +603,7 @@ internal partial class Module1
 
     internal unsafe static CWnd* WndGetParent(CWnd* self)
     {
-        CWnd* result = dgq(GetParent(*(int*)((nint)self + 32)));
-        return result;
+        return WndFromHandle(GetParent(*(int*)((nint)self + 32)));
     }
 
     /// <summary>
@@ -639,8 +620,7 @@ internal partial class Module1
         {
             handle = *(int*)((nint)self + 32);
         }
-        HWND__* result = (HWND__*)handle;
-        return result;
+        return (HWND__*)handle;
     }
 
     internal unsafe static void WndGetClientRect(CWnd* self, tagRECT* lpRect)
@@ -658,13 +638,12 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void RegisterSecondCleanup()
     {
-        _atexit_m((delegate*<void>)(&cps));
+        _atexit_m(&cps);
     }
 
     internal unsafe static CMethodEditDlg* ScanPageGetMethodEditDlg(CScanPage* self)
     {
-        CMethodEditDlg* result = (CMethodEditDlg*)*(int*)((nint)self + 136);
-        return result;
+        return (CMethodEditDlg*)*(int*)((nint)self + 136);
     }
 
     internal unsafe static void ScanPageDoDataExchange(CScanPage* self, CDataExchange* pDX)
@@ -704,8 +683,8 @@ internal partial class Module1
         DDX_CBIndex(pDX, 314, (int*)((nint)self + 248));
         DDX_CBIndex(pDX, 307, (int*)((nint)self + 252));
         DDX_TalrelorXmlFloat(pDX, 316, (float*)((nint)self + 256));
-        DDX_TalrelorXmlFloat(pDX, 288, (ATL.bd*)((nint)self + 260));
-        DDX_Text(pDX, 214, (ATL.bd*)((nint)self + 264));
+        DDX_TalrelorXmlFloat(pDX, 288, (ATL.CStringT*)((nint)self + 260));
+        DDX_Text(pDX, 214, (ATL.CStringT*)((nint)self + 264));
         DDX_Control(pDX, 391, (CWnd*)((nint)self + 4600));
         DDX_Control(pDX, 467, (CWnd*)((nint)self + 272));
         DDX_Control(pDX, 466, (CWnd*)((nint)self + 356));
@@ -738,8 +717,7 @@ internal partial class Module1
 
     internal unsafe static AFX_MSGMAP* ScanPageGetMessageMap(CScanPage* self)
     {
-        AFX_MSGMAP* result = cqb();
-        return result;
+        return ScanPageGetThisMessageMap();
     }
 
     /// <summary>
@@ -748,11 +726,11 @@ internal partial class Module1
     /// </summary>
     internal unsafe static void ScanPageFillCombos(CScanPage* self)
     {
-        CoreFLRXmlMethod* method = cqr(self);
-        dal((TalrelorXmlEnum*)((nint)method + 6660), (CComboBox*)((nint)self + 4264), 0, false);
-        dal((TalrelorXmlEnum*)((nint)method + 6532), (CComboBox*)((nint)self + 4348), 0, false);
-        dal((TalrelorXmlEnum*)((nint)method + 4400), (CComboBox*)((nint)self + 3464), 0, false);
-        dal((TalrelorXmlEnum*)((nint)method + 4024), (CComboBox*)((nint)self + 3212), 0, false);
+        CoreFLRXmlMethod* method = ScanPageGetMethod(self);
+        XmlEnumFillCombo((TalrelorXmlEnum*)((nint)method + 6660), (CComboBox*)((nint)self + 4264), 0, false);
+        XmlEnumFillCombo((TalrelorXmlEnum*)((nint)method + 6532), (CComboBox*)((nint)self + 4348), 0, false);
+        XmlEnumFillCombo((TalrelorXmlEnum*)((nint)method + 4400), (CComboBox*)((nint)self + 3464), 0, false);
+        XmlEnumFillCombo((TalrelorXmlEnum*)((nint)method + 4024), (CComboBox*)((nint)self + 3212), 0, false);
     }
 
     /// <summary>
@@ -783,12 +761,12 @@ internal partial class Module1
 
     internal unsafe static void ScanPageOnEditChange(CScanPage* self)
     {
-        czr((CWnd*)self, 1);
+        WndUpdateData((CWnd*)self, 1);
     }
 
     internal unsafe static void ScanPageOnComboChange(CScanPage* self)
     {
-        czr((CWnd*)self, 1);
+        WndUpdateData((CWnd*)self, 1);
     }
 
     /// <summary>
@@ -808,7 +786,7 @@ internal partial class Module1
         {
             sourceIsNull = 0;
         }
-        if ((byte)sourceIsNull == 0)
+        if (sourceIsNull == 0)
         {
             int copyIsNull;
             if (*(int*)self == 0)
@@ -819,18 +797,17 @@ internal partial class Module1
             {
                 copyIsNull = 0;
             }
-            if ((byte)copyIsNull != 0)
+            if (copyIsNull != 0)
             {
-                bpw(-2147024882);
+                AtlThrow(-2147024882);
             }
         }
-        ATL.CComBSTR* result = self;
-        return result;
+        return self;
     }
 
     /// <summary>
     /// The type is cleared to 0 first so VariantCopy sees an empty destination. On failure the
-    /// destination records type 10 and the HRESULT at offset 8 before bpw is called.
+    /// destination records type 10 and the HRESULT at offset 8 before AtlThrow is called.
     /// </summary>
     [System.Runtime.CompilerServices.SpecialName]
     internal unsafe static ATL.CComVariant* ComVariantCopyConstruct(ATL.CComVariant* self, ATL.CComVariant* varSrc)
@@ -841,10 +818,9 @@ internal partial class Module1
         {
             *(short*)self = 10;
             *(int*)((nint)self + 8) = hr;
-            bpw(hr);
+            AtlThrow(hr);
         }
-        ATL.CComVariant* result = self;
-        return result;
+        return self;
     }
 
     /// <summary>
@@ -852,8 +828,7 @@ internal partial class Module1
     /// </summary>
     internal unsafe static int ComVariantInternalCopy(ATL.CComVariant* self, tagVARIANT* pSrc)
     {
-        int hr = VariantCopy((tagVARIANT*)self, pSrc);
-        return hr;
+        return VariantCopy((tagVARIANT*)self, pSrc);
     }
 
     internal unsafe static void ComVariantCopyOrThrow(ATL.CComVariant* self, tagVARIANT* pSrc)
@@ -863,7 +838,7 @@ internal partial class Module1
         {
             *(short*)self = 10;
             *(int*)((nint)self + 8) = hr;
-            bpw(hr);
+            AtlThrow(hr);
         }
     }
 
@@ -877,7 +852,7 @@ internal partial class Module1
     [System.Runtime.CompilerServices.SpecialName]
     internal unsafe static CArchive* ArchiveAssign(CArchive* self, CArchive* arSrc)
     {
-        cxb((ATL.bd*)((nint)self + 20));
+        StringEmpty((ATL.CStringT*)((nint)self + 20));
         return self;
     }
 
@@ -930,7 +905,7 @@ internal partial class Module1
     internal unsafe static void RawDllMainAttach()
     {
         RawDllMain(0, 1u, 0);
-        _atexit_m((delegate*<void>)(&RawDllMainDetach));
+        _atexit_m(&RawDllMainDetach);
     }
 
     internal unsafe static void RawDllMainDetach()
@@ -953,19 +928,19 @@ internal partial class Module1
         {
             state = 1;
         }
-        return (byte)state != 0;
+        return state != 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool IsInProcessAttach()
     {
-        return (byte)(__native_dllmain_reason == 1u ? 1 : 0) != 0;
+        return __native_dllmain_reason == 1u;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool IsInProcessDetach()
     {
-        return (byte)(__native_dllmain_reason == 0u ? 1 : 0) != 0;
+        return __native_dllmain_reason == 0u;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -980,7 +955,7 @@ internal partial class Module1
         {
             state = 1;
         }
-        return (byte)state != 0;
+        return state != 0;
     }
 
     /// <summary>
@@ -1000,7 +975,7 @@ internal partial class Module1
         {
             inDllMain = 1;
         }
-        if ((byte)inDllMain == 0)
+        if (inDllMain == 0)
         {
             return true;
         }
@@ -1013,12 +988,12 @@ internal partial class Module1
         {
             inVcclrit = 1;
         }
-        if ((byte)inVcclrit != 0)
+        if (inVcclrit != 0)
         {
             return true;
         }
         int state;
-        if ((byte)(__native_dllmain_reason == 1u ? 1 : 0) == 0 && (byte)(__native_dllmain_reason == 0u ? 1 : 0) == 0)
+        if (__native_dllmain_reason != 1u && __native_dllmain_reason != 0u)
         {
             state = 1;
         }
@@ -1026,12 +1001,12 @@ internal partial class Module1
         {
             state = 0;
         }
-        return (byte)state != 0;
+        return state != 0;
     }
 
     internal unsafe static int KeepAliveCallback(void* cookie)
     {
-        System.GC.KeepAlive((object)int.MaxValue);
+        System.GC.KeepAlive(int.MaxValue);
         return 0;
     }
 
@@ -1049,7 +1024,7 @@ internal partial class Module1
         {
             state = 0;
         }
-        return (byte)state != 0;
+        return state != 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -1060,12 +1035,12 @@ internal partial class Module1
 
     internal static void ResetUnloadRegistered()
     {
-        bhz = 0;
+        UnloadRegistered = 0;
     }
 
     internal static void ResetUnloadHandled()
     {
-        bhp = 0;
+        UnloadHandled = 0;
     }
 
     internal static void ResetStartupFlag()
@@ -1095,16 +1070,16 @@ internal partial class Module1
 
     internal static unsafe void InitializeDefaultAppDomain(b.LanguageSupport* self)
     {
-        cuu((ui*)self, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+        SetFailureMessage((ui*)self, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
         ctv();
     }
 
     [System.Diagnostics.DebuggerStepThrough]
     internal static unsafe void InitializeUninitializer(b.LanguageSupport* self)
     {
-        cuu((ui*)self, "The C++ module failed to load during registration for the unload events.\n");
+        SetFailureMessage((ui*)self, "The C++ module failed to load during registration for the unload events.\n");
         // DomainUnload is the handler registered for unload here.
-        dgz(new System.EventHandler(DomainUnload));
+        ModuleUninitializerAddHandler(new System.EventHandler(DomainUnload));
     }
 
     internal static void RunAppExitCallback()
@@ -1116,13 +1091,14 @@ internal partial class Module1
     {
         _exit_callback();
         bih = false;
-        // _cexit and the startup-state reset run only while bis is set. Clearing bis keeps a
-        // second call from repeating them, while bih and bij are cleared every time.
-        if (bis)
+        // _cexit and the startup-state reset run only while DefaultDomainInitialized is set.
+        // Clearing it keeps a second call from repeating them, while bih and bij are cleared
+        // every time.
+        if (DefaultDomainInitialized)
         {
             _cexit();
             __native_startup_state = default(__enative_startup_state);
-            bis = false;
+            DefaultDomainInitialized = false;
         }
         bij = false;
         return 0;
@@ -1132,16 +1108,16 @@ internal partial class Module1
     [System.Runtime.ConstrainedExecution.ReliabilityContract(System.Runtime.ConstrainedExecution.Consistency.WillNotCorruptState, System.Runtime.ConstrainedExecution.Cer.Success)]
     internal unsafe static void DomainUnload(object source, System.EventArgs arguments)
     {
-        // Runs only if unload handling was registered (bhz nonzero) and at most once.
-        // Interlocked.Exchange sets bhp to 1, so only the first caller sees 0. ResetUnloadHandled
-        // must clear bhp before this can run again.
-        if (bhz != 0 && System.Threading.Interlocked.Exchange(ref bhp, 1) == 0)
+        // Runs only if unload handling was registered (UnloadRegistered nonzero) and at most once.
+        // Interlocked.Exchange sets UnloadHandled to 1, so only the first caller sees 0.
+        // ResetUnloadHandled must clear UnloadHandled before this can run again.
+        if (UnloadRegistered != 0 && System.Threading.Interlocked.Exchange(ref UnloadHandled, 1) == 0)
         {
             // Every caller that gets past the guard runs _app_exit_callback. Only the one whose
-            // decrement brings bik to 0 also runs cum, and only after that callback.
-            bool isLast = System.Threading.Interlocked.Decrement(ref bik) == 0;
+            // decrement brings LoadedDomains to 0 also runs cum, and only after that callback.
+            bool isLast = System.Threading.Interlocked.Decrement(ref LoadedDomains) == 0;
             _app_exit_callback();
-            if ((byte)(isLast ? 1 : 0) != 0)
+            if (isLast)
             {
                 cum();
             }
